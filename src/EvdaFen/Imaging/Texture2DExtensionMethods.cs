@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+using EvdaFen.Imaging;
+
+namespace EvdaFen.Imaging
+{
+	public static class Texture2DExtensionMethods
+	{
+		/// <summary>
+		/// Uploads one surface and mip from the decoder. On any failure it logs, loads an empty
+		/// image so the texture is left in a defined state, and returns false.
+		/// </summary>
+		public static bool LoadImageRaw(this Texture2D texture, TextureDecoder decoder, int index = 0,
+			bool markNonReadable = false, uint mipLevel = 0)
+		{
+			if (String.IsNullOrEmpty(texture.name))
+				texture.name = "LoadImageRaw";
+			try
+			{
+				var data = decoder.GetTextureData(index, mipLevel);
+				texture.LoadRawTextureData(data);
+				data = null;
+				// Apply with updateMipmaps false keeps the uploaded level as given;
+				// markNonReadable frees the CPU copy.
+				texture.Apply(false, markNonReadable);
+			}
+			catch (Exception ex)
+			{
+				Debug.LogException(ex);
+				texture.LoadImage(new byte[0], true);
+				return false;
+			}
+			return true;
+		}
+	}
+}
