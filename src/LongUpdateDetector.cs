@@ -1,6 +1,5 @@
 using UnityEngine;
 using EvdaFen.Diagnostics;
-using EvdaFen.Utilities;
 
 /// <summary>
 /// Every method body is empty, so detector, IsPause and LongTimeout have no effect yet.

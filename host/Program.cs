@@ -1,0 +1,37 @@
+// The example start of the game: does Unity's part and no more. It points the engine stand-in's
+// app folders at a run folder, creates the scene object the scripts expect and runs the player
+// loop for a bounded number of frames.
+//   dotnet run --project host [frames] [run folder]
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
+		string runFolder = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "ourmallgame-run"));
+		SetFolders(runFolder);
+
+		var scene = new GameObject("GameController");
+		scene.AddComponent<GameController>();
+		scene.AddComponent<MainThreadCaller>();
+
+		PlayerLoop.RunFrames(frames);
+		Console.WriteLine("Ran {0} frames, GameController {1}", Time.frameCount, GameController.Instance != null ? "started" : "missing");
+		PlayerLoop.Quit();
+		return 0;
+	}
+
+	/// <summary>The folders a device gives the app: its data, streaming assets, cache and saves.</summary>
+	public static void SetFolders(string runFolder)
+	{
+		Application.dataPath = Path.Combine(runFolder, "data");
+		Application.streamingAssetsPath = Path.Combine(runFolder, "data", "StreamingAssets");
+		Application.persistentDataPath = Path.Combine(runFolder, "persistent");
+		Application.temporaryCachePath = Path.Combine(runFolder, "cache");
+		foreach (var folder in new[] { Application.streamingAssetsPath, Application.persistentDataPath, Application.temporaryCachePath })
+			Directory.CreateDirectory(folder);
+	}
+}

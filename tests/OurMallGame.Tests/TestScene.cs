@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OurMallGame.Tests
+{
+	/// <summary>
+	/// A scene as the host makes it (app folders under a fresh run folder, the GameController object),
+	/// torn down after each test. The engine stand-in is one process-wide player loop, so tests run
+	/// one at a time.
+	/// </summary>
+	public class TestScene : IDisposable
+	{
+		public TestScene()
+		{
+			RunFolder = Path.Combine(Path.GetTempPath(), "omg-tests", Guid.NewGuid().ToString("N"));
+			Program.SetFolders(RunFolder);
+			PlayerLoop.FrameMilliseconds = 1;
+			Root = new GameObject("GameController");
+			Root.AddComponent<GameController>();
+			Root.AddComponent<MainThreadCaller>();
+			PlayerLoop.RunFrame();
+		}
+
+		public string RunFolder { get; private set; }
+		public GameObject Root { get; private set; }
+
+		public void Frames(int count)
+		{
+			PlayerLoop.RunFrames(count);
+		}
+
+		/// <summary>Runs frames until the condition holds, failing after a bounded number.</summary>
+		public void Until(Func<bool> condition, int maxFrames = 3000)
+		{
+			Assert.True(PlayerLoop.RunUntil(condition, maxFrames), "condition not reached in time");
+		}
+
+		public virtual void Dispose()
+		{
+			PlayerLoop.Quit();
+			try
+			{
+				Directory.Delete(RunFolder, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+}
