@@ -1,0 +1,110 @@
+// Stand-in for MvvmCross 3's commands (Cirrious.MvvmCross.ViewModels): ICommand over delegates.
+using System;
+using System.Windows.Input;
+
+namespace Cirrious.MvvmCross.ViewModels
+{
+	public interface IMvxCommand : ICommand
+	{
+		void RaiseCanExecuteChanged();
+		void Execute();
+		bool CanExecute();
+	}
+
+	public class MvxCommand : IMvxCommand
+	{
+		private readonly Action _execute;
+		private readonly Func<bool> _canExecute;
+
+		public MvxCommand(Action execute, Func<bool> canExecute = null)
+		{
+			_execute = execute;
+			_canExecute = canExecute;
+		}
+
+		public event EventHandler CanExecuteChanged;
+
+		public bool CanExecute()
+		{
+			return _canExecute == null || _canExecute();
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return CanExecute();
+		}
+
+		public void Execute()
+		{
+			if (CanExecute())
+				_execute();
+		}
+
+		public void Execute(object parameter)
+		{
+			Execute();
+		}
+
+		public void RaiseCanExecuteChanged()
+		{
+			var handler = CanExecuteChanged;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+	}
+
+	public class MvxCommand<T> : IMvxCommand
+	{
+		private readonly Action<T> _execute;
+		private readonly Func<T, bool> _canExecute;
+
+		public MvxCommand(Action<T> execute, Func<T, bool> canExecute = null)
+		{
+			_execute = execute;
+			_canExecute = canExecute;
+		}
+
+		public event EventHandler CanExecuteChanged;
+
+		public bool CanExecute()
+		{
+			return CanExecute(null);
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return _canExecute == null || _canExecute((T)Convert(parameter));
+		}
+
+		public void Execute()
+		{
+			Execute(null);
+		}
+
+		public void Execute(object parameter)
+		{
+			if (CanExecute(parameter))
+				_execute((T)Convert(parameter));
+		}
+
+		public void RaiseCanExecuteChanged()
+		{
+			var handler = CanExecuteChanged;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+
+		/// <summary>A missing parameter becomes the type's default; a value of another type is converted to T.</summary>
+		private static object Convert(object parameter)
+		{
+			if (parameter == null)
+				return default(T);
+			if (parameter is T)
+				return parameter;
+			var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+			if (type.IsEnum)
+				return Enum.ToObject(type, parameter);
+			return System.Convert.ChangeType(parameter, type);
+		}
+	}
+}
