@@ -37,12 +37,13 @@ public static class TextureEncoder
 				if(string.IsNullOrEmpty(source.name))
 					Debug.Log("Name is null or empty!!");
 
-				// If the encoder returned null, this line throws after the log.
-				retvalTex.name = source.name + "_ETC1_RT";
+				if(retvalTex != null)
+					retvalTex.name = source.name + "_ETC1_RT";
 				break;
             case CompFormat.ETC1:
 				retvalTex = ETC1Encoder.Encode(source);
-				retvalTex.name = source.name + "_ETC1_RT";
+				if(retvalTex != null)
+					retvalTex.name = source.name + "_ETC1_RT";
 				break;
 			case CompFormat.PVRTC:
 				retvalTex =PVRTCEncoder.Encode(source);

@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine (UnityEngine.SystemInfo): what the device's graphics support, by
+// platform: desktops take DXT, Android ETC, iOS PVRTC and ETC; every platform takes RGB24 and RGBA32.
+namespace UnityEngine
+{
+	public static class SystemInfo
+	{
+		public static bool SupportsTextureFormat(TextureFormat format)
+		{
+			bool android = Application.platform == RuntimePlatform.Android;
+			bool ios = Application.platform == RuntimePlatform.IPhonePlayer;
+			switch (format)
+			{
+				case TextureFormat.RGB24:
+				case TextureFormat.RGBA32:
+					return true;
+				case TextureFormat.DXT1:
+				case TextureFormat.DXT5:
+					return !android && !ios;
+				case TextureFormat.PVRTC_RGB2:
+				case TextureFormat.PVRTC_RGBA2:
+				case TextureFormat.PVRTC_RGB4:
+				case TextureFormat.PVRTC_RGBA4:
+					return ios;
+				default:
+					return android || ios;
+			}
+		}
+	}
+}
