@@ -12,6 +12,9 @@ namespace UnityEngine
 		internal readonly List<Component> Components = new List<Component>();
 		private bool _activeSelf = true;
 
+		/// <summary>An asset loaded from a bundle (a prefab): never part of the running scene.</summary>
+		internal bool IsAsset;
+
 		public GameObject() : this("New Game Object")
 		{
 		}
@@ -41,7 +44,7 @@ namespace UnityEngine
 
 		public bool activeInHierarchy
 		{
-			get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+			get { return !IsAsset && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 
 		public void SetActive(bool value)

@@ -41,6 +41,11 @@ namespace UnityEngine
 				obj.DestroyNow();
 		}
 
+		public static Object Instantiate(Object original)
+		{
+			return ObjectCloner.Clone(original);
+		}
+
 		public static void DontDestroyOnLoad(Object target)
 		{
 		}
