@@ -193,8 +193,8 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		UserDataService.Instance.WaitThreadInit2();
 		UserDataService.Instance.StartLog();
 		// 註冊角色、家具、VM
-		Data.DataRepo.RegisterCharacters();
-		Data.DataRepo.RegisterFurnitures();
+		OurMallGame.Data.DataRepo.RegisterCharacters();
+		OurMallGame.Data.DataRepo.RegisterFurnitures();
 		
 		ShowViewModel<CharacterListViewModel>();
 		ShowViewModel<FurnitureListViewModel>();
@@ -260,48 +260,48 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		// face shaders are the same on both branches.
 		if(BuildPlatform.GetCurrentPlatform() == BuildPlatform.Platform.ggl)
 		{
-			Efa.EfaLoader.DefaultEyeLashShader	=	"Transparent/Cutout/Diffuse TwoSided Masked B";
-			Efa.EfaLoader.DefaultHairShader		=	"Transparent/Cutout/Diffuse TwoSided Masked";
-			Efa.EfaLoader.DefaultShader			=	"Transparent/Cutout/Diffuse TwoSided Masked B";
-			Efa.EfaLoader.DefaultEyeShader		=	"Elvoria/Surface/Eye Masked";
+			EvdaFen.Efa.EfaLoader.DefaultEyeLashShader	=	"Transparent/Cutout/Diffuse TwoSided Masked B";
+			EvdaFen.Efa.EfaLoader.DefaultHairShader		=	"Transparent/Cutout/Diffuse TwoSided Masked";
+			EvdaFen.Efa.EfaLoader.DefaultShader			=	"Transparent/Cutout/Diffuse TwoSided Masked B";
+			EvdaFen.Efa.EfaLoader.DefaultEyeShader		=	"Elvoria/Surface/Eye Masked";
 			
-			Efa.EfaLoader.DefaultLowerLimbsShader	=	"Diffuse";
-			Efa.EfaLoader.DefaultSkinShader			=	"Diffuse";
-			Efa.EfaLoader.DefaultUpperLimbsShader	=	"Diffuse";
-			Efa.EfaLoader.DefaultFaceShader			=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultLowerLimbsShader	=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultSkinShader			=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultUpperLimbsShader	=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultFaceShader			=	"Diffuse";
 		}
 		else
 		{
 			//Custom shaders for avatar: Two Sided Transparent Cutout + Two Sided Transparent Cutout + Eye
-			Efa.EfaLoader.DefaultEyeLashShader	=	"Transparent/Cutout/Diffuse TwoSided B";
-			Efa.EfaLoader.DefaultHairShader		=	"Transparent/Cutout/Diffuse TwoSided";
-			Efa.EfaLoader.DefaultShader			=	"Transparent/Cutout/Diffuse TwoSided B";
-			Efa.EfaLoader.DefaultEyeShader		=	"Elvoria/Surface/Eye";
+			EvdaFen.Efa.EfaLoader.DefaultEyeLashShader	=	"Transparent/Cutout/Diffuse TwoSided B";
+			EvdaFen.Efa.EfaLoader.DefaultHairShader		=	"Transparent/Cutout/Diffuse TwoSided";
+			EvdaFen.Efa.EfaLoader.DefaultShader			=	"Transparent/Cutout/Diffuse TwoSided B";
+			EvdaFen.Efa.EfaLoader.DefaultEyeShader		=	"Elvoria/Surface/Eye";
 			
-			Efa.EfaLoader.DefaultLowerLimbsShader	=	"Diffuse";
-			Efa.EfaLoader.DefaultSkinShader			=	"Diffuse";
-			Efa.EfaLoader.DefaultUpperLimbsShader	=	"Diffuse";
-			Efa.EfaLoader.DefaultFaceShader			=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultLowerLimbsShader	=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultSkinShader			=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultUpperLimbsShader	=	"Diffuse";
+			EvdaFen.Efa.EfaLoader.DefaultFaceShader			=	"Diffuse";
 		}
 		
 		if (UseETC2)
 		{
-			Efa.EfaLoader.DefaultEyeShader			=	"Elvoria/Surface/Eye";
-			Efa.EfaLoader.DefaultEyeLashShader		=	"Transparent/Diffuse TwoSided";
-			Efa.EfaLoader.DefaultFaceShader			=	"Standard (Specular setup)";
-			Efa.EfaLoader.DefaultHairShader			=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultEyeShader			=	"Elvoria/Surface/Eye";
+			EvdaFen.Efa.EfaLoader.DefaultEyeLashShader		=	"Transparent/Diffuse TwoSided";
+			EvdaFen.Efa.EfaLoader.DefaultFaceShader			=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultHairShader			=	"Standard (Specular setup)";
 			
 
 			
-			Efa.EfaLoader.DefaultLowerLimbsShader	=	"Standard (Specular setup)";
-			Efa.EfaLoader.DefaultShader				=	"Standard (Specular setup)";
-			Efa.EfaLoader.DefaultSkinShader			=	"Standard (Specular setup)";
-			Efa.EfaLoader.DefaultUpperLimbsShader	=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultLowerLimbsShader	=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultShader				=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultSkinShader			=	"Standard (Specular setup)";
+			EvdaFen.Efa.EfaLoader.DefaultUpperLimbsShader	=	"Standard (Specular setup)";
 		}
 		
 		// Shaders are prewarmed after every default above is assigned, so the final names are the
 		// ones prewarmed.
-		Efa.EfaLoader.PrewarmShaders();
+		EvdaFen.Efa.EfaLoader.PrewarmShaders();
 		
 		
 		
@@ -376,7 +376,7 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 						if (success)
 						{
 							ThreadService.SmartThreadPool.QueueWorkItem(() =>{
-								PreloadContestAndCheck();
+								PreloadContestAndCheck().MoveNext();
 							});
 							
 						}

@@ -274,7 +274,7 @@ namespace OurMallGame.Services
             // instantiated. Later calls leave them as they are.
             if (!FileRequestManager.IsInstantiated)
             {
-                FileRequestManager.Instantiate(StoragePath.Instantiate(), PlatformFileUtilities.Instantiate());
+                FileRequestManager.Instantiate(StoragePath.Instantiate(ApplicationDetails.CurrentDetails), PlatformFileUtilities.Instantiate());
 
                 // UseETC2 always returns false, so only the ggl branch and the final else branch
                 // can run.

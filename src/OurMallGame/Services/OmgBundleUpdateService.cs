@@ -767,7 +767,7 @@ namespace OurMallGame.Services
             {
                 DownloadBundlePriority_new(level);
                
-            }, EvdaFen.Threading.WorkItemPriority.Lowest);
+            }, Amib.Threading.WorkItemPriority.Lowest);
         }
 
             public void DownloadBundlePriority_new(int level) {
@@ -941,7 +941,7 @@ namespace OurMallGame.Services
                     }
                     IsLevelBundleDownloaded(i);
                 }
-            }, EvdaFen.Threading.WorkItemPriority.Lowest);
+            }, Amib.Threading.WorkItemPriority.Lowest);
         }
 
         /// <summary>
@@ -2758,7 +2758,7 @@ namespace OurMallGame.Services
                     Debug.LogException(e);
                 }
 
-            }, EvdaFen.Threading.WorkItemPriority.Lowest);
+            }, Amib.Threading.WorkItemPriority.Lowest);
         }
         public int CurrentCompletedCheckForBundleTask = 0;
         public int TotalCheckForBundleTask = 9;
@@ -3729,7 +3729,7 @@ namespace OurMallGame.Services
                         EvdaFenCrashReporter.Instance.LogBreadCrumbs("Download missing file , call DownloadBundle , tag:" + bundleFileInfo);
                         _DownloadBundleByBundleFileInfo(bundleFileInfo, null, true);
                         
-                    }, EvdaFen.Threading.WorkItemPriority.Lowest);
+                    }, Amib.Threading.WorkItemPriority.Lowest);
 
                     DownloadedFileNameList.Add(fileName);
                 }
