@@ -18,6 +18,7 @@ public partial class GameController : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        EvdaFen.ApplicationDetails.CurrentDetails = new EvdaFen.ApplicationDetails("omg", "2.87.0");
         ThreadService.SetMainThread();
         gameObject.AddComponent<UIThreadDispatcher>();
     }

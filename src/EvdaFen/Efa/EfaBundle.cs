@@ -2,7 +2,6 @@ using EvdaFen.Fob;
 using EvdaFen.Imaging;
 using EvdaFen.IO;
 using EvdaFen.IO.Compression;
-using EvdaFen.IO.Compression.TinyInflater;
 using System;
 using System.Collections;
 using System.Collections.Generic;

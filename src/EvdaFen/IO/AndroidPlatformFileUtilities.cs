@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using Ionic.Zip;
-using RAIN.Action;
 using UnityEngine;
 using EvdaFen.Threading;
 

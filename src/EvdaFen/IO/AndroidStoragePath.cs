@@ -1,4 +1,3 @@
-using EvdaFen.Facebook;
 using UnityEngine;
 using System;
 using System.IO;

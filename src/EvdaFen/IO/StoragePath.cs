@@ -240,11 +240,14 @@ namespace EvdaFen.IO
         }
 
         /// <summary>
-        /// Always creates the Android implementation and replaces any earlier instance.
+        /// Creates the Android implementation on Android and the desktop one elsewhere, and
+        /// replaces any earlier instance.
         /// </summary>
         public static StoragePath Instantiate(ApplicationDetails applicationDetails)
         {
-            StoragePath.Instance = new AndroidStoragePath(applicationDetails);
+            StoragePath.Instance = Application.platform == RuntimePlatform.Android
+                ? (StoragePath)new AndroidStoragePath(applicationDetails)
+                : new WindowsStandaloneStoragePath(applicationDetails);
             return StoragePath.Instance;
         }
 
