@@ -25,6 +25,8 @@ namespace UnityEngine
 		public static string dataPath { get; set; } = Path.Combine(runFolder, "data");
 		public static string streamingAssetsPath { get; set; } = Path.Combine(runFolder, "data", "StreamingAssets");
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		/// <summary>What the device's network offers; a test sets NotReachable to take it away.</summary>
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static bool isEditor
 		{

@@ -11,5 +11,11 @@ namespace UnityEngine.Profiling
 		public static void EndSample()
 		{
 		}
+
+		/// <summary>Memory the process holds beyond the managed heap, as the engine's own allocations.</summary>
+		public static long GetTotalAllocatedMemoryLong()
+		{
+			return System.Math.Max(0, System.Diagnostics.Process.GetCurrentProcess().PrivateMemorySize64 - System.GC.GetTotalMemory(false));
+		}
 	}
 }
