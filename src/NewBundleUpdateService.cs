@@ -433,6 +433,8 @@ public class NewBundleUpdateService
                             var extractFilePath = GetExtractFilePath(targetPath, e.FileName);
                             var DirName = System.IO.Path.GetDirectoryName(extractFilePath);
                             System.IO.Directory.CreateDirectory(DirName);
+                            if (e.IsDirectory)
+                                continue;
                             // Any existing file is deleted before it is rewritten, so a longer old
                             // file cannot leave trailing bytes.
                             if (System.IO.File.Exists(extractFilePath))
@@ -775,7 +777,7 @@ public class NewBundleUpdateService
     }
 
     /* Save To History */
-    public void SaveToHistory(string bundleName, string md5, bool autoSave = true)
+    public void SaveToHistory(string bundleName, string md5 = "", bool autoSave = true)
     {
         
         // update history to db

@@ -1,0 +1,4 @@
+/// <summary>Where NewBundleUpdateService's check for update stands.</summary>
+public enum BundleUpdateProgressState
+{
+}
