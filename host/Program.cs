@@ -1,6 +1,6 @@
 // The example start of the game: does Unity's part and no more. It points the engine stand-in's
 // app folders at a run folder, creates the scene object the scripts expect and runs the player
-// loop for a bounded number of frames.
+// loop for a bounded number of frames, with the server stand-in answering for the game's servers.
 //   dotnet run --project host [frames] [run folder]
 using System;
 using System.IO;
@@ -13,6 +13,9 @@ public static class Program
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
 		string runFolder = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "ourmallgame-run"));
 		SetFolders(runFolder);
+		// The game's servers: the stand-in on 127.0.0.1, and the server-address setting pointed at it.
+		var server = GameServer.Start();
+		Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);
 
 		var scene = new GameObject("GameController");
 		scene.AddComponent<GameController>();
@@ -21,6 +24,7 @@ public static class Program
 		PlayerLoop.RunFrames(frames);
 		Console.WriteLine("Ran {0} frames, GameController {1}", Time.frameCount, GameController.Instance != null ? "started" : "missing");
 		PlayerLoop.Quit();
+		server.Dispose();
 		return 0;
 	}
 
