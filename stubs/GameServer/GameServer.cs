@@ -3,7 +3,8 @@
 // starts, what the game downloads: one zip archive "<name>.bun" for each folder under bundles/,
 // bundle_info.db (table bundle_info as BundleInfo maps it, one row per file of each archive, tags and types from
 // bundles.json), bundle_info.bun (that database zipped) and packing_list.json. Made files are
-// served under any path that ends with their name. "/" answers the caller's address.
+// served under any path that ends with their name. "/" answers the caller's address;
+// "/default/googleplayvalidator" (the receipt validator) refuses every receipt.
 //   using (var server = GameServer.Start()) { ... }   (content folder: GameServerContent beside the program)
 using System;
 using System.Collections;
@@ -37,6 +38,7 @@ public sealed class GameServer : IDisposable
 		Directory.CreateDirectory(SiteFolder);
 		listener = Listen();
 		answers["/"] = request => request.RemoteEndPoint.Address.ToString();
+		answers["/default/googleplayvalidator"] = RefuseReceipt;
 		MakeBundles();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 	}
@@ -88,6 +90,13 @@ public sealed class GameServer : IDisposable
 					throw;
 			}
 		}
+	}
+
+	/// <summary>The receipt validator: no receipt is valid here; the answer names the receipt it refused.</summary>
+	private static string RefuseReceipt(HttpListenerRequest request)
+	{
+		var receipt = new Hashtable { { "product_id", request.QueryString["product_id"] }, { "purchase_token", request.QueryString["purchase_token"] } };
+		return fastJSON.JSON.ToJSON(new Hashtable { { "is_valid", false }, { "receipt", receipt } });
 	}
 
 	private void MakeBundles()

@@ -8,10 +8,8 @@ namespace UnityEngine
 	{
 		private static readonly object consoleLock = new object();
 
-		public static bool isDebugBuild
-		{
-			get { return false; }
-		}
+		/// <summary>A release player unless a test sets it.</summary>
+		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object message, Object context = null)
 		{

@@ -1,6 +1,5 @@
 using EvdaFen.Threading;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace EvdaFen.Services.Iap
 {
