@@ -201,8 +201,8 @@ public class UIWrapGridContent : MonoBehaviour {
 	public bool WrapContentScrollMovementVertical ()
 	{
 		// Half the length covered by the recycled children, e.g. itemSize 100, 1 column, 8
-		// children gives 400. itemSize / GridColumns is integer division.
-		float extents = itemSize / GridColumns * mChildren.Count * 0.5f;
+		// children gives 400.
+		float extents = itemSize / (float)GridColumns * mChildren.Count * 0.5f;
 
 		Vector3[] corners = mPanel.worldCorners;
 
@@ -229,9 +229,9 @@ public class UIWrapGridContent : MonoBehaviour {
 				// A child further than half the span from the centre is moved a full span to the
 				// other side to reappear at the far edge.
 				if (distance < -extents)
-					allWithinRange = WrapContentUpdateItem( t, i, ext2);
+					allWithinRange &= WrapContentUpdateItem( t, i, ext2);
 				else if (distance > extents)
-					allWithinRange = WrapContentUpdateItem( t, i, -ext2);
+					allWithinRange &= WrapContentUpdateItem( t, i, -ext2);
 			}
 
         
@@ -247,9 +247,7 @@ public class UIWrapGridContent : MonoBehaviour {
         
         // Y grows downward as rows go on, so the index is negated; e.g. y -300 with itemSize 100
         // and 1 column gives index 3.
-        int realIndex = -Mathf.RoundToInt(v.y/(itemSize/GridColumns))   + (i%GridColumns);
-        // Only the last wrapped child's result is returned, so an earlier out-of-range child can
-        // be masked by a later in-range one.
+        int realIndex = -Mathf.RoundToInt(v.y/(itemSize/(float)GridColumns))   + (i%GridColumns);
         bool allWithinRange = minIndex <= realIndex && realIndex < maxIndex;
         
 		if (allWithinRange)

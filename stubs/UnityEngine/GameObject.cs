@@ -66,6 +66,9 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
+			foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(required.Required) == null)
+					AddComponent(required.Required);
 			var component = (Component)Activator.CreateInstance(componentType, true);
 			component.gameObject = this;
 			Components.Add(component);
