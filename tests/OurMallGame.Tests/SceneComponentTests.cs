@@ -13,6 +13,27 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
+		public void TheVisibilityCacheFindsItsPartsAndHidesRenderersAndTouchOnly()
+		{
+			var shop = new GameObject("Shop");
+			var body = Child<Renderer>(shop, "Body");
+			var sign = Child<Renderer>(shop, "Sign");
+			var touch = Child<Collider>(shop, "Touch");
+			var blocker = Child<Collider>(shop, "Collider");
+
+			var cache = shop.AddComponent<VisibilityCache>();
+			Assert.Equal(new[] { body, sign }, cache.Renderers);
+			Assert.Same(touch, cache.Touch);
+			Assert.Same(blocker, cache.Collider);
+
+			cache.SetVisible(false);
+			Assert.False(body.enabled || sign.enabled || touch.enabled);
+			Assert.True(blocker.enabled);
+			cache.SetVisible(true);
+			Assert.True(body.enabled && sign.enabled && touch.enabled);
+		}
+
+		[Fact]
 		public void TheLegacyAnimationControllerPlaysItsClipAndStopsAndRewinds()
 		{
 			var dancer = new GameObject("Dancer");

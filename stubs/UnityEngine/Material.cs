@@ -1,0 +1,35 @@
+// Stand-in for the Unity engine (UnityEngine.Material, Shader): a material holds its textures by
+// property name; nothing is drawn. Shader.Find gives a shader of that name.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Material : Object
+	{
+		private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+		public Material(Shader shader)
+		{
+		}
+
+		public void SetTexture(string name, Texture value)
+		{
+			textures[name] = value;
+		}
+
+		public Texture GetTexture(string name)
+		{
+			Texture value;
+			textures.TryGetValue(name, out value);
+			return value;
+		}
+	}
+
+	public sealed class Shader : Object
+	{
+		public static Shader Find(string name)
+		{
+			return new Shader { name = name };
+		}
+	}
+}
