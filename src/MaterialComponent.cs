@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The material of one renderer of a character; its main texture is the base texture with the
-/// layers of the LayerRenderer beside it drawn on top.
+/// One part of an imported avatar asset: the material its renderer draws with and the texture
+/// that material starts from.
 /// </summary>
 public class MaterialComponent : MonoBehaviour
 {

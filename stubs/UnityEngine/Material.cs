@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Material, Shader): a material holds its textures by
-// property name; nothing is drawn. Shader.Find gives a shader of that name.
+// Stand-in for the Unity engine (UnityEngine.Material): a material holds its textures by property
+// name; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,14 +22,6 @@ namespace UnityEngine
 			Texture value;
 			textures.TryGetValue(name, out value);
 			return value;
-		}
-	}
-
-	public sealed class Shader : Object
-	{
-		public static Shader Find(string name)
-		{
-			return new Shader { name = name };
 		}
 	}
 }
