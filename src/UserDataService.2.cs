@@ -3,17 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using GameDataEditor;
 using EvdaFen.Data;
-using MiniJSON;
-using MyLibrary;
 using OurMallGame.Models.DB;
-using Rails;
-using RSG;
 using SQLite;
 using UnityEngine;
 using UnityExtensions;
-using Utils;
 using Animation = OurMallGame.Models.DB.Animation;
 
 public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged

@@ -1,15 +1,10 @@
 using Cirrious.CrossCore;
-using Fabric.Answers;
 using EvdaFen;
 using EvdaFen.Data;
 using EvdaFen.IO;
-using EvdaFen.Security;
 using OurMallGame;
-using OurMallGame.IAP;
-using OurMallGame.Messages;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using RAIN.Core;
 using SQLite;
 using System;
 using System.Collections.Generic;
@@ -462,7 +457,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
     public int GetCountryCodeBundleLevel(string countryCode)
     {
         // Defaults to HideAssetLevel when the country has no row.
-        int result = StoreLevel.HideAssetLevel;
+        int result = HideAssetLevel;
         var currency = Connection.Table<CountryBundleLevel>().Where(x => x.CountryCode == countryCode).FirstOrDefault();
         if (currency != null)
         {

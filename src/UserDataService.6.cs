@@ -8,8 +8,6 @@ using System.Diagnostics;
 using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using OurMallGame.Models.Enums;
-using OurMallGame.Models.Reward;
 using SQLite;
 using UnityEngine;
 

@@ -7,8 +7,6 @@ using SQLite;
 using System.ComponentModel;
 using EvdaFen.Data;
 using OurMallGame.Models.DB;
-using Helper;
-using OurMallGame.MallManager;
 
 public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 {

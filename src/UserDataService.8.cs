@@ -4,18 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using EvdaFen.Data;
-using EvdaFen.Helpers;
 using EvdaFen.IO;
-using OurMallGame.Actions;
-using OurMallGame.Helpers;
 using OurMallGame.Models;
 using OurMallGame.Models.DB;
-using OurMallGame.Views;
-using OurMallGame.ViewModels;
-using OurMallGame.ViewModels.Fashion;
 using OurMallGame.Services;
 using SQLite;
-using TeamUtility.IO;
 using Cirrious.CrossCore;
 
 public partial class UserDataService : IDataAccessObject, System.ComponentModel.INotifyPropertyChanged

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using EvdaFen.Data;
 using OurMallGame.Models.DB;
-using OurMallGame.UtilityExtension;
 using OurMallGame.Services;
 using Cirrious.CrossCore;
 using System.Linq.Expressions;
@@ -286,7 +285,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 	{
 		get
 		{
-			DayOfWeek todayDay = GameTime.StartGameServerTime.AddSeconds(GameTime.TimeSinceReturn).DayOfWeek;
+			DayOfWeek todayDay = EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn).DayOfWeek;
 			
 			// Example: base 3, VIP extra 1 and weekend extra 2 give 6 picks on a Saturday and 4 on
 			// a weekday. The day comes from server start time plus elapsed time, not from the
@@ -305,10 +304,10 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 		{
 			// This is negative when the speed-up is used before the box was due. The logged
 			// seconds then show how early it was.
-			var diffInSec = (GameTime.StartGameServerTime.AddSeconds(GameTime.TimeSinceReturn) - UserData.NextMysteryBoxDate).TotalSeconds;
-			UserData.NextMysteryBoxDate = GameTime.StartGameServerTime.AddSeconds(GameTime.TimeSinceReturn).AddHours(MysteryService.TimePeriod);
+			var diffInSec = (EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn) - UserData.NextMysteryBoxDate).TotalSeconds;
+			UserData.NextMysteryBoxDate = EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn).AddHours(MysteryService.TimePeriod);
 			
-			Mvx.Resolve<StatisticsService>().LogMysteryUpdateTime("speed_up", GameTime.StartGameServerTime.AddSeconds(GameTime.TimeSinceReturn), UserData.NextMysteryBoxDate, (int)diffInSec);
+			Mvx.Resolve<StatisticsService>().LogMysteryUpdateTime("speed_up", EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn), UserData.NextMysteryBoxDate, (int)diffInSec);
 		}
 		// Both a speed-up and the timer path set picks to the full maximum; unused picks do not
 		// carry over.
@@ -320,7 +319,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 	{
 		GameController.Instance.Log("CheckAndUpdateNextGachaDate next: " + UserData.NextMysteryBoxDate);
 
-		GameTime.GetServerTime("CheckAndUpdateMystery", (serverTime) =>
+		EvdaFen.GameTime.GetServerTime("CheckAndUpdateMystery", (serverTime) =>
 		{
             // A box date equal to DateTime.MinValue means the timer was never set. That case, and
             // a service still waiting to initialize, go to InitializeMysteryBox instead of a
@@ -594,7 +593,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 				var lastSaleItemDate = DateTime.ParseExact(lastSaleItemStr, dailySpecialDateFormat, CultureInfo.InvariantCulture);
 				// Remaining time is the last sale date plus one day, minus current server time. It
 				// goes negative once that day has passed.
-				var timeRemaining = lastSaleItemDate.AddADay().Subtract(GameTime.StartGameServerTime.AddSeconds(GameTime.TimeSinceReturn));
+				var timeRemaining = lastSaleItemDate.AddADay().Subtract(EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn));
 				return timeRemaining;
 			}
 			catch (Exception e)

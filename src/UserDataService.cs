@@ -10,7 +10,6 @@ using Amib.Threading;
 using EvdaFen.Data;
 
 using OurMallGame.Models.DB;
-using OurMallGame.UI;
 
 using SQLite;
 
@@ -437,10 +436,16 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 	private void TimeIndependentFirstLaunchSetup()
 	{
 		Debug.Log("TimeIndependentFirstLaunchSetup");
-		// The transaction body is empty, so it writes nothing.
+		// The new player's starting data is written once the threaded loads are done; the loaded
+		// lists it adds rows to are dropped so they load again with them.
+		WaitThreadInit();
+		WaitThreadInit2();
 		Connection.RunInTransaction(() =>
 		{
+			PrepopulateDataForNewUser();
 		});
+		_UserCharacterList = null;
+		_userInventoryDictionary = null;
 		// Records the version of the first install; this runs only while IsFirstLaunch is still
 		// true.
 		UserConfigService.Instance.SetString(UserConfigKey.first_install_version, EvdaFenApplicationDetails.CurrentDetails.ApplicationVersion);

@@ -7,14 +7,9 @@ using System.ComponentModel;
 
 using UnityEngine;
 using EvdaFen;
+using EvdaFen.Data;
 using SQLite;
-using ZalneRen.Logging;
-using OurMallGame.Models.Helpers;
 using OurMallGame.Models.DB;
-using RAIN.Core;
-using RAIN.Navigation.Graph;
-namespace EvdaFen.Data
-{
 	public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 	{
 		/// <summary>
@@ -156,4 +151,3 @@ namespace EvdaFen.Data
 			}
 		}
 	}
-}

@@ -6,16 +6,14 @@ using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
 
-using ZalneRen.Logging;
 using OurMallGame.Models.DB;
 using EvdaFen;
+using EvdaFen.Data;
 // https://github.com/praeclarum/sqlite-net
 // http://sqlite.phxsoftware.com
 // http://svn.phxsoftware.com/public/csharp/SQLite/Documentation.html
 using SQLite;
 
-namespace EvdaFen.Data
-{
 	/// <summary>
 	/// Parts of the data service that are inlined from project dependencies
 	/// </summary>
@@ -298,4 +296,3 @@ namespace EvdaFen.Data
 			}
         }
    }
-}

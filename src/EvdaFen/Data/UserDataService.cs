@@ -8,14 +8,9 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using EvdaFen;
-using ZalneRen.Logging;
-using OurMallGame.Models.Helpers;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
-using RAIN.Core;
-using RAIN.Navigation.Graph;
 
-namespace EvdaFen.Data
-{
 	/// <summary>
 	/// This is an Access Object (http://msdn.microsoft.com/en-us/library/ms973812.aspx) to tap the states of
 	/// the game.
@@ -38,12 +33,12 @@ namespace EvdaFen.Data
 					return new Dictionary<int, IDressupObject>();
 				if (_DailySpecialItems != null)  										// daily items are calculated already
 					return _DailySpecialItems;
-				if (!GameTime.IsStartGameServerTimeReady)
+				if (!EvdaFen.GameTime.IsStartGameServerTimeReady)
 					return new Dictionary<int, IDressupObject>();
 				
 				// Daily special items have empty now
 				_DailySpecialItems = new Dictionary<int, IDressupObject>();
-				var currentDate = GameTime.StartGameServerTime;
+				var currentDate = EvdaFen.GameTime.StartGameServerTime;
 				var serverDate = currentDate.ToString(dailySpecialDateFormat);
 				var lastSaleItemDate = UserConfigService.Instance.GetString(UserConfigKey.LastSaleItemDate, string.Empty);
 				// A stored list for the same date wins over a new pick, so restarting the game on
@@ -222,7 +217,7 @@ namespace EvdaFen.Data
 				return false;
 			
 			var serverDateInt = string.Empty;
-			var currentDate = GameTime.StartGameServerTime;
+			var currentDate = EvdaFen.GameTime.StartGameServerTime;
 			serverDateInt = currentDate.ToString(dailySpecialDateFormat);
 			if (IsDailyItem(dressupObject)) {
 				if (dressupObject.GetDailyLimitedDate().Equals(System.DateTime.MinValue)) {
@@ -244,9 +239,9 @@ namespace EvdaFen.Data
 				return false;
 			if (vDateString.Equals(vMinDateString))
 				return false;
-			if (!GameTime.IsStartGameServerTimeReady)
+			if (!EvdaFen.GameTime.IsStartGameServerTimeReady)
 				return true;
-			var serverDateInt = GameTime.StartGameServerTime.ToString(dailySpecialDateFormat);
+			var serverDateInt = EvdaFen.GameTime.StartGameServerTime.ToString(dailySpecialDateFormat);
 			if (!dressupObject.GetDailyLimitedDate().ToString(dailySpecialDateFormat).Equals(serverDateInt)) {
 				return true;
 			}
@@ -265,11 +260,11 @@ namespace EvdaFen.Data
 		
 		public bool IsDailyItemForToday(IDressupObject dressupObject)
 		{
-			if (!GameTime.IsStartGameServerTimeReady) {
+			if (!EvdaFen.GameTime.IsStartGameServerTimeReady) {
 				return false;
 			}
 			var serverDateInt = string.Empty;
-			var currentDate = GameTime.StartGameServerTime;
+			var currentDate = EvdaFen.GameTime.StartGameServerTime;
 			serverDateInt = currentDate.ToString(dailySpecialDateFormat);
 			if (dressupObject.GetDailyLimitedDate().ToString(dailySpecialDateFormat) == serverDateInt)
 			{
@@ -337,4 +332,3 @@ namespace EvdaFen.Data
 			return x.CategoryId;
 		}
 	}
-}

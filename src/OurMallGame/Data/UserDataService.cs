@@ -9,8 +9,6 @@ using Cirrious.CrossCore;
 
 using EvdaFen.Data;
 
-namespace OurMallGame.Data
-{
     public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
     {
         private partial class ProfilerConnection : ISQLiteConnection, IDisposable
@@ -308,4 +306,3 @@ namespace OurMallGame.Data
             public bool IsBonus { get; set; }
         }
     }
-}

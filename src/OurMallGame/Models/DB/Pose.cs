@@ -1,4 +1,3 @@
-using EvdaFen.Utilities;
 using OurMallGame.Models;
 using OurMallGame.Services;
 using SQLite;

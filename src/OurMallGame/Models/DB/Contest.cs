@@ -1,0 +1,145 @@
+using System;
+using EvdaFen.Data;
+using SQLite;
+
+namespace OurMallGame.Models.DB
+{
+	/// <summary>
+	/// A fashion contest: its theme, how scores map to results, its great reward and the price to
+	/// unlock that reward.
+	/// </summary>
+	[Table("contest")]
+	public class Contest : IDataAccessObject, IDataSetter
+	{
+		public virtual void SetInt(string columnName, int value)
+		{
+			if (columnName != null) {
+				switch (columnName) {
+				case "ContestId":
+					this.ContestId = value;
+					break;
+				case "BasePercent":
+					this.BasePercent = value;
+					break;
+				case "GreatResultPercent":
+					this.GreatResultPercent = value;
+					break;
+				case "RewardGreatValue":
+					this.RewardGreatValue = value;
+					break;
+				case "UnlockCoins":
+					this.UnlockCoins = value;
+					break;
+				case "UnlockGems":
+					this.UnlockGems = value;
+					break;
+				}
+			}
+		}
+
+		public virtual void SetFloat(string columnName, float value)
+		{
+		}
+
+		public virtual void SetDouble(string columnName, double value)
+		{
+		}
+
+		public virtual void SetBool(string columnName, bool value)
+		{
+		}
+
+		public virtual void SetString(string columnName, string value)
+		{
+			if (columnName != null) {
+				switch (columnName) {
+				case "Title":
+					this.Title = value;
+					break;
+				case "TipImagePath":
+					this.TipImagePath = value;
+					break;
+				case "MoodboardPath":
+					this.MoodboardPath = value;
+					break;
+				case "RewardGreatType":
+					this.RewardGreatType = value;
+					break;
+				case "RewardItemName":
+					this.RewardItemName = value;
+					break;
+				}
+			}
+		}
+
+		public virtual void SetDateTime(string columnName, System.DateTime value)
+		{
+		}
+
+		public virtual void SetByte(string columnName, byte value)
+		{
+		}
+
+		public virtual void SetSByte(string columnName, sbyte value)
+		{
+		}
+
+		public virtual void SetInt16(string columnName, Int16 value)
+		{
+		}
+
+		public virtual void SetUInt16(string columnName, UInt16 value)
+		{
+		}
+
+		public virtual void SetUInt32(string columnName, UInt32 value)
+		{
+		}
+
+		public virtual void SetLong(string columnName, Int64 value)
+		{
+		}
+
+		public virtual void SetDecimal(string columnName, decimal value)
+		{
+		}
+
+		public virtual void SetByteArray(string columnName, byte[] value)
+		{
+		}
+
+		[PrimaryKey]
+		[Column("contest_id")]
+		public int ContestId { get; set; }
+
+		[Column("title")]
+		public string Title { get; set; }
+
+		[Column("tip_image_path")]
+		public string TipImagePath { get; set; }
+
+		[Column("moodboard_path")]
+		public string MoodboardPath { get; set; }
+
+		[Column("base_percent")]
+		public int BasePercent { get; set; }
+
+		[Column("great_result_percent")]
+		public int GreatResultPercent { get; set; }
+
+		[Column("reward_great_type")]
+		public string RewardGreatType { get; set; }
+
+		[Column("reward_great_value")]
+		public int RewardGreatValue { get; set; }
+
+		[Column("reward_item_name")]
+		public string RewardItemName { get; set; }
+
+		[Column("unlock_coins")]
+		public int UnlockCoins { get; set; }
+
+		[Column("unlock_gems")]
+		public int UnlockGems { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace OurMallGame.Models.DB
+{
+	public enum DecorationTypeEnum
+	{
+		Wallpaper,
+		FloorTile
+	}
+}
