@@ -28,7 +28,7 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>The folders a device gives the app: its data, streaming assets, cache and saves.</summary>
+	/// <summary>The folders a device gives the app: its data, streaming assets (with the catalogue), cache and saves.</summary>
 	public static void SetFolders(string runFolder)
 	{
 		Application.dataPath = Path.Combine(runFolder, "data");
@@ -37,5 +37,6 @@ public static class Program
 		Application.temporaryCachePath = Path.Combine(runFolder, "cache");
 		foreach (var folder in new[] { Application.streamingAssetsPath, Application.persistentDataPath, Application.temporaryCachePath })
 			Directory.CreateDirectory(folder);
+		Catalogue.Install();
 	}
 }

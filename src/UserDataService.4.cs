@@ -288,10 +288,10 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 		
 	}
 	/// <summary>
-	/// Returns the VIP level one step below the first unlocked tier whose threshold is above the
-	/// points. Each tier is taken once the previous tier's RequirePoints is met. For example, with
-	/// unlocked tiers at 0, 100 and 300 points and 150 points held, the result is the tier at 100.
-	/// Locked tiers are skipped entirely.
+	/// Each tier is taken once the previous tier's RequirePoints is met, so a tier's RequirePoints
+	/// is what it takes to leave it. For example, with unlocked tiers needing 100, 300 and 1000
+	/// points and 150 points held, the result is the tier needing 300. Locked tiers are skipped
+	/// entirely.
 	/// </summary>
 	public VIPLevelConfig GetVIP_LevelConfigByPoint(int userVIPPoint)
 	{

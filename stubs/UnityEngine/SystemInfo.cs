@@ -1,9 +1,16 @@
 // Stand-in for the Unity engine (UnityEngine.SystemInfo): what the device's graphics support, by
 // platform: desktops take DXT, Android ETC, iOS PVRTC and ETC; every platform takes RGB24 and RGBA32.
+// The memory size is this machine's.
 namespace UnityEngine
 {
 	public static class SystemInfo
 	{
+		/// <summary>The memory the process may use, in megabytes.</summary>
+		public static int systemMemorySize
+		{
+			get { return (int)(System.GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+		}
+
 		public static bool SupportsTextureFormat(TextureFormat format)
 		{
 			bool android = Application.platform == RuntimePlatform.Android;

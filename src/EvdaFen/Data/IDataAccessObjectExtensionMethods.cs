@@ -17,10 +17,29 @@ namespace EvdaFen.Data
 			return Connection.Insert(dataAccessObject);
 		}
 
-		/// <summary>Inserts the row, or replaces the one with the same key.</summary>
+		/// <summary>
+		/// Inserts the row, or replaces the one with the same key. A row whose auto-increment key is
+		/// still 0 is a new one: it is inserted and its key filled in.
+		/// </summary>
 		public static int Save<T>(this T dataAccessObject) where T : IDataAccessObject
 		{
+			if (HasUnsetAutoIncrementKey(dataAccessObject))
+			{
+				return Connection.Insert(dataAccessObject);
+			}
 			return Connection.Insert(dataAccessObject, "OR REPLACE");
+		}
+
+		private static bool HasUnsetAutoIncrementKey(object dataAccessObject)
+		{
+			foreach (var property in dataAccessObject.GetType().GetProperties())
+			{
+				if (property.IsDefined(typeof(PrimaryKeyAttribute), true) && property.IsDefined(typeof(AutoIncrementAttribute), true))
+				{
+					return System.Convert.ToInt64(property.GetValue(dataAccessObject)) == 0;
+				}
+			}
+			return false;
 		}
 
 		public static int Remove(this IDataAccessObject dataAccessObject)

@@ -46,6 +46,12 @@ namespace OurMallGame.Models.DB
 				case "DisplayName":
 					this.DisplayName = value;
 					break;
+				case "BoutiqueNameShort":
+					this.BoutiqueNameShort = value;
+					break;
+				case "DressupScreen":
+					this.DressupScreen = value;
+					break;
 				case "DefaultFloorTileIdGrid":
 					this.DefaultFloorTileIdGrid = value;
 					break;
@@ -101,6 +107,15 @@ namespace OurMallGame.Models.DB
 
 		[Column("display_name")]
 		public string DisplayName { get; set; }
+
+		[Column("boutique_name_short")]
+		public string BoutiqueNameShort { get; set; }
+
+		/// <summary>
+		/// The dress-up background picture shown in this boutique.
+		/// </summary>
+		[Column("dressup_screen")]
+		public string DressupScreen { get; set; }
 
 		[Column("unlock_level")]
 		public int UnlockLevel { get; set; }

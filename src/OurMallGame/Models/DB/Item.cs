@@ -84,6 +84,9 @@ namespace OurMallGame.Models.DB
 		{
 			if (columnName != null) {
 				switch (columnName) {
+				case "ItemName":
+					this.ItemName = value;
+					break;
 				case "AssetType":
 					this.AssetType = value;
 					break;
@@ -145,6 +148,9 @@ namespace OurMallGame.Models.DB
 		[PrimaryKey]
 		[Column("item_id")]
 		public int ItemId { get; set; }
+
+		[Column("item_name")]
+		public string ItemName { get; set; }
 
 		[Indexed]
 		[Column("brand_id")]
