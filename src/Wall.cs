@@ -1,4 +1,5 @@
 using UnityEngine;
+using OurMallGame.Data;
 
 public class Wall : MonoBehaviour {
 	public int WallIndex;

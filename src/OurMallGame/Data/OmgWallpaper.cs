@@ -3,9 +3,6 @@ using System.Linq.Expressions;
 
 using Cirrious.MvvmCross.ViewModels;
 
-using ServiceStack.Text;
-using EvdaFen.Util;
-
 using EvdaFen.IO;
 using System.IO;
 
