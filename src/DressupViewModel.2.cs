@@ -2,13 +2,11 @@ using UnityEngine;
 using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Services;
 using OurMallGame.Models.DB;
-using OurMallGame.Aop;
 using System.Collections.Generic;
 using EvdaFen.Efa;
 using System;
 using System.Linq;
 using System.Windows.Input;
-using OurMallGame.Services.Tiles;
 using DG.Tweening;
 
 public partial class DressupViewModel : BaseViewModel
@@ -732,7 +730,7 @@ public partial class DressupViewModel : BaseViewModel
         var contest = UserDataService.GetContest(ContestIndicatorViewModel.ActiveContestId);
         // The contest tip runs one delayed frame later, after the views have bound to the new
         // state.
-        GameController.Instance.DelayFrame(DressupPlaySwipeRightAnimationId, delegate
+        GameController.Instance.DelayFrame(1, delegate
         {
             _onContestDressupShown(contest, showContestTip);
         });

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using OurMallGame.Models.DB;
 using UnityEngine;
-using mygame;
 using DG.Tweening;
 
 public partial class DressupViewModel : BaseViewModel, IDressupViewModel

@@ -2,7 +2,6 @@ using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Data;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using Pathfinding.Ionic.Zip;
 using System;
 using System.Linq;
 using System.Windows.Input;

@@ -6,11 +6,8 @@ using DG.Tweening;
 using EvdaFen.Efa;
 using UnityEngine;
 using OurMallGame;
-using OurMallGame.Models.API;
 using OurMallGame.Models.DB;
-using OurMallGame.Models.Query;
 using OurMallGame.Services;
-using UnityEngine.UI;
 
 public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 {

@@ -1,12 +1,6 @@
 using EvdaFen.IO;
-using EvdaFen.MvvmCross.Plugins.File;
-using EvdaFen.MvvmCross.ViewModels;
-using EvdaFen.MvvmCross.Views;
-using EvdaFen.Utils;
-using Newtonsoft.Json;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using PandaLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +16,8 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
     {
         Staff = 0,
         Mannequin,
-        Contest
+        Contest,
+        Avatar
     }
 
     public enum DressupTabEnum
@@ -36,7 +31,8 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
         Contest,
         VipShop,
         DailySpecial,
-        None // to explicitly say there are no selected tab
+        None, // to explicitly say there are no selected tab
+        Blank
     }
 
     public enum DressupTabTypeEnum

@@ -3,26 +3,14 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using OurMallGame.Services.UserData;
 using OurMallGame.Services;
 using OurMallGame.Models;
-using Newtonsoft.Json;
-using MeshSelection.SkinEditor;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen.Efa;
-using EvdaFen.Efa.Impl;
-using OurMallGame.Foundation;
 using OurMallGame.Models.DB;
-using OurMallGame.Services.Db;
-using EvdaFen.Efa.Dressup;
 using OurMallGame.Services.ClubService;
 using UnityEngine;
-using OurMallGame.Services.Impl;
-using SimpleJSON;
-using OurMallGame.Repositories.DressupWindows;
-using OurMallGame.Assets;
 using System.Collections;
-using OurMallGame.Unity.Views;
 
 public partial class DressupViewModel : BaseViewModel, IDressupViewModel{
 
@@ -505,7 +493,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel{
         if (DynamoDBService.MyUserProfile.HasClub)
         {
 			ForShareClub = true;
-			PrepareSnapShot ();
+			PrepareSnapshot ();
 
 			RemoveSnapshotTex();
 

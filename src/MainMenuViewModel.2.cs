@@ -11,7 +11,6 @@ using Prime31;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.CrossCore;
-using Cirrious.CrossCore.Mvx;
 using EvdaFen.Threading;
 
 using OurMallGame.Services;

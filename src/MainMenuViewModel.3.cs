@@ -7,30 +7,16 @@ using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen.Data;
-using EvdaFen.GameData;
 using EvdaFen.Services.Chartboost;
-using EvdaFen.UI;
-using EvdaFen.Utilities;
-using OurMallGame.Models.Configuration;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
 using UnityEngine;
-using EvdaFen.ChatServer;
-using Pathfinding.Serialization.JsonFx;
 using Prime31;
 using EvdaFen;
 using EvdaFen.Services;
-using Vectrosity;
 using DG.Tweening;
 using EvdaFen.IO;
 using EvdaFen.Threading;
-using OurMallGame.Views.Home;
-using OurMallGame.Views;
-using OurMallGame.Services.DressingControllerScripts;
-using OurMallGame.Views.Gold;
-using GraphProcessor;
-using EvdaFen.Views;
-using OurMallGame.Services.Audio;
 
 public partial class MainMenuViewModel : BaseViewModel
 {

@@ -164,7 +164,7 @@ public partial class MainMenuViewModel : BaseViewModel {
 
         if (this.CreateGUIButton("Toggle Cheat Mode"))
         {
-            base.ToggleCheating();
+            ToggleCheating();
         }
 
         if (this.CreateGUIButton("Cheat refresh Daily Special"))

@@ -10,7 +10,6 @@ using DG.Tweening;
 using EvdaFen.Net;
 using EvdaFen.Services.Chartboost;
 using EvdaFen.Threading;
-using OurMallGame.Models.BL;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
 using UnityEngine;
@@ -716,7 +715,7 @@ public partial class MainMenuViewModel : BaseViewModel
     /// </summary>
     public IEnumerator DownloadBundleEnumerator()
     {
-        GameController.Instance.OmgBundleUpdateService.ParallelBundleUpdateService.nbus.UpdateThreadPoolsSetting();
+        GameController.Instance.OmgBundleUpdateService.BundleUpdaterService.nbus.UpdateThreadPoolsSetting();
         yield return 0;
 
         GameController.Instance.OmgBundleUpdateService.DownloadBundlePriority_new(UserDataService.UserData.UserLevel);

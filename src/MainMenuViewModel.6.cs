@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using OurMallGame.Settings;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyCSharp;
 
 #pragma warning disable 109
 
@@ -791,7 +789,6 @@ public partial class MainMenuViewModel : BaseViewModel
 				DressupViewModel.ShowContestWithStaff(
 					dressupParam.Character,
 					contestId: dressupParam.ContestId,
-					toDresupRoom: true,
 					showContestTip: dressupParam.ShowContestTip);
 				break;
 		}

@@ -6,17 +6,12 @@ using Cirrious.MvvmCross.ViewModels;
 using OurMallGame;
 using OurMallGame.Data;
 using OurMallGame.Models.DB;
-using OurMallGame.Models.Json;
-using OurMallGame.Models.Protocol;
 using OurMallGame.Services;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using EvdaFen.IO;
 using EvdaFen.Services.SaveToGallery;
 using EvdaFen.Threading;
-using Realtime.Ortc.Api;
-using OurMallGame.Foundations;
-using OurMallGame.Services.Ortc;
 
 public partial class MainMenuViewModel : BaseViewModel {
   public enum TabIndex {

@@ -8,28 +8,13 @@ using Cirrious.MvvmCross.Plugins.Messenger;
 using DG.Tweening;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
-using EvdaFen.VirtualAsset.AssetTypeHandlers;
-using OurMallGame.Events;
 using System.Linq.Expressions;
-using OurMallGame.Views;
-using EvdaFen.Localization;
 using System.Windows.Input;
-using SRDebugger;
 using Cirrious.CrossCore.WeakSubscription;
-using SRDebugger.Services;
 using OurMallGame;
 using EvdaFen;
 using EvdaFen.IO;
-using EvdaFen.Services.Api;
-using P31RestKit;
-using DataModel;
-using com.ootii.Messages;
-using EvdaFen.Messages;
 using EvdaFen.Tenjin;
-using KingandQueen.UI;
-using EvdaFen.Game;
-using OurMallGame.ViewModels.Auction;
-using EvdaFen.Platform;
 using EvdaFen.Services.SaveToGallery;
 
 public partial class MainMenuViewModel : BaseViewModel

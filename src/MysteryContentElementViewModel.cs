@@ -2,8 +2,6 @@ using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Models.DB;
 using System;
 using System.Windows.Input;
-using RIO.CustomRest;
-using OurMallGame.Service.Storage;
 
 public class MysteryContentElementViewModel : BaseViewModel
 {

@@ -12,8 +12,6 @@ using Debug = UnityEngine.Debug;
 
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.CrossCore.Platform;
 
 using EvdaFen;
 using EvdaFen.Data;

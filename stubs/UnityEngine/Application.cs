@@ -36,6 +36,12 @@ namespace UnityEngine
 			get { return true; }
 		}
 
+		/// <summary>Quits the player: as PlayerLoop.Quit, every script gets OnApplicationQuit and every object goes.</summary>
+		public static void Quit()
+		{
+			PlayerLoop.Quit();
+		}
+
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
 			var handler = logMessageReceived;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop. Not Unity API: the host and the tests call it to run
 // frames. A frame advances Time, runs Start (once) and Update on active behaviours, steps the
-// coroutines, runs LateUpdate, then the end-of-frame coroutines, then the Destroys that are due.
+// coroutines, runs LateUpdate and OnGUI, then the end-of-frame coroutines, then the Destroys that
+// are due.
 // The thread that runs frames is the engine's main thread.
 using System;
 using System.Collections;
@@ -38,6 +39,9 @@ namespace UnityEngine
 			foreach (var b in Snapshot())
 				if (b.Started && b.isActiveAndEnabled && !b.IsDestroyed)
 					Send(b, "LateUpdate");
+			foreach (var b in Snapshot())
+				if (b.Started && b.isActiveAndEnabled && !b.IsDestroyed)
+					Send(b, "OnGUI");
 			StepCoroutines(true);
 			RunDueDestroys();
 			int rest = FrameMilliseconds - (int)(DateTime.UtcNow - started).TotalMilliseconds;

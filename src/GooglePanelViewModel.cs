@@ -1,0 +1,6 @@
+/// <summary>
+/// The Google Play sign-in panel.
+/// </summary>
+public class GooglePanelViewModel : BaseViewModel
+{
+}

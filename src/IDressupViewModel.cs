@@ -1,0 +1,6 @@
+/// <summary>
+/// A dress-up screen.
+/// </summary>
+public interface IDressupViewModel
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// How an upload or load finished.
+/// </summary>
+public enum LoadingStatus
+{
+	SUCCESS,
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// The settings panel; closing it brings back what opening it hid.
+/// </summary>
+public class SettingsViewModel : BaseViewModel
+{
+	protected override bool DoClose()
+	{
+		GameController.Instance.IsSettingPanelShowing = false;
+		GameController.Instance.CharacterService.ShowCharacters();
+		return base.DoClose();
+	}
+}

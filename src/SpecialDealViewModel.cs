@@ -1,0 +1,6 @@
+/// <summary>
+/// The special-deal popup over the active deals.
+/// </summary>
+public class SpecialDealViewModel : BaseViewModel
+{
+}
