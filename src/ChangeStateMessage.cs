@@ -7,13 +7,11 @@ using OurMallGame.Services;
 /// </summary>
 public class ChangeStateMessage : MvxMessage
 {
-	public ChangeStateMessage(object sender, ChangeStateBaseParameter param, Action callBack = null) : base(sender)
+	public ChangeStateMessage(object sender) : base(sender)
 	{
-		Param = param;
-		CallBack = callBack;
 	}
 
-	public ChangeStateBaseParameter Param { get; private set; }
+	public ChangeStateBaseParameter Param { get; set; }
 
-	public Action CallBack { get; private set; }
+	public Action CallBack { get; set; }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
+using OurMallGame.Models.DB;
 
 /// <summary>
 /// A cell of the daily special lists: one of today's featured items or an item on sale; tapping

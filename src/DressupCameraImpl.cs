@@ -1,3 +1,5 @@
+using OurMallGame.Services;
+
 /// <summary>
 /// The camera a dress-up screen shows its character through: the preview character it makes,
 /// face zoom, snapshot layout, and closing.

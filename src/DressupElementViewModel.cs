@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
+using OurMallGame.Models.DB;
 
 /// <summary>
 /// One cell of the dress-up grid. Tapping an object the player owns puts it on or takes it off;

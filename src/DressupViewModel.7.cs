@@ -78,7 +78,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 	private ICommand _contestCheatSubmitCommand;
 
 	/// <summary>The running turn of the character, replaced by each new swipe.</summary>
-	public Tween rotateTween;
+	public Tweener rotateTween;
 
 	#endregion
 

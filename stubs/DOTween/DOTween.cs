@@ -17,11 +17,20 @@ namespace DG.Tweening
 		public static Tweener To(Func<Color> getter, Action<Color> setter, Color endValue, float duration)
 		{
 			Color startValue = endValue;
-			var tween = new Tweener(duration, () => startValue = getter(), t => setter(Color.Lerp(startValue, endValue, t)));
+			return Add(new Tweener(duration, () => startValue = getter(), t => setter(Color.Lerp(startValue, endValue, t))));
+		}
+
+		internal static Tweener Add(Tweener tween)
+		{
 			if (!runner)
 				runner = new GameObject("[DOTween]").AddComponent<TweenRunner>();
 			tweens.Add(tween);
 			return tween;
+		}
+
+		internal static int Play(object id)
+		{
+			return Each(id, t => t.Play());
 		}
 
 		public static int Pause(object id)

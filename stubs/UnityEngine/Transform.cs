@@ -113,6 +113,12 @@ namespace UnityEngine
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
+		/// <summary>Turns the transform by the Euler angles, about its own axes.</summary>
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+		}
+
 		public Vector3 lossyScale
 		{
 			get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
