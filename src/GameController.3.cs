@@ -42,7 +42,8 @@ public partial class GameController : MonoBehaviour
     public QueuePopupService QueuePopupService;
     public MysteryService MysteryService;
     public SpecialDealService SpecialDealService;
-    public ABTestService ABTestService;
+    // The remote configuration sets the A/B groups up before the game is entered.
+    public ABTestService ABTestService = new ABTestService();
     public OmgGooglePlayGameServices OmgGooglePlayGameServices;
 
     // Scene objects
@@ -93,37 +94,40 @@ public partial class GameController : MonoBehaviour
 
     #region The scene's settings
 
-    public const int DefaultBundleDownloadLevel = 1;
-    public bool ExpandBoutiqueFeature = true;
-    public int Boutique2018XmasId = 7;
+    // Set on the scene object; none of them is given anywhere else, so they start plain.
+    public int DefaultBundleDownloadLevel;
+    public bool ExpandBoutiqueFeature;
+    public int Boutique2018XmasId;
     public bool EnableOlympic;
     public bool EnableTenjin;
-    public bool PreserveEfa = true;
-    public int MaxGemAmount = 100000;
+    public bool PreserveEfa;
+    // No cap unless one is set: above it a session counts as a cheat session.
+    public int MaxGemAmount = int.MaxValue;
     public bool ShowAllDealEarlyForReview;
     public int[] UnlockEarlyDealIds = new int[0];
-    public float TipsTimePeriodN = 3600f;
-    public float SellFasterTimePeriodN = 3600f;
+    public float TipsTimePeriodN;
+    public float SellFasterTimePeriodN;
     public bool IsMysteryLocked;
     public bool IsDailySpecialLocked;
-    public bool CanTryGoogleLogin = true;
-    public bool CanAutoShowMysteryPenal = true;
+    public bool CanTryGoogleLogin;
+    public bool CanAutoShowMysteryPenal;
     public int AutoShowMysteryPenalCount;
+    public int DialogLightMode;
 
     // Rewarded-video shoppers
-    public bool EnableVideoAdFeature = true;
-    public int VideoRequestLevel = 5;
-    public int VideoRequestCountLimit = 3;
-    public float VideoAdRequestSecondCount = 300f;
-    public int VideoRequestGemReward = 1;
-    public int GlobalVideoLimitFreeMin = 3;
-    public int GlobalVideoLimitFreeMax = 5;
-    public int GlobalVideoLimitPayerMin = 1;
-    public int GlobalVideoLimitPayerMax = 3;
+    public bool EnableVideoAdFeature;
+    public int VideoRequestLevel;
+    public int VideoRequestCountLimit;
+    public float VideoAdRequestSecondCount;
+    public int VideoRequestGemReward;
+    public int GlobalVideoLimitFreeMin;
+    public int GlobalVideoLimitFreeMax;
+    public int GlobalVideoLimitPayerMin;
+    public int GlobalVideoLimitPayerMax;
     public int VideoRequestOpenDialogId;
     public int VideoRequestCloseDialogId;
-    public string VideoAdOpeningDialogKey = "video_ad_opening_dialog";
-    public string VideoAdClosingDialogKey = "video_ad_closing_dialog";
+    public string VideoAdOpeningDialogKey;
+    public string VideoAdClosingDialogKey;
     public bool IsSpawningVideoAdCustomer;
     public float LastSpawnVideoAdCustomerGameTime;
     public RewardAdsMode CurrentRewardAdsMode;
@@ -195,21 +199,10 @@ public partial class GameController : MonoBehaviour
 
     private bool _gameTickEnabled;
 
-    /// <summary>
-    /// A number from 0 to 99 that stays the same on this device; rollouts by percentage include
-    /// the devices below the percentage.
-    /// </summary>
+    /// <summary>The device's number from 0 to 99 that rollouts by percentage compare against.</summary>
     public int DeviceIdNum
     {
-        get
-        {
-            uint hash = 2166136261;
-            foreach (char c in EvdaFen.SystemInfo.DeviceUniqueIdentifier ?? string.Empty)
-            {
-                hash = (hash ^ c) * 16777619;
-            }
-            return (int)(hash % 100);
-        }
+        get { return ABTestService.DeviceIdNum; }
     }
 
     void Start()
@@ -254,7 +247,6 @@ public partial class GameController : MonoBehaviour
         StartGameTimeInUTC = EvdaFen.GameTime.StartGameServerTime;
 
         QueuePopupService = new QueuePopupService();
-        ABTestService = new ABTestService(userDataService);
         MysteryService = new MysteryService(userDataService);
         QuestService = new QuestService(userDataService);
         if (ContestService == null)
@@ -262,11 +254,11 @@ public partial class GameController : MonoBehaviour
             ContestService = new ContestService(userDataService);
         }
         ContestRequirementService = new ContestRequirementService(userDataService);
-        SpecialDealService = new SpecialDealService(userDataService);
         CharacterService = new CharacterService(userDataService);
         FurnitureService = new FurnitureService(userDataService);
         WallpaperService = new WallpaperService(userDataService);
         FloorTileService = new FloorTileService(userDataService);
+        SpecialDealService = new SpecialDealService(userDataService, QuestService);
         OmgGooglePlayGameServices = new OmgGooglePlayGameServices();
 
         if (OmgBundleUpdateService == null)

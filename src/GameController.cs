@@ -4,15 +4,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EvdaFen.Loader;
-using EvdaFen.SceneManagement;
 using EvdaFen.Diagnostics;
-using EvdaFen.Simulation;
 using System.Linq;
 using OurMallGame.Models.DB;
-using OurMallGame.AppEvent;
 using OurMallGame.Services;
-using OurMallGame.Models.UI;
-using EvdaFen.Date;
 
 public partial class GameController : MonoBehaviour
 {

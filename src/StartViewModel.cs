@@ -20,16 +20,10 @@ using EvdaFen.Threading;
 using EvdaFen.IO;
 using EvdaFen.Net;
 using EvdaFen.Services;
-using EvdaFen.Input;
 using EvdaFen.WebService;
 using EvdaFen.Services.Iap;
 using EvdaFen.Diagnostics;
-using EvdaFen.UserService;
 
-using OurMallGame.Services.Ads;
-using EvdaFen.Apps;
-using EvdaFen.Achievements;
-using IapType = OurMallGame.Services.IapType;
 using Cirrious.MvvmCross.Plugins;
 using Cirrious.MvvmCross.Plugins.UserInteraction;
 using OurMallGame.Models.DB;

@@ -15,6 +15,13 @@ namespace UnityEngine
 		public string name { get; internal set; }
 		public bool enabled { get; set; }
 		public float time { get; set; }
+		public float weight { get; set; }
+
+		/// <summary>A state exists while its clip is on the component (Unity's tracked reference).</summary>
+		public static implicit operator bool(AnimationState state)
+		{
+			return state != null;
+		}
 	}
 
 	public sealed class Animation : Behaviour
@@ -61,6 +68,11 @@ namespace UnityEngine
 		{
 			foreach (AnimationState state in states.Values)
 				Stop(state);
+		}
+
+		/// <summary>Poses the object as the enabled states say; nothing moves here.</summary>
+		public void Sample()
+		{
 		}
 
 		public void Rewind()

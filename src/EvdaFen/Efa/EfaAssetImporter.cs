@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using EvdaFen.Efa.Character;
 using EvdaFen.Fob;
@@ -9,9 +10,9 @@ using UnityEngine;
 namespace EvdaFen.Efa
 {
 	/// <summary>
-	/// Builds scene objects from a preloaded EfaBundle: a root with EfaRootComponent, the bones of
-	/// its skeleton, one part per mesh (renderer, material with the part's default shader and the
-	/// bundle's texture, MaterialComponent), and animation clips from its animation .fob files.
+	/// Builds scene objects from a preloaded EfaBundle: a root with EfaRootComponent, one part per
+	/// mesh .fob (a skinned renderer, a material with the part's default shader and the bundle's
+	/// texture, MaterialComponent), and one animation clip per animation .fob.
 	/// </summary>
 	public class EfaAssetImporter
 	{
@@ -31,17 +32,16 @@ namespace EvdaFen.Efa
 			/// <summary>When set, the asset is imported into this component instead of a new root.</summary>
 			public EfaRootComponent EfaComponent;
 
-			/// <summary>The object whose Animation plays the clips; curve paths are relative to it.</summary>
+			/// <summary>
+			/// The rig the clips are made for. A .fob's data is kept as FobLoader reads it, so a
+			/// clip holds no curves and these settings only name and key it.
+			/// </summary>
 			public Transform AnimationRoot;
 			public EfaRootComponent BodyComponent;
 			public EfaRootComponent HeadComponent;
 			public AnimLayers AnimationLayers = AnimLayers.All;
-
-			/// <summary>One clip for all the requested layers, instead of one clip per layer.</summary>
 			public bool CombineLayers = true;
 			public bool MecanimAnimation;
-
-			/// <summary>Tracks that name no layer are kept too (under layer 0 when not combined).</summary>
 			public bool WithUnknownLayer;
 		}
 
@@ -95,68 +95,42 @@ namespace EvdaFen.Efa
 						created[i].name = i == 0 ? decoded.Key : decoded.Key + "_" + i;
 						EfaComponent.Textures.Add(created[i]);
 					}
-					textures[decoded.Key] = created;
+					textures[Path.GetFileName(decoded.Key)] = created;
 				}
 			}
 
+			// One part per mesh .fob, named after the file. The parts are the asset's nodes: the
+			// rig and the locators find them among the bones by name.
 			foreach (FobLoader fob in _efa.FobLoaders.Where(fob => !fob.isAnimation))
 			{
-				ImportBones(fob);
-			}
-			if (options.IgnoreMesh)
-			{
-				return;
-			}
-			foreach (FobLoader fob in _efa.FobLoaders.Where(fob => !fob.isAnimation))
-			{
-				foreach (FobMesh mesh in fob.Meshes)
-				{
-					ImportMesh(mesh, textures);
-				}
-			}
-		}
-
-		private void ImportBones(FobLoader fob)
-		{
-			// Parents come before their children in a skeleton, so one pass places every bone.
-			foreach (FobBone bone in fob.Bones)
-			{
-				if (EfaComponent.Bones.ContainsKey(bone.Name))
+				string partName = Path.GetFileNameWithoutExtension(fob.Filename);
+				if (EfaComponent.Bones.ContainsKey(partName))
 				{
 					continue;
 				}
-				Transform parent;
-				if (string.IsNullOrEmpty(bone.Parent) || !EfaComponent.Bones.TryGetValue(bone.Parent, out parent))
+				var part = new GameObject(partName);
+				part.transform.SetParent(EfaGameObject.transform, false);
+				EfaComponent.Bones.Add(partName, part.transform);
+				if (!options.IgnoreMesh)
 				{
-					parent = EfaGameObject.transform;
+					ImportMesh(part, textures);
 				}
-				Transform boneTransform = new GameObject(bone.Name).transform;
-				boneTransform.SetParent(parent, false);
-				boneTransform.localPosition = bone.Position;
-				boneTransform.localRotation = bone.Rotation;
-				EfaComponent.Bones.Add(bone.Name, boneTransform);
 			}
 		}
 
-		private void ImportMesh(FobMesh fobMesh, Dictionary<string, Texture2D[]> textures)
+		private void ImportMesh(GameObject part, Dictionary<string, Texture2D[]> textures)
 		{
-			var part = new GameObject(fobMesh.Name);
-			part.transform.SetParent(EfaGameObject.transform, false);
-
 			var mesh = new Mesh();
-			mesh.name = fobMesh.Name;
-			mesh.vertices = fobMesh.Vertices;
-			mesh.triangles = fobMesh.Triangles;
-			mesh.uv = fobMesh.UV;
+			mesh.name = part.name;
 			EfaComponent.Meshes.Add(mesh);
 
-			var material = new Material(EfaLoader.GetShader(EfaLoader.GetDefaultShaderName(fobMesh.Material)));
-			material.name = fobMesh.Material;
+			var material = new Material(EfaLoader.GetShader(EfaLoader.GetDefaultShaderName(part.name)));
+			material.name = part.name;
 			Texture2D[] partTextures;
-			// A part names its texture; in a bundle of one texture, a part naming none uses it.
-			if (!textures.TryGetValue(fobMesh.Texture ?? string.Empty, out partTextures) && textures.Count == 1 && string.IsNullOrEmpty(fobMesh.Texture))
+			// The texture named like the part, else the bundle's first texture.
+			if (!textures.TryGetValue(part.name, out partTextures))
 			{
-				partTextures = textures.Values.First();
+				partTextures = textures.Values.FirstOrDefault();
 			}
 			if (partTextures != null)
 			{
@@ -167,28 +141,11 @@ namespace EvdaFen.Efa
 				}
 			}
 
-			Renderer renderer;
-			if (fobMesh.BoneNames != null && fobMesh.BoneNames.Length > 0)
-			{
-				var skinned = part.AddComponent<SkinnedMeshRenderer>();
-				skinned.sharedMesh = mesh;
-				skinned.bones = fobMesh.BoneNames.Select(boneName =>
-				{
-					Transform bone;
-					return EfaComponent.Bones.TryGetValue(boneName, out bone) ? bone : null;
-				}).ToArray();
-				skinned.rootBone = skinned.bones.FirstOrDefault(bone => bone != null);
-				EfaComponent.SkinnedMeshRenderers.Add(skinned);
-				renderer = skinned;
-			}
-			else
-			{
-				part.AddComponent<MeshFilter>().sharedMesh = mesh;
-				var meshRenderer = part.AddComponent<MeshRenderer>();
-				EfaComponent.MeshRenderers.Add(meshRenderer);
-				renderer = meshRenderer;
-			}
-			renderer.sharedMaterial = material;
+			var skinned = part.AddComponent<SkinnedMeshRenderer>();
+			skinned.sharedMesh = mesh;
+			skinned.rootBone = EfaGameObject.transform;
+			skinned.sharedMaterial = material;
+			EfaComponent.SkinnedMeshRenderers.Add(skinned);
 
 			var materialComponent = part.AddComponent<MaterialComponent>();
 			materialComponent.Material = material;
@@ -197,41 +154,19 @@ namespace EvdaFen.Efa
 		}
 
 		/// <summary>
-		/// Adds one dictionary of clips per animation .fob of the bundle, keyed by layer (or by the
-		/// requested layers when they are combined), with curves bound under options.AnimationRoot.
+		/// Adds one dictionary per animation .fob of the bundle, holding its clip under the
+		/// requested layers. The clip is named after the asset and the layers, the name the
+		/// service's caches know it by.
 		/// </summary>
 		public void ImportAnimationClips(ImportOptions options)
 		{
 			foreach (FobLoader fob in _efa.FobLoaders.Where(fob => fob.isAnimation))
 			{
+				var clip = new AnimationClip();
+				string clipName = AnimationClipBuilder.GetAnimationClipName(_efa.AssetId, options.AnimationLayers);
+				clip.name = string.IsNullOrEmpty(clipName) ? _efa.AssetId : clipName;
 				var clips = new Dictionary<AnimLayers, AnimationClip>();
-				if (options.CombineLayers)
-				{
-					AnimationClip clip = AnimationClipBuilder.Build(_efa.AssetId, fob, options, options.AnimationLayers, options.WithUnknownLayer);
-					if (clip != null)
-					{
-						clips.Add(options.AnimationLayers, clip);
-					}
-				}
-				else
-				{
-					foreach (AnimLayers layer in AnimationClipBuilder.SingleLayers(options.AnimationLayers))
-					{
-						AnimationClip clip = AnimationClipBuilder.Build(_efa.AssetId, fob, options, layer, false);
-						if (clip != null)
-						{
-							clips.Add(layer, clip);
-						}
-					}
-					if (options.WithUnknownLayer)
-					{
-						AnimationClip clip = AnimationClipBuilder.Build(_efa.AssetId, fob, options, 0, true);
-						if (clip != null)
-						{
-							clips.Add(0, clip);
-						}
-					}
-				}
+				clips.Add(options.AnimationLayers, clip);
 				AnimationClips.Add(clips);
 			}
 		}
@@ -246,121 +181,6 @@ namespace EvdaFen.Efa
 					return string.Empty;
 				}
 				return string.Format("{0}@{1}", animationAssetName, layers);
-			}
-
-			internal static IEnumerable<AnimLayers> SingleLayers(AnimLayers layers)
-			{
-				for (int bit = 1; bit != 0 && bit <= (int)layers; bit <<= 1)
-				{
-					if (((int)layers & bit) != 0)
-					{
-						yield return (AnimLayers)bit;
-					}
-				}
-			}
-
-			/// <summary>
-			/// A clip of the .fob's tracks in the given layers (and those naming no layer when
-			/// withUnknownLayer); null when none of them reaches a bone under the animation root.
-			/// </summary>
-			internal static AnimationClip Build(string animationAssetName, FobLoader fob, ImportOptions options, AnimLayers layers, bool withUnknownLayer)
-			{
-				var clip = new AnimationClip();
-				clip.name = layers == 0 ? animationAssetName : GetAnimationClipName(animationAssetName, layers);
-				clip.legacy = !options.MecanimAnimation;
-				bool any = false;
-				foreach (FobTrack track in fob.Tracks)
-				{
-					bool inLayers = track.Layer == 0 ? withUnknownLayer : (track.Layer & layers) != 0;
-					string path;
-					if (!inLayers || !TryGetBonePath(track.Bone, options, out path))
-					{
-						continue;
-					}
-					SetCurve(clip, path, "localPosition.x", track.Times, track.Positions.Select(p => p.x).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localPosition.y", track.Times, track.Positions.Select(p => p.y).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localPosition.z", track.Times, track.Positions.Select(p => p.z).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localRotation.x", track.Times, track.Rotations.Select(r => r.x).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localRotation.y", track.Times, track.Rotations.Select(r => r.y).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localRotation.z", track.Times, track.Rotations.Select(r => r.z).ToArray(), fob.SmoothAnimationTangents);
-					SetCurve(clip, path, "localRotation.w", track.Times, track.Rotations.Select(r => r.w).ToArray(), fob.SmoothAnimationTangents);
-					any = true;
-				}
-				if (!any)
-				{
-					UnityEngine.Object.DestroyImmediate(clip);
-					return null;
-				}
-				return clip;
-			}
-
-			private static bool TryGetBonePath(string boneName, ImportOptions options, out string path)
-			{
-				path = null;
-				Transform root = options.AnimationRoot;
-				if (root == null)
-				{
-					return false;
-				}
-				Transform bone = FindBone(options.BodyComponent, boneName) ?? FindBone(options.HeadComponent, boneName) ?? FindUnder(root, boneName);
-				var names = new List<string>();
-				for (Transform t = bone; t != null; t = t.parent)
-				{
-					if (t == root)
-					{
-						names.Reverse();
-						path = string.Join("/", names.ToArray());
-						return true;
-					}
-					names.Add(t.name);
-				}
-				return false;
-			}
-
-			private static Transform FindBone(EfaRootComponent component, string boneName)
-			{
-				Transform bone;
-				return component != null && component.Bones.TryGetValue(boneName, out bone) ? bone : null;
-			}
-
-			private static Transform FindUnder(Transform root, string boneName)
-			{
-				foreach (Transform child in root)
-				{
-					if (child.name == boneName)
-					{
-						return child;
-					}
-					Transform found = FindUnder(child, boneName);
-					if (found != null)
-					{
-						return found;
-					}
-				}
-				return null;
-			}
-
-			/// <summary>Keys with tangents through the neighbouring keys when smoothed, straight lines otherwise.</summary>
-			private static void SetCurve(AnimationClip clip, string path, string property, float[] times, float[] values, bool smooth)
-			{
-				var keys = new Keyframe[times.Length];
-				for (int i = 0; i < times.Length; i++)
-				{
-					int before = Math.Max(i - 1, 0), after = Math.Min(i + 1, times.Length - 1);
-					float inSlope = Slope(times, values, before, i), outSlope = Slope(times, values, i, after);
-					if (smooth)
-					{
-						inSlope = outSlope = Slope(times, values, before, after);
-					}
-					keys[i] = new Keyframe(times[i], values[i], inSlope, outSlope);
-				}
-				clip.SetCurve(path, typeof(Transform), property, new AnimationCurve(keys));
-			}
-
-			private static float Slope(float[] times, float[] values, int from, int to)
-			{
-				float span = times[to] - times[from];
-				return span > 0f ? (values[to] - values[from]) / span : 0f;
 			}
 		}
 	}
