@@ -10,7 +10,6 @@ using System.IO;
 using System.Threading;
 using Amib.Threading;
 using EvdaFen.Data;
-using EvdaFen.Helpers;
 using EvdaFen.Net.FileDownloader;
 using UnityEngine;
 

@@ -29,6 +29,11 @@ namespace UnityEngine
 			Init(width, height, textureFormat, mipChain);
 		}
 
+		/// <summary>RGBA32 with mip levels, as the engine makes it.</summary>
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+		{
+		}
+
 		public TextureFormat format { get; private set; }
 		public int mipmapCount { get; private set; }
 
