@@ -18,8 +18,8 @@ namespace OurMallGame.Tests
 					var walk = db.GetBundleInfoByFileName("Animations/walk.txt");
 					Assert.Equal("initial-1.bun", walk.BundleName);
 					Assert.Equal(0, db.GetBundleInfoByFileName("missing.txt").BundleInfoId);
-					Assert.Equal(2, db.GetBundleInfoListByBundleName("initial-1.bun").Count);
-					Assert.Equal(3, db.GetBundleInfoListByBundleNames(new List<string> { "initial-1.bun", "level-2.bun" }).Count);
+					Assert.Equal(3, db.GetBundleInfoListByBundleName("initial-1.bun").Count);
+					Assert.Equal(4, db.GetBundleInfoListByBundleNames(new List<string> { "initial-1.bun", "level-2.bun" }).Count);
 					Assert.Equal("level-2.bun", db.GetBundleInfoByBundleName("level-2.bun").BundleName);
 
 					Dictionary<string, BundleInfo> bundles, files;
@@ -30,9 +30,9 @@ namespace OurMallGame.Tests
 					// "level-" tags match whole; others match inside the tags text.
 					Assert.Single(db.GetBundleInfosByTag("level-2"));
 					Assert.Empty(db.GetBundleInfosByTag("level-"));
-					Assert.Equal(2, db.GetBundleInfosByTag("initial").Count);
-					Assert.Equal(new[] { "Animations/idle.txt", "Animations/walk.txt" }, db.GetFileNamesByTags(new List<string> { "initial-bundle" }));
-					Assert.Equal(new[] { "3" }, db.GetStringListByQuery(new List<string> { "select count(*) from bundle_info" }));
+					Assert.Equal(3, db.GetBundleInfosByTag("initial").Count);
+					Assert.Equal(new[] { "Animations/idle.txt", "Animations/run.txt", "Animations/walk.txt" }, db.GetFileNamesByTags(new List<string> { "initial-bundle" }));
+					Assert.Equal(new[] { "4" }, db.GetStringListByQuery(new List<string> { "select count(*) from bundle_info" }));
 				}
 				finally
 				{
