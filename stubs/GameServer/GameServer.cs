@@ -17,7 +17,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
 	public const string PackingListName = "packing_list.json";
 	public const string BundleInfoDbName = "bundle_info.db";
@@ -37,6 +37,7 @@ public sealed class GameServer : IDisposable
 		Directory.CreateDirectory(SiteFolder);
 		listener = Listen();
 		answers["/"] = request => request.RemoteEndPoint.Address.ToString();
+		AddGameAnswers();
 		MakeBundles();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 	}

@@ -25,5 +25,35 @@ namespace UnityEngine
 					return android || ios;
 			}
 		}
+
+		/// <summary>A stable id of this machine and user (hex SHA-1), as Unity's desktop player makes one.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(System.Environment.MachineName + "/" + System.Environment.UserName));
+				return System.Convert.ToHexString(hash).ToLowerInvariant();
+			}
+		}
+
+		public static string deviceModel
+		{
+			get { return "PC (" + System.Runtime.InteropServices.RuntimeInformation.OSDescription + ")"; }
+		}
+
+		public static string graphicsDeviceName
+		{
+			get { return "Null Device"; }
+		}
+
+		public static Rendering.GraphicsDeviceType graphicsDeviceType
+		{
+			get { return Rendering.GraphicsDeviceType.Null; }
+		}
+
+		public static int processorCount
+		{
+			get { return System.Environment.ProcessorCount; }
+		}
 	}
 }

@@ -304,6 +304,14 @@ namespace OurMallGame.Services
 
         #region Dialog characters
 
+        /// <summary>
+        /// The close-up characters shown, the latest last.
+        /// </summary>
+        public IList<DialogCharacter> DialogCharacters
+        {
+            get { return _dialogCharacters.ToList(); }
+        }
+
         public DialogCharacter CreateDialogCharacter(int characterId, DialogCharacter.DialogPosition position)
         {
             return CreateCloseUp(characterId, position, false);

@@ -46,6 +46,14 @@ namespace OurMallGame.Services
         public CharacterComponent CharacterComponent { get; private set; }
         public EquipmentController EquipmentController { get; private set; }
 
+        /// <summary>
+        /// Character 1 is the player's own avatar.
+        /// </summary>
+        public bool IsYou()
+        {
+            return CharacterId == 1;
+        }
+
         public string FaceAnimationPath { get; private set; }
         public string BodyAnimationPath { get; private set; }
 

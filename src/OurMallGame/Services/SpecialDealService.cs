@@ -57,6 +57,7 @@ namespace OurMallGame.Services
             }
 
             _initActiveDeals();
+            _userDataService.OnLevelUpAction += OnLevelUp;
         }
         #endregion
 

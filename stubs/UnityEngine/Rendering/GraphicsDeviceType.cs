@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine (UnityEngine.Rendering.GraphicsDeviceType): the graphics APIs;
+// with nothing drawing, the device has none (Null).
+namespace UnityEngine.Rendering
+{
+	public enum GraphicsDeviceType
+	{
+		Null = 4,
+		OpenGLES2 = 8,
+		OpenGLES3 = 11,
+		Metal = 16,
+		OpenGLCore = 17,
+		Vulkan = 21
+	}
+}

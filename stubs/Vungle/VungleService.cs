@@ -1,0 +1,24 @@
+// Stand-in for the game's Vungle video-ad service: no ad is ever available; pause and resume only
+// follow the app.
+namespace OurMallGame.Services
+{
+	public class VungleService
+	{
+		public bool IsPaused { get; private set; }
+
+		public bool IsAdAvailable
+		{
+			get { return false; }
+		}
+
+		public void OnPause()
+		{
+			IsPaused = true;
+		}
+
+		public void OnResume()
+		{
+			IsPaused = false;
+		}
+	}
+}
