@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using UnityEngine;
 
@@ -17,8 +18,6 @@ namespace OurMallGame.Services
     public class ContestService
     {
         public const string ContestServerUrl = "http://contest.gamehost.example/omg/contest/";
-        public const int GreatScore = 90;
-        public const int GoodScore = 70;
 
         /// <summary>
         /// The shape of a fashion contest snapshot (3:4).
@@ -285,17 +284,18 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// Whether the contest's great or good reward is of the kind: 0 gems, 1 an item, 2 coins.
+        /// Whether the contest's reward for a great result is of the kind: 0 gems, 1 an item, 2
+        /// coins.
         /// </summary>
         public bool CanShowGoodGreatRewardInResult(Contest contest, int kind)
         {
             string type = kind == 0 ? "gem" : kind == 1 ? "item" : "coin";
-            return contest.RewardGreatType == type || contest.RewardGoodType == type;
+            return contest.RewardGreatType == type;
         }
 
         /// <summary>
-        /// Collects the reward of a finished contest the player entered: the great reward from a
-        /// score of GreatScore, the good one from GoodScore. Quests hear of the score and the
+        /// Collects the result of a finished contest the player entered: a score of the contest's
+        /// GreatResultPercent or more gives its great reward. Quests hear of the score and the
         /// ranking. Gives the score, or -1 when there is nothing to collect.
         /// </summary>
         public int CollectReward(Contest contest)
@@ -305,10 +305,8 @@ namespace OurMallGame.Services
                 return -1;
 
             int score = GetScore(userContest.Ranking, userContest.TotalUser, contest.BasePercent);
-            if (score >= GreatScore)
+            if (score >= contest.GreatResultPercent)
                 GiveReward(contest.RewardGreatType, contest.RewardGreatValue);
-            else if (score >= GoodScore)
-                GiveReward(contest.RewardGoodType, contest.RewardGoodValue);
 
             userContest.Rewarded = 1;
             userContest.Save();
@@ -382,7 +380,7 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// Enters the open contest with the snapshot, for a key.
+        /// Enters the open contest with the snapshot, for the contest's keys.
         /// </summary>
         public void SubmitSnapshot(Contest contest, byte[] png, Action<bool, int> callback)
         {
@@ -391,21 +389,21 @@ namespace OurMallGame.Services
                 callback(false, 1);
                 return;
             }
-            if (_userDataService.UserData.UserKey <= 0)
+            if (_userDataService.UserData.UserKey < contest.ReqKey)
             {
                 callback(false, 2);
                 return;
             }
             Submit(contest, png, (success, errorCode) =>
             {
-                if (success)
-                    _userDataService.SpendKey(1);
+                if (success && contest.ReqKey > 0)
+                    _userDataService.SpendKey(contest.ReqKey);
                 callback(success, errorCode);
             });
         }
 
         /// <summary>
-        /// Enters the contest with the snapshot whatever its dates, without a key.
+        /// Enters the contest with the snapshot whatever its dates, without keys.
         /// </summary>
         public void CheatSubmitSnapshot(Contest contest, byte[] png, Action<bool, int> callback)
         {

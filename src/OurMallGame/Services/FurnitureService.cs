@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Cirrious.MvvmCross.ViewModels;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using UnityEngine;
 
@@ -156,7 +157,7 @@ namespace OurMallGame.Services
         public void RefreshBoxes(int count)
         {
             foreach (UserMysteryBox box in Boxes)
-                box.Delete();
+                box.Remove();
 
             List<MysterySetContent> pool = UnlockedMysterySet.Values.SelectMany(x => x).ToList();
             List<MysterySetContent> notOwned = pool.Where(c => !_userDataService.HasUserUnlockItem(c.ContentTypeName, c.ContentId)).ToList();

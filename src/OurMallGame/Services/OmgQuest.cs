@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 
 namespace OurMallGame.Services

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using UnityEngine;
 
