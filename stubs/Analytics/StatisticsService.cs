@@ -30,13 +30,14 @@ namespace OurMallGame.Services
 			return TransactionSubSubType.fashion;
 		}
 
-		public void LogTransaction(TransactionType type, TransactionSubType subType, TransactionSubSubType subSubType, int amount,
-			int assetId = 0, string assetName = "", int qty = 0, string location = "")
+		public void LogTransaction(TransactionType transactionType, TransactionSubType transactionSubType, TransactionSubSubType transactionSubSubType,
+			int transactionAmount, int transactionFee = 0, string transactionDetails = "", int itemQty = 0, string iapTransactionId = "")
 		{
 			LogEvent("transaction", new Dictionary<string, object>
 			{
-				{ "type", type }, { "sub_type", subType }, { "sub_sub_type", subSubType }, { "amount", amount },
-				{ "asset_id", assetId }, { "asset_name", assetName }, { "qty", qty }, { "location", location }
+				{ "type", transactionType }, { "sub_type", transactionSubType }, { "sub_sub_type", transactionSubSubType },
+				{ "amount", transactionAmount }, { "fee", transactionFee }, { "details", transactionDetails }, { "qty", itemQty },
+				{ "iap_transaction_id", iapTransactionId }
 			});
 		}
 

@@ -66,7 +66,7 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// False while the characters are hidden.
+        /// Whether the characters can be tapped: not while hidden.
         /// </summary>
         public bool CanSelectCharacter { get; private set; }
 
@@ -233,9 +233,13 @@ namespace OurMallGame.Services
             Object.Destroy(character.Model);
         }
 
-        public void ShowCharacters()
+        /// <summary>
+        /// Shows the characters; with canSelect false they cannot be tapped (as while the
+        /// boutique is photographed).
+        /// </summary>
+        public void ShowCharacters(bool canSelect = true)
         {
-            CanSelectCharacter = true;
+            CanSelectCharacter = canSelect;
             _root.SetActive(true);
         }
 
