@@ -27,10 +27,19 @@ public class EvdaFenApplicationDetails : ApplicationDetails
 	public AdColonyDetails AdColonyInfo { get; private set; }
 	public AdmobDetails AdmobInfo { get; private set; }
 
-	/// <summary>The details the start set, when they are the game's.</summary>
+	/// <summary>
+	/// The details the start set; plain details (folder and version only) are taken over as the
+	/// game's.
+	/// </summary>
 	public static new EvdaFenApplicationDetails CurrentDetails
 	{
-		get { return ApplicationDetails.CurrentDetails as EvdaFenApplicationDetails; }
+		get
+		{
+			ApplicationDetails current = ApplicationDetails.CurrentDetails;
+			if (current != null && !(current is EvdaFenApplicationDetails))
+				ApplicationDetails.CurrentDetails = new EvdaFenApplicationDetails(current.FolderName, current.ApplicationVersion);
+			return ApplicationDetails.CurrentDetails as EvdaFenApplicationDetails;
+		}
 		set { ApplicationDetails.CurrentDetails = value; }
 	}
 }
