@@ -89,6 +89,19 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 			_ProfilerConnection.StopLog();
 			_LoggedConnection = _ProfilerConnection;
 			_ProfilerConnection = null;
+			// The profiler only queues the transactions asked of it; they run now, in order.
+			var queued = _LoggedConnection.CallBackList.ToArray();
+			_LoggedConnection.CallBackList.Clear();
+			if (queued.Length > 0 && _Connection != null)
+			{
+				_Connection.RunInTransaction(() =>
+				{
+					foreach (var callBack in queued)
+					{
+						callBack();
+					}
+				});
+			}
 		}
 	}
 
@@ -268,6 +281,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 	private FilterParm _DressupFilterParm;
 	private FilterParm _OrderFilterParm;
 	private FilterParm _DecoFilterParm;
+	private readonly object _UnlockBuildLock = new object();
 	private bool _RewardedVideoAvailble;
 	private int _SoldOutBoosterRemainTime;
 	private int _TipsBoosterRemainTime;

@@ -351,7 +351,10 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
         {
             // Loaded once and then kept in step by Add and Remove. If no transaction is open, one
             // is opened here so the timestamp writes in the loop are committed together. When
-            // several rows share a key, the first one is kept.
+            // several rows share a key, the first one is kept. The threaded pre-init builds this
+            // and the unlocked characters at once, so the builds take turns on the connection.
+            lock (_UnlockBuildLock)
+            {
             if (_userUnlockItemDict == null)
             {
                 _userUnlockItemDict = new Dictionary<string, UserUnlockItem>();
@@ -403,6 +406,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
                 stopwatch.Stop();
             }
             return _userUnlockItemDict;
+            }
         }
     }
 
@@ -624,6 +628,8 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
     {
         get
         {
+            lock (_UnlockBuildLock)
+            {
             if (_userUnlockCharacterDict == null)
             {
                 // Keyed by character id alone. When rows are duplicated, the first one is kept.
@@ -652,6 +658,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
                 stopwatch.Stop();
             }
             return _userUnlockCharacterDict;
+            }
         }
     }
 

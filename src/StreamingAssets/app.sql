@@ -348,6 +348,7 @@ CREATE TABLE "special_deal_content" (
 	"special_deal_content_id" integer primary key,
 	"content_type" integer,
 	"content_deal_id" integer,
+	"special_deal_id" integer,
 	"unlock_type" varchar,
 	"unlock_id" integer,
 	"quantity" integer
@@ -723,12 +724,12 @@ INSERT INTO "contest_requirement_content" ("contest_requirement_content_id", "co
 INSERT INTO "special_deal" ("special_deal_id", "sku", "deal_name", "deal_type", "coin_gain", "gem_gain", "vip_point", "trigger_quest_id", "min_bundle_level", "seasonal_min_level", "countdown_seconds", "insert_chance", "thumbnail", "deal_image") VALUES
 	(1, 'deal.starter_pack', 'Starter Pack', 'special_deal', 5000, 50, 100, 1, 1, NULL, 86400, 1.0, 'SpecialDeals/1/icon.png', 'SpecialDeals/1/image.png'),
 	(2, 'deal.summer_sale', 'Summer Sale', 'seasonal_deal', NULL, 30, 50, NULL, 1, 2, 43200, 0.5, 'SpecialDeals/2/icon.png', 'SpecialDeals/2/image.png');
-INSERT INTO "special_deal_content" ("special_deal_content_id", "content_type", "content_deal_id", "unlock_type", "unlock_id", "quantity") VALUES
-	(1, 0, 1, 'item', 106, 1),
-	(2, 0, 1, 'furniture', 4, 2),
-	(3, 1, 1, 'item', 105, 1),
-	(4, 1, 1, 'furniture', 3, 1),
-	(5, 0, 2, 'wallpaper', 2, 1);
+INSERT INTO "special_deal_content" ("special_deal_content_id", "content_type", "content_deal_id", "special_deal_id", "unlock_type", "unlock_id", "quantity") VALUES
+	(1, 0, 1, 1, 'item', 106, 1),
+	(2, 0, 1, 1, 'furniture', 4, 2),
+	(3, 1, 1, NULL, 'item', 105, 1),
+	(4, 1, 1, NULL, 'furniture', 3, 1),
+	(5, 0, 2, 2, 'wallpaper', 2, 1);
 INSERT INTO "reward_deal_set" ("reward_deal_set_id", "display_name", "reward_deal_set_order") VALUES
 	(10, 'Welcome Gifts', 1),
 	(20, 'Loyalty Gifts', 2);

@@ -24,6 +24,9 @@ namespace OurMallGame.Models.DB
 				case "ContentDealId":
 					this.ContentDealId = value;
 					break;
+				case "SpecialDealId":
+					this.SpecialDealId = value;
+					break;
 				case "UnlockId":
 					this.UnlockId = value;
 					break;
@@ -104,6 +107,12 @@ namespace OurMallGame.Models.DB
 		[Column("content_deal_id")]
 		public int ContentDealId { get; set; }
 
+		/// <summary>
+		/// The deal of a deal content; 0 for VIP rewards.
+		/// </summary>
+		[Column("special_deal_id")]
+		public int SpecialDealId { get; set; }
+
 		[Column("unlock_type")]
 		public string UnlockType { get; set; }
 
@@ -117,15 +126,6 @@ namespace OurMallGame.Models.DB
 		{
 			Deal,
 			VIP
-		}
-
-		/// <summary>
-		/// The deal a deal content belongs to.
-		/// </summary>
-		[Ignore]
-		public int SpecialDealId
-		{
-			get { return ContentDealId; }
 		}
 
 		UnlockTypeEnum IUnlockableElement.UnlockType
