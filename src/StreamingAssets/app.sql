@@ -290,6 +290,8 @@ CREATE TABLE "quest" (
 	"quest_event_id" integer,
 	"title" varchar,
 	"unlock_level" integer,
+	"character_id" integer,
+	"open_dialog_id" integer,
 	"quest_event_hours" integer,
 	"duration_hours" integer,
 	"reward_coin" integer,
@@ -309,13 +311,20 @@ CREATE TABLE "task" (
 	"task_id" integer primary key,
 	"quest_id" integer,
 	"task_type" varchar,
-	"quantity" integer
+	"target_id" integer,
+	"target_quantity" integer
 );
 CREATE TABLE "contest" (
 	"contest_id" integer primary key,
 	"title" varchar,
+	"contest_type" varchar,
 	"tip_image_path" varchar,
 	"moodboard_path" varchar,
+	"moodboard_icon_path" varchar,
+	"fashion_path" varchar,
+	"req_key" integer,
+	"optional_zoom_level" integer,
+	"optional_rotate_angle" integer,
 	"base_percent" integer,
 	"great_result_percent" integer,
 	"reward_great_type" varchar,
@@ -337,7 +346,7 @@ CREATE TABLE "special_deal" (
 	"seasonal_min_level" integer,
 	"seasonal_start_time" varchar,
 	"seasonal_end_time" varchar,
-	"countdown_seconds" integer,
+	"total_countdown_seconds" integer,
 	"insert_chance" float,
 	"variable_m" integer,
 	"variable_n" integer,
@@ -369,7 +378,10 @@ CREATE TABLE "mystery_set" (
 	"mystery_set_id" integer primary key,
 	"display_name" varchar,
 	"full_icon_path" varchar,
-	"full_image_path" varchar
+	"full_image_path" varchar,
+	"unlock_level" integer,
+	"reward_type_name" varchar,
+	"reward_id" integer
 );
 CREATE TABLE "mystery_set_content" (
 	"mystery_set_content_id" integer primary key,
@@ -702,26 +714,26 @@ INSERT INTO "slide" ("slide_id", "slideshow_id", "order", "slide_bg_id", "text")
 INSERT INTO "quest_event" ("quest_event_id", "display_name") VALUES
 	(8, 'Spring Event'),
 	(23, 'Summer Event');
-INSERT INTO "quest" ("quest_id", "quest_event_id", "title", "unlock_level", "quest_event_hours", "duration_hours", "reward_coin", "reward_gem", "reward_xp") VALUES
-	(1, NULL, 'First Order', 1, NULL, NULL, 100, NULL, 20),
-	(2, NULL, 'Dress Up', 1, NULL, NULL, NULL, 2, 20),
-	(801, 8, 'Spring Looks', 1, 72, NULL, 300, NULL, NULL),
-	(2301, 23, 'Summer Looks', 1, 48, NULL, 300, NULL, NULL),
-	(6225, NULL, 'Weekend Rush', 2, NULL, 48, NULL, 5, NULL),
-	(6364, NULL, 'Daily Rush', 2, NULL, 24, NULL, 3, NULL);
+INSERT INTO "quest" ("quest_id", "quest_event_id", "title", "unlock_level", "character_id", "open_dialog_id", "quest_event_hours", "duration_hours", "reward_coin", "reward_gem", "reward_xp") VALUES
+	(1, NULL, 'First Order', 1, 5, 1, NULL, NULL, 100, NULL, 20),
+	(2, NULL, 'Dress Up', 1, NULL, NULL, NULL, NULL, NULL, 2, 20),
+	(801, 8, 'Spring Looks', 1, NULL, NULL, 72, NULL, 300, NULL, NULL),
+	(2301, 23, 'Summer Looks', 1, NULL, NULL, 48, NULL, 300, NULL, NULL),
+	(6225, NULL, 'Weekend Rush', 2, NULL, NULL, NULL, 48, NULL, 5, NULL),
+	(6364, NULL, 'Daily Rush', 2, NULL, NULL, NULL, 24, NULL, 3, NULL);
 INSERT INTO "quest_prerequisite" ("quest_prerequisite_id", "quest_id", "prerequisite_quest_id") VALUES
 	(1, 2, 1);
-INSERT INTO "task" ("task_id", "quest_id", "task_type", "quantity") VALUES
+INSERT INTO "task" ("task_id", "quest_id", "task_type", "target_quantity") VALUES
 	(1, 1, '1', 1),
 	(2, 2, '34', 3),
 	(3, 6225, '1', 5);
-INSERT INTO "contest" ("contest_id", "title", "tip_image_path", "moodboard_path", "base_percent", "great_result_percent", "reward_great_type", "reward_great_value", "reward_item_name", "unlock_gems") VALUES
-	(1, 'Summer Garden Party', 'Contests/1/tip.png', 'Contests/1/moodboard.png', 50, 80, 'item', 401, 'Garden Dress', 15);
+INSERT INTO "contest" ("contest_id", "title", "contest_type", "tip_image_path", "moodboard_path", "moodboard_icon_path", "fashion_path", "req_key", "base_percent", "great_result_percent", "reward_great_type", "reward_great_value", "reward_item_name", "unlock_gems") VALUES
+	(1, 'Summer Garden Party', 'fashion', 'Contests/1/tip.png', 'Contests/1/moodboard.png', 'Contests/1/moodboard_icon.png', 'Contests/1/fashion.png', 1, 50, 80, 'item', 401, 'Garden Dress', 15);
 INSERT INTO "contest_requirement" ("contest_requirement_id", "contest_id", "requirement_type", "quantity", "dressup_quantity", "message") VALUES
 	(1, 1, 'wear_category', 1, 1, 'Wear a top');
 INSERT INTO "contest_requirement_content" ("contest_requirement_content_id", "contest_requirement_id", "label", "int_value") VALUES
 	(1, 1, 'category', 1);
-INSERT INTO "special_deal" ("special_deal_id", "sku", "deal_name", "deal_type", "coin_gain", "gem_gain", "vip_point", "trigger_quest_id", "min_bundle_level", "seasonal_min_level", "countdown_seconds", "insert_chance", "thumbnail", "deal_image") VALUES
+INSERT INTO "special_deal" ("special_deal_id", "sku", "deal_name", "deal_type", "coin_gain", "gem_gain", "vip_point", "trigger_quest_id", "min_bundle_level", "seasonal_min_level", "total_countdown_seconds", "insert_chance", "thumbnail", "deal_image") VALUES
 	(1, 'deal.starter_pack', 'Starter Pack', 'special_deal', 5000, 50, 100, 1, 1, NULL, 86400, 1.0, 'SpecialDeals/1/icon.png', 'SpecialDeals/1/image.png'),
 	(2, 'deal.summer_sale', 'Summer Sale', 'seasonal_deal', NULL, 30, 50, NULL, 1, 2, 43200, 0.5, 'SpecialDeals/2/icon.png', 'SpecialDeals/2/image.png');
 INSERT INTO "special_deal_content" ("special_deal_content_id", "content_type", "content_deal_id", "special_deal_id", "unlock_type", "unlock_id", "quantity") VALUES
@@ -737,8 +749,8 @@ INSERT INTO "reward_deal_set_content" ("reward_deal_set_content_id", "reward_dea
 	(1, 10, 'item', 103, 1),
 	(2, 10, 'furniture', 2, 1),
 	(3, 20, 'floor_tile', 2, 1);
-INSERT INTO "mystery_set" ("mystery_set_id", "display_name", "full_icon_path", "full_image_path") VALUES
-	(1, 'Starry Night', 'Mystery/1/icon.png', 'Mystery/1/image.png');
+INSERT INTO "mystery_set" ("mystery_set_id", "display_name", "full_icon_path", "full_image_path", "unlock_level", "reward_type_name", "reward_id") VALUES
+	(1, 'Starry Night', 'Mystery/1/icon.png', 'Mystery/1/image.png', 2, 'pose', 2);
 INSERT INTO "mystery_set_content" ("mystery_set_content_id", "mystery_set_id", "content_type_name", "content_id") VALUES
 	(1, 1, 'item', 203),
 	(2, 1, 'wallpaper', 3);

@@ -18,6 +18,15 @@ namespace OurMallGame.Models.DB
 				case "ContestId":
 					this.ContestId = value;
 					break;
+				case "ReqKey":
+					this.ReqKey = value;
+					break;
+				case "OptionalZoomLevel":
+					this.OptionalZoomLevel = value;
+					break;
+				case "OptionalRotateAngle":
+					this.OptionalRotateAngle = value;
+					break;
 				case "BasePercent":
 					this.BasePercent = value;
 					break;
@@ -56,11 +65,20 @@ namespace OurMallGame.Models.DB
 				case "Title":
 					this.Title = value;
 					break;
+				case "ContestType":
+					this.ContestType = value;
+					break;
 				case "TipImagePath":
 					this.TipImagePath = value;
 					break;
 				case "MoodboardPath":
 					this.MoodboardPath = value;
+					break;
+				case "MoodboardIconPath":
+					this.MoodboardIconPath = value;
+					break;
+				case "FashionPath":
+					this.FashionPath = value;
 					break;
 				case "RewardGreatType":
 					this.RewardGreatType = value;
@@ -115,11 +133,35 @@ namespace OurMallGame.Models.DB
 		[Column("title")]
 		public string Title { get; set; }
 
+		[Column("contest_type")]
+		public string ContestType { get; set; }
+
 		[Column("tip_image_path")]
 		public string TipImagePath { get; set; }
 
 		[Column("moodboard_path")]
 		public string MoodboardPath { get; set; }
+
+		[Column("moodboard_icon_path")]
+		public string MoodboardIconPath { get; set; }
+
+		/// <summary>
+		/// The dress-up background picture of the contest.
+		/// </summary>
+		[Column("fashion_path")]
+		public string FashionPath { get; set; }
+
+		/// <summary>
+		/// Keys it costs to enter.
+		/// </summary>
+		[Column("req_key")]
+		public int ReqKey { get; set; }
+
+		[Column("optional_zoom_level")]
+		public int OptionalZoomLevel { get; set; }
+
+		[Column("optional_rotate_angle")]
+		public int OptionalRotateAngle { get; set; }
 
 		[Column("base_percent")]
 		public int BasePercent { get; set; }

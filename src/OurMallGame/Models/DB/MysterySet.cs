@@ -17,6 +17,12 @@ namespace OurMallGame.Models.DB
 				case "MysterySetId":
 					this.MysterySetId = value;
 					break;
+				case "UnlockLevel":
+					this.UnlockLevel = value;
+					break;
+				case "RewardId":
+					this.RewardId = value;
+					break;
 				}
 			}
 		}
@@ -45,6 +51,9 @@ namespace OurMallGame.Models.DB
 					break;
 				case "FullImagePath":
 					this.FullImagePath = value;
+					break;
+				case "RewardTypeName":
+					this.RewardTypeName = value;
 					break;
 				}
 			}
@@ -98,5 +107,17 @@ namespace OurMallGame.Models.DB
 
 		[Column("full_image_path")]
 		public string FullImagePath { get; set; }
+
+		[Column("unlock_level")]
+		public int UnlockLevel { get; set; }
+
+		/// <summary>
+		/// The unlock type text of the reward for completing the collection.
+		/// </summary>
+		[Column("reward_type_name")]
+		public string RewardTypeName { get; set; }
+
+		[Column("reward_id")]
+		public int RewardId { get; set; }
 	}
 }

@@ -23,6 +23,12 @@ namespace OurMallGame.Models.DB
 				case "UnlockLevel":
 					this.UnlockLevel = value;
 					break;
+				case "CharacterId":
+					this.CharacterId = value;
+					break;
+				case "OpenDialogId":
+					this.OpenDialogId = value;
+					break;
 				case "QuestEventHours":
 					this.QuestEventHours = value;
 					break;
@@ -114,6 +120,15 @@ namespace OurMallGame.Models.DB
 
 		[Column("unlock_level")]
 		public int UnlockLevel { get; set; }
+
+		/// <summary>
+		/// The character who gives the quest.
+		/// </summary>
+		[Column("character_id")]
+		public int CharacterId { get; set; }
+
+		[Column("open_dialog_id")]
+		public int OpenDialogId { get; set; }
 
 		[Column("quest_event_hours")]
 		public int QuestEventHours { get; set; }

@@ -36,8 +36,8 @@ namespace OurMallGame.Models.DB
 				case "SeasonalMinLevel":
 					this.SeasonalMinLevel = value;
 					break;
-				case "CountdownSeconds":
-					this.CountdownSeconds = value;
+				case "TotalCountdownSeconds":
+					this.TotalCountdownSeconds = value;
 					break;
 				case "VariableM":
 					this.VariableM = value;
@@ -177,8 +177,8 @@ namespace OurMallGame.Models.DB
 		[Column("seasonal_end_time")]
 		public DateTime SeasonalEndTime { get; set; }
 
-		[Column("countdown_seconds")]
-		public int CountdownSeconds { get; set; }
+		[Column("total_countdown_seconds")]
+		public int TotalCountdownSeconds { get; set; }
 
 		[Column("insert_chance")]
 		public float InsertChance { get; set; }

@@ -20,8 +20,11 @@ namespace OurMallGame.Models.DB
 				case "QuestId":
 					this.QuestId = value;
 					break;
-				case "Quantity":
-					this.Quantity = value;
+				case "TargetId":
+					this.TargetId = value;
+					break;
+				case "TargetQuantity":
+					this.TargetQuantity = value;
 					break;
 				}
 			}
@@ -97,7 +100,13 @@ namespace OurMallGame.Models.DB
 		[Column("task_type")]
 		public string TaskType { get; set; }
 
-		[Column("quantity")]
-		public int Quantity { get; set; }
+		/// <summary>
+		/// 0 for any target.
+		/// </summary>
+		[Column("target_id")]
+		public int TargetId { get; set; }
+
+		[Column("target_quantity")]
+		public int TargetQuantity { get; set; }
 	}
 }

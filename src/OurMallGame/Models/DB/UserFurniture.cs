@@ -29,6 +29,9 @@ namespace OurMallGame.Models.DB
 				case "ProductId":
 					this.ProductId = value;
 					break;
+				case "StockQuantity":
+					this.StockQuantity = value;
+					break;
 				}
 			}
 		}
@@ -59,6 +62,13 @@ namespace OurMallGame.Models.DB
 
 		public virtual void SetBool(string columnName, bool value)
 		{
+			if (columnName != null) {
+				switch (columnName) {
+				case "IsDirty":
+					this.IsDirty = value;
+					break;
+				}
+			}
 		}
 
 		public virtual void SetString(string columnName, string value)
@@ -133,6 +143,12 @@ namespace OurMallGame.Models.DB
 		/// </summary>
 		[Column("next_clean_up_time")]
 		public float NextCleanUpTime { get; set; }
+
+		[Column("stock_quantity")]
+		public int StockQuantity { get; set; }
+
+		[Column("is_dirty")]
+		public bool IsDirty { get; set; }
 
 		/// <summary>
 		/// Filled by the data service when the list is loaded.

@@ -32,6 +32,13 @@ namespace OurMallGame.Models.DB
 
 		public virtual void SetBool(string columnName, bool value)
 		{
+			if (columnName != null) {
+				switch (columnName) {
+				case "IsNew":
+					this.IsNew = value;
+					break;
+				}
+			}
 		}
 
 		public virtual void SetString(string columnName, string value)
@@ -94,6 +101,9 @@ namespace OurMallGame.Models.DB
 
 		[Column("state")]
 		public string State { get; set; }
+
+		[Column("is_new")]
+		public bool IsNew { get; set; }
 
 		[Column("end_time")]
 		public DateTime EndTime { get; set; }
