@@ -18,7 +18,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
 	public const string PackingListName = "packing_list.json";
 	public const string BundleInfoDbName = "bundle_info.db";
@@ -39,6 +39,7 @@ public sealed class GameServer : IDisposable
 		listener = Listen();
 		answers["/"] = request => request.RemoteEndPoint.Address.ToString();
 		answers["/default/googleplayvalidator"] = RefuseReceipt;
+		AddGameAnswers();
 		MakeBundles();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 	}

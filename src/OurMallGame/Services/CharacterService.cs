@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Cirrious.MvvmCross.ViewModels;
+using EvdaFen.Data;
 using OurMallGame.Models.DB;
 using UnityEngine;
 
@@ -65,7 +66,7 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// False while the characters are hidden.
+        /// Whether the characters can be tapped: not while hidden.
         /// </summary>
         public bool CanSelectCharacter { get; private set; }
 
@@ -232,9 +233,13 @@ namespace OurMallGame.Services
             Object.Destroy(character.Model);
         }
 
-        public void ShowCharacters()
+        /// <summary>
+        /// Shows the characters; with canSelect false they cannot be tapped (as while the
+        /// boutique is photographed).
+        /// </summary>
+        public void ShowCharacters(bool canSelect = true)
         {
-            CanSelectCharacter = true;
+            CanSelectCharacter = canSelect;
             _root.SetActive(true);
         }
 
@@ -303,6 +308,14 @@ namespace OurMallGame.Services
         #endregion
 
         #region Dialog characters
+
+        /// <summary>
+        /// The close-up characters shown, the latest last.
+        /// </summary>
+        public IList<DialogCharacter> DialogCharacters
+        {
+            get { return _dialogCharacters.ToList(); }
+        }
 
         public DialogCharacter CreateDialogCharacter(int characterId, DialogCharacter.DialogPosition position)
         {
