@@ -186,8 +186,13 @@ public partial class GameController : MonoBehaviour
 
     #region The boutique
 
-    public int CurrentBoutiqueId { get; private set; }
-    public Boutique CurrentBoutique { get; private set; }
+    // The game opens in the first boutique; the main menu and the boutique map change it.
+    public int CurrentBoutiqueId { get; private set; } = 1;
+
+    public Boutique CurrentBoutique
+    {
+        get { return UserDataService != null ? UserDataService.GetBoutique(CurrentBoutiqueId) : null; }
+    }
     public PrefabLoader ShopLoader;
     public PrefabLoader ShopEnvironmentLoader;
     public ShopController ShopController;
@@ -451,7 +456,6 @@ public partial class GameController : MonoBehaviour
     public void SetCurrentBoutiqueId(int boutiqueId)
     {
         CurrentBoutiqueId = boutiqueId;
-        CurrentBoutique = UserDataService.GetBoutique(boutiqueId);
     }
 
     /// <summary>

@@ -36,6 +36,7 @@ public static class Setup
 		Mvx.RegisterSingleton<IPolljoyService>(new PolljoyService());
 		Mvx.RegisterSingleton<ISaveToGalleryService>(new SaveToGalleryService());
 		Mvx.RegisterSingleton<OmgCrossPromoService>(new OmgCrossPromoService());
+		Mvx.RegisterSingleton<OmgIapService>(new OmgIapService());
 
 		var bundleUpdateService = new OmgBundleUpdateService();
 		Mvx.RegisterSingleton<OmgBundleUpdateService>(bundleUpdateService);

@@ -518,6 +518,7 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 			var userDataService = new UserDataService();
 			userDataService.UserStatLogger = TempUserStatLogger;
 			Mvx.RegisterSingleton<UserDataService>(userDataService);
+			UserDataService = userDataService;
 			
 			
 			// Register DatabaseManager
@@ -974,7 +975,7 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 			
 			if (!Preferences.Instance.HasKey("jenny_conflict") && File.Exists(userDbPath))
 			{
-				using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: true))
+				using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: false))
 				{
 					SaveDAOStatics(userDBConnection);
 					
@@ -1054,7 +1055,7 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		sw.Start();
 		// CreateTable creates a missing table and adds missing columns. Older saves therefore get
 		// every table the current models expect, and existing rows are kept.
-		using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: true))
+		using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: false))
 		{
 			// The shared DAO connection points at this temporary connection while it is open.
 			// RestoreDAOStatics must run before the using block disposes it.
@@ -1082,6 +1083,12 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 			userDBConnection.CreateTable<OurMallGame.Models.DB.UserVIPRewardItem>();
 			userDBConnection.CreateTable<OurMallGame.Models.DB.UserMysteryBox>();
 			userDBConnection.CreateTable<OurMallGame.Models.DB.UserMysterySet>();
+			
+			// A new save starts with its one user_data row: level 1, on its first launch.
+			if (userDBConnection.Table<OurMallGame.Models.DB.UserData>().Count() == 0)
+			{
+				userDBConnection.Insert(new OurMallGame.Models.DB.UserData());
+			}
 			
 			RestoreDAOStatics();
 			
@@ -1150,7 +1157,7 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 					}
 				}
 				
-				using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: true))
+				using (SQLite.SQLiteConnection userDBConnection = new SQLite.SQLiteConnection(userDbPath, readOnly: false))
 				{
 					SaveDAOStatics(userDBConnection);
 					
