@@ -3,7 +3,9 @@
 // starts, what the game downloads: one zip archive "<name>.bun" for each folder under bundles/,
 // bundle_info.db (table bundle_info as BundleInfo maps it, one row per file of each archive, tags and types from
 // bundles.json), bundle_info.bun (that database zipped) and packing_list.json. Made files are
-// served under any path that ends with their name. "/" answers the caller's address.
+// served under any path that ends with their name. "/" answers the caller's address; a path ending
+// in "/check_for_update" answers the bundle server's check for update: the packing list with
+// "configuration", the remote configuration read from configuration.json.
 //   using (var server = GameServer.Start()) { ... }   (content folder: GameServerContent beside the program)
 using System;
 using System.Collections;
@@ -38,6 +40,7 @@ public sealed class GameServer : IDisposable
 		listener = Listen();
 		answers["/"] = request => request.RemoteEndPoint.Address.ToString();
 		MakeBundles();
+		answers["check_for_update"] = request => CheckForUpdate();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 	}
 
@@ -148,6 +151,15 @@ public sealed class GameServer : IDisposable
 		madeFiles[PackingListName] = packingListPath;
 	}
 
+	/// <summary>The packing list and the configuration as they are in the content folder now.</summary>
+	private string CheckForUpdate()
+	{
+		var answer = (Hashtable)fastJSON.JSON.Parse(File.ReadAllText(madeFiles[PackingListName]));
+		string configPath = Path.Combine(contentFolder, "configuration.json");
+		answer["configuration"] = File.Exists(configPath) ? fastJSON.JSON.Parse(File.ReadAllText(configPath)) : new Hashtable();
+		return fastJSON.JSON.ToJSON(answer);
+	}
+
 	/// <summary>An ordinary archive: an entry for each folder ("Animations/") and each file.</summary>
 	private static void Zip(string folder, string archive)
 	{
@@ -196,7 +208,7 @@ public sealed class GameServer : IDisposable
 			string file = Path.GetFullPath(Path.Combine(contentFolder, path.TrimStart('/')));
 			string made;
 			Func<HttpListenerRequest, string> answer;
-			if (answers.TryGetValue(path, out answer))
+			if (answers.TryGetValue(path, out answer) || answers.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out answer))
 			{
 				byte[] body = Encoding.UTF8.GetBytes(answer(context.Request));
 				response.ContentLength64 = body.Length;

@@ -16,7 +16,7 @@ namespace OurMallGame.Tests
 			Write(content, "bundles/initial-1/Animations/idle.txt", "idle");
 			Write(content, "bundles/initial-1/Animations/walk.txt", "walk");
 			Write(content, "bundles/level-2/Items/item-1.txt", "item 1");
-			Write(content, "bundles.json", "{\"initial-1\": {\"tags\": \"initial-bundle\", \"types\": \"animation\"}, \"level-2\": {\"tags\": \"level-2\", \"types\": \"item\"}}");
+			Write(content, "bundles.json", "{\"initial-1\": {\"tags\": \"initial-bundle\", \"types\": \"initial\"}, \"level-2\": {\"tags\": \"level-2\", \"types\": \"level\"}}");
 			var server = GameServer.Start(content);
 			Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);
 			return server;

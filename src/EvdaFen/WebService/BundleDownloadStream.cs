@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
-using RestKit;
 using EvdaFen.IO;
 using EvdaFen.IO.Compression;
 using EvdaFen.Net;
@@ -110,6 +109,7 @@ namespace EvdaFen.WebService
 					return;
 				}
 				CustomLog("StartDownloadEachFile:"+nextBundleFile.Name);
+				CurrentBundleFile = nextBundleFile;
 				IsDownloading = true;
 				this.State = ProgressState.Downloading;
 				this.DownloadEachFile(nextBundleFile);

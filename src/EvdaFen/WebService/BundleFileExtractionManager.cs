@@ -500,9 +500,10 @@ public class BundleFileExtractionManager
 			}
 			task.State = BundleFileExtractionState.Extracting;
 		}
-		// Invoked without a null check; callers pass OnProgress from EnqueueBundleFile, which is
-		// null by default.
-		task.OnProgress(task);
+		if (task.OnProgress != null)
+		{
+			task.OnProgress(task);
+		}
 		
 		if (this.ExtractTimeout > 0)
 		{
@@ -519,7 +520,10 @@ public class BundleFileExtractionManager
 			task.State = BundleFileExtractionState.Moving;
 		}
 		
-		task.OnProgress(task);
+		if (task.OnProgress != null)
+		{
+			task.OnProgress(task);
+		}
 		
 		if (this.CopyAndMoveTimeout > 0)
 		{

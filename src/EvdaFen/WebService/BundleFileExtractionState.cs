@@ -1,0 +1,12 @@
+namespace EvdaFen.WebService
+{
+	public enum BundleFileExtractionState
+	{
+		Idle,
+		Queued,
+		Extracting,
+		Moving,
+		Complete,
+		Error
+	}
+}

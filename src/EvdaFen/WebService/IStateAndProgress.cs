@@ -1,0 +1,20 @@
+namespace EvdaFen.WebService
+{
+	/// <summary>
+	/// What the launch screen and the download callbacks read of a stage or a download: its state,
+	/// progress from 0 to 1, and once it failed, why and how much space it needs.
+	/// </summary>
+	public interface IStateAndProgress
+	{
+		ProgressState State { get; }
+
+		float Progress { get; }
+
+		BundleErrorType ErrorType { get; }
+
+		string GetErrorMessage();
+
+		/// <summary>Bytes of free space the stage or download still needs.</summary>
+		long GetDiskSpaceRequired();
+	}
+}

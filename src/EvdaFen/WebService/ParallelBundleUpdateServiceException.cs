@@ -1,0 +1,11 @@
+using System;
+
+namespace EvdaFen.WebService
+{
+	public class ParallelBundleUpdateServiceException : Exception
+	{
+		public ParallelBundleUpdateServiceException(string message) : base(message)
+		{
+		}
+	}
+}
