@@ -3,8 +3,9 @@
 // starts, what the game downloads: one zip archive "<name>.bun" for each folder under bundles/,
 // bundle_info.db (table bundle_info as BundleInfo maps it, one row per file of each archive, tags and types from
 // bundles.json), bundle_info.bun (that database zipped) and packing_list.json. Made files are
-// served under any path that ends with their name. "/" answers the caller's address; a path ending
-// in "/check_for_update" answers the bundle server's check for update: the packing list with
+// served under any path that ends with their name. "/" answers the caller's address;
+// "/default/googleplayvalidator" (the receipt validator) refuses every receipt; a path ending in
+// "/check_for_update" answers the bundle server's check for update: the packing list with
 // "configuration", the remote configuration read from configuration.json.
 //   using (var server = GameServer.Start()) { ... }   (content folder: GameServerContent beside the program)
 using System;
@@ -19,7 +20,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
 	public const string PackingListName = "packing_list.json";
 	public const string BundleInfoDbName = "bundle_info.db";
@@ -39,6 +40,8 @@ public sealed class GameServer : IDisposable
 		Directory.CreateDirectory(SiteFolder);
 		listener = Listen();
 		answers["/"] = request => request.RemoteEndPoint.Address.ToString();
+		answers["/default/googleplayvalidator"] = RefuseReceipt;
+		AddGameAnswers();
 		MakeBundles();
 		answers["check_for_update"] = request => CheckForUpdate();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
@@ -91,6 +94,13 @@ public sealed class GameServer : IDisposable
 					throw;
 			}
 		}
+	}
+
+	/// <summary>The receipt validator: no receipt is valid here; the answer names the receipt it refused.</summary>
+	private static string RefuseReceipt(HttpListenerRequest request)
+	{
+		var receipt = new Hashtable { { "product_id", request.QueryString["product_id"] }, { "purchase_token", request.QueryString["purchase_token"] } };
+		return fastJSON.JSON.ToJSON(new Hashtable { { "is_valid", false }, { "receipt", receipt } });
 	}
 
 	private void MakeBundles()
