@@ -8,7 +8,6 @@ using OurMallGame.Models;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen.Efa;
 using OurMallGame.Models.DB;
-using OurMallGame.Services.ClubService;
 using UnityEngine;
 using System.Collections;
 

@@ -7,7 +7,6 @@ using EvdaFen.Efa;
 using EvdaFen.IO;
 using EvdaFen.Services.Adcolony;
 using EvdaFen.Services.Polljoy;
-using EvdaFen.Simulation;
 using OurMallGame.Models.DB;
 using OurMallGame.Services;
 using System;

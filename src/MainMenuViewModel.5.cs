@@ -14,7 +14,6 @@ using OurMallGame.Models.DB;
 using OurMallGame.Services;
 using UnityEngine;
 using Cirrious.CrossCore;
-using EvdaFen.Services.CrossPromote;
 
 public partial class MainMenuViewModel : BaseViewModel
 {

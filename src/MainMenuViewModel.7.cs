@@ -12,7 +12,6 @@ using UnityEngine;
 using OurMallGame.Models;
 using EvdaFen.Services.SaveToGallery;
 using Cirrious.MvvmCross.Plugins.UserInteraction;
-using EvdaFen.Services.ChatServices;
 
 public partial class MainMenuViewModel : BaseViewModel
 {

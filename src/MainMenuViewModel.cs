@@ -14,7 +14,6 @@ using Cirrious.CrossCore.WeakSubscription;
 using OurMallGame;
 using EvdaFen;
 using EvdaFen.IO;
-using EvdaFen.Tenjin;
 using EvdaFen.Services.SaveToGallery;
 
 public partial class MainMenuViewModel : BaseViewModel

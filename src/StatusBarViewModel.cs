@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Models.DB;
+using OurMallGame.Services;
 using UnityEngine;
 
 /// <summary>
