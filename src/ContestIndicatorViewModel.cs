@@ -6,8 +6,9 @@ using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Models.DB;
 
 /// <summary>
-/// The active contest's indicator: its requirements, shown in a details popup, each with a
-/// shortcut that hands a ContestRequirementGoParameter to Callback.
+/// The indicator of the contest the player takes part in (the contest requirement service's active
+/// contest): its requirements and their progress, shown in a details popup, each with a shortcut
+/// that hands a ContestRequirementGoParameter to Callback.
 /// </summary>
 public class ContestIndicatorViewModel : BaseViewModel
 {
@@ -17,20 +18,17 @@ public class ContestIndicatorViewModel : BaseViewModel
 	public ContestIndicatorViewModel(UserDataService userDataService)
 	{
 		UserDataService = userDataService;
-		Requirements = new List<ContestRequirement>();
 	}
 
-	private int _ActiveContestId;
-	/// <summary>The contest the player takes part in; 0 when there is none.</summary>
+	/// <summary>0 when the player takes part in no contest.</summary>
 	public int ActiveContestId
 	{
-		get { return _ActiveContestId; }
-		set
-		{
-			_ActiveContestId = value;
-			RaisePropertyChanged(() => ActiveContestId);
-			Refresh();
-		}
+		get { return GameController.Instance.ContestRequirementService.ActiveContestId; }
+	}
+
+	public IList<ContestRequirement> Requirements
+	{
+		get { return GameController.Instance.ContestRequirementService.Requirements; }
 	}
 
 	private bool _CanShow = true;
@@ -62,13 +60,11 @@ public class ContestIndicatorViewModel : BaseViewModel
 		}
 	}
 
-	public IList<ContestRequirement> Requirements { get; private set; }
-
-	/// <summary>Reads the active contest's requirements again.</summary>
+	/// <summary>Counts the requirements' progress again and shows it.</summary>
 	public void Refresh()
 	{
-		Requirements = ActiveContestId == 0 ? new List<ContestRequirement>()
-			: UserDataService.Connection.Table<ContestRequirement>().ToList().Where(x => x.ContestId == ActiveContestId).ToList();
+		GameController.Instance.ContestRequirementService.CheckRequirements();
+		RaisePropertyChanged(() => ActiveContestId);
 		RaisePropertyChanged(() => Requirements);
 	}
 
@@ -95,11 +91,13 @@ public class ContestIndicatorViewModel : BaseViewModel
 		{
 			return _GoCommand ?? (_GoCommand = new MvxCommand<ContestRequirement>(requirement =>
 			{
-				var condition = UserDataService.Connection.Table<ContestRequirementContent>().ToList()
-					.FirstOrDefault(x => x.ContestRequirementId == requirement.ContestRequirementId);
 				ShowDetails = false;
 				if (Callback != null)
-					Callback(new ContestRequirementGoParameter { Requirement = requirement, ShortcutCondition = condition });
+					Callback(new ContestRequirementGoParameter
+					{
+						Requirement = requirement,
+						ShortcutCondition = requirement.Conditions == null ? null : requirement.Conditions.FirstOrDefault(),
+					});
 			}));
 		}
 	}

@@ -564,10 +564,14 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 		_commitBuyGemLookItem(dressupObject, isGemItem, cost, item, callback);
 	}
 
-	/// <summary>A contest entry can be sent once the character wears something.</summary>
+	/// <summary>
+	/// A contest entry can be sent once the look meets the requirements, when the contest dressed
+	/// for is the one the requirements are counted for.
+	/// </summary>
 	private void UpdateCanSnapshot()
 	{
-		CanContestSnapshot = IsContest && _dressupManager != null && _dressupManager.GetCurrentWornList().Count > 0;
+		var requirements = GameController.Instance.ContestRequirementService;
+		CanContestSnapshot = IsContest && (_contest == null || requirements.ActiveContestId != _contest.ContestId || requirements.IsAllRequirementsMet);
 	}
 
 	private void _onContestDressupShown(Contest contest, bool showContestTip)
