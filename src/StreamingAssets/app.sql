@@ -331,7 +331,11 @@ CREATE TABLE "contest" (
 	"reward_great_value" integer,
 	"reward_item_name" varchar,
 	"unlock_coins" integer,
-	"unlock_gems" integer
+	"unlock_gems" integer,
+	"start_date" varchar,
+	"enter_end_date" varchar,
+	"vote_end_date" varchar,
+	"average_voted_count" integer
 );
 CREATE TABLE "special_deal" (
 	"special_deal_id" integer primary key,
@@ -727,8 +731,8 @@ INSERT INTO "task" ("task_id", "quest_id", "task_type", "target_quantity") VALUE
 	(1, 1, '1', 1),
 	(2, 2, '34', 3),
 	(3, 6225, '1', 5);
-INSERT INTO "contest" ("contest_id", "title", "contest_type", "tip_image_path", "moodboard_path", "moodboard_icon_path", "fashion_path", "req_key", "base_percent", "great_result_percent", "reward_great_type", "reward_great_value", "reward_item_name", "unlock_gems") VALUES
-	(1, 'Summer Garden Party', 'fashion', 'Contests/1/tip.png', 'Contests/1/moodboard.png', 'Contests/1/moodboard_icon.png', 'Contests/1/fashion.png', 1, 50, 80, 'item', 401, 'Garden Dress', 15);
+INSERT INTO "contest" ("contest_id", "title", "contest_type", "tip_image_path", "moodboard_path", "moodboard_icon_path", "fashion_path", "req_key", "base_percent", "great_result_percent", "reward_great_type", "reward_great_value", "reward_item_name", "unlock_gems", "start_date", "enter_end_date", "vote_end_date", "average_voted_count") VALUES
+	(1, 'Summer Garden Party', 'fashion', 'Contests/1/tip.png', 'Contests/1/moodboard.png', 'Contests/1/moodboard_icon.png', 'Contests/1/fashion.png', 1, 50, 80, 'item', 401, 'Garden Dress', 15, '2020-01-01T00:00:00.000', '2099-01-01T00:00:00.000', '2099-01-08T00:00:00.000', 0);
 INSERT INTO "contest_requirement" ("contest_requirement_id", "contest_id", "requirement_type", "quantity", "dressup_quantity", "message") VALUES
 	(1, 1, 'wear_category', 1, 1, 'Wear a top');
 INSERT INTO "contest_requirement_content" ("contest_requirement_content_id", "contest_requirement_id", "label", "int_value") VALUES

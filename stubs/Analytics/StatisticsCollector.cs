@@ -18,5 +18,11 @@ namespace OurMallGame.Services
 				LoggedEvents.Add(line);
 			Debug.Log("Statistics: " + line);
 		}
+
+		/// <summary>An event whose data is given as JSON text.</summary>
+		public void LogEvent(string eventName, string json)
+		{
+			LogEvent(eventName, new Dictionary<string, object> { { "json", json } });
+		}
 	}
 }

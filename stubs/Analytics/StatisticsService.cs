@@ -104,12 +104,12 @@ namespace OurMallGame.Services
 			});
 		}
 
-		public void LogStartDownloadBundle(string bundleName, long size)
+		public void LogStartDownloadBundle(string bundleName, string size)
 		{
 			LogEvent("start_download_bundle", new Dictionary<string, object> { { "bundle", bundleName }, { "size", size } });
 		}
 
-		public void LogDownloadBundleComplete(string bundleName, long size)
+		public void LogDownloadBundleComplete(string bundleName, string size)
 		{
 			LogEvent("download_bundle_complete", new Dictionary<string, object> { { "bundle", bundleName }, { "size", size } });
 		}

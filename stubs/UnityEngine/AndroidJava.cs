@@ -4,8 +4,12 @@ using System;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
+		public void Dispose()
+		{
+		}
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			throw AndroidJNI.NotHere();

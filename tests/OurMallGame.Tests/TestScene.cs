@@ -19,14 +19,21 @@ namespace OurMallGame.Tests
 			RunFolder = Path.Combine(Path.GetTempPath(), "omg-tests", Guid.NewGuid().ToString("N"));
 			Program.SetFolders(RunFolder);
 			PlayerLoop.FrameMilliseconds = 1;
-			Root = new GameObject("GameController");
-			Root.AddComponent<GameController>();
-			Root.AddComponent<MainThreadCaller>();
+			Root = Scene.Create().gameObject;
+			// The game starts from GameController when the scene starts; a test lets it with StartGame.
+			Root.GetComponent<GameController>().enabled = false;
 			PlayerLoop.RunFrame();
 		}
 
 		public string RunFolder { get; private set; }
 		public GameObject Root { get; private set; }
+
+		/// <summary>Runs the frame in which the scene starts the game (Setup, StartViewModel).</summary>
+		public void StartGame()
+		{
+			Root.GetComponent<GameController>().enabled = true;
+			PlayerLoop.RunFrame();
+		}
 
 		public void Frames(int count)
 		{

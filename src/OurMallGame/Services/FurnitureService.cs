@@ -75,7 +75,9 @@ namespace OurMallGame.Services
         {
             foreach (FurnitureView view in _furnitureViews.ToList())
                 RemoveView(view);
-            FurnitureList.Clear();
+            // One by one: the furniture list's view models follow adds and removes, not resets.
+            while (FurnitureList.Count > 0)
+                FurnitureList.RemoveAt(FurnitureList.Count - 1);
             BoutiqueId = boutiqueId;
             foreach (UserFurniture userFurniture in _userDataService.GetUserFurnitureListByBoutiqueId(boutiqueId))
                 PlaceFurniture(userFurniture);

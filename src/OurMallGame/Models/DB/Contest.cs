@@ -183,5 +183,42 @@ namespace OurMallGame.Models.DB
 
 		[Column("unlock_gems")]
 		public int UnlockGems { get; set; }
+
+		/// <summary>
+		/// Entries are taken from the start date to the enter end date, votes until the vote end
+		/// date (UTC).
+		/// </summary>
+		[Column("start_date")]
+		public DateTime StartDate { get; set; }
+
+		[Column("enter_end_date")]
+		public DateTime EnterEndDate { get; set; }
+
+		[Column("vote_end_date")]
+		public DateTime VoteEndDate { get; set; }
+
+		/// <summary>
+		/// The votes an entry gets on average; contests with fewer come first.
+		/// </summary>
+		[Column("average_voted_count")]
+		public int AverageVotedCount { get; set; }
+
+		[Ignore]
+		public bool IsBoutiqueContest
+		{
+			get { return ContestType == "boutique"; }
+		}
+
+		[Ignore]
+		public bool IsFashionContest
+		{
+			get { return ContestType == "fashion"; }
+		}
+
+		/// <summary>
+		/// Runtime state, never stored: whether the player has seen the finished contest's result.
+		/// </summary>
+		[Ignore]
+		public bool IsViewed { get; set; }
 	}
 }

@@ -121,5 +121,11 @@ namespace OurMallGame.Models.DB
 
 		[Column("user_last_update")]
 		public long UserLastUpdate { get; set; }
+
+		/// <summary>
+		/// What the entry was dressed in, as the contest service describes it.
+		/// </summary>
+		[Column("meta")]
+		public string Meta { get; set; }
 	}
 }

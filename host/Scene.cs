@@ -1,0 +1,33 @@
+// The game's scene as the engine loads it: the GameController object and the scene objects its
+// fields point at (sound, the close-up, orthographic, snapshot and dialog cameras, the snow), as
+// a scene file would hold them.
+using OurMallGame.Services;
+using UnityEngine;
+
+public static class Scene
+{
+	/// <summary>Creates the scene's objects; the GameController starts the game when the scene starts.</summary>
+	public static GameController Create()
+	{
+		// The game is built for Google Play: the bundle service names its files after that build.
+		EvdaFen.BuildPlatform.Target = EvdaFen.BuildPlatform.Platform.ggl;
+		var root = new GameObject("GameController");
+		var controller = root.AddComponent<GameController>();
+		root.AddComponent<MainThreadCaller>();
+		controller.SoundService = Add<SoundService>(root, "SoundService");
+		controller.CloseUpCameraService = Add<CloseUpCameraService>(root, "CloseUpCamera", typeof(Camera));
+		controller.OrthographicCameraSetup = Add<OrthographicCameraSetup>(root, "OrthographicCamera", typeof(Camera));
+		controller.ScreenCapturer = Add<ScreenCapturer>(root, "SnapshotCamera", typeof(Camera));
+		controller.OthographicScreenCapturer = Add<OthographicScreenCapturer>(root, "OrthographicSnapshotCamera", typeof(Camera));
+		controller.DialogCamera = Add<Camera>(root, "DialogCamera");
+		controller.SnowEffect = Add<Transform>(root, "SnowEffect");
+		return controller;
+	}
+
+	private static T Add<T>(GameObject parent, string name, params System.Type[] others) where T : Component
+	{
+		var child = new GameObject(name, others);
+		child.transform.SetParent(parent.transform, false);
+		return child.GetComponent<T>() ?? child.AddComponent<T>();
+	}
+}
