@@ -3,7 +3,8 @@
 // starts, what the game downloads: one zip archive "<name>.bun" for each folder under bundles/,
 // bundle_info.db (table bundle_info as BundleInfo maps it, one row per file of each archive, tags and types from
 // bundles.json), bundle_info.bun (that database zipped) and packing_list.json. Made files are
-// served under any path that ends with their name. "/" answers the caller's address;
+// served under any path that ends with their name; a bundle's file alone under
+// "/omg/sources/<its path in the bundle>". "/" answers the caller's address;
 // "/default/googleplayvalidator" (the receipt validator) refuses every receipt; a path ending in
 // "/check_for_update" answers the bundle server's check for update: the packing list with
 // "configuration", the remote configuration read from configuration.json.
@@ -29,6 +30,12 @@ public sealed partial class GameServer : IDisposable
 	private readonly HttpListener listener;
 	private readonly string contentFolder;
 	private readonly Dictionary<string, string> madeFiles = new Dictionary<string, string>();
+
+	/// <summary>Where one file of a bundle is fetched alone ("/omg/sources/Items/item-1.txt").</summary>
+	public const string SourcesPath = "/omg/sources/";
+
+	/// <summary>The files of the bundles, by their path in their bundle.</summary>
+	private readonly Dictionary<string, string> sourceFiles = new Dictionary<string, string>();
 
 	/// <summary>Text answers by path, for what the game asks that is not a file.</summary>
 	private readonly Dictionary<string, Func<HttpListenerRequest, string>> answers = new Dictionary<string, Func<HttpListenerRequest, string>>();
@@ -131,6 +138,7 @@ public sealed partial class GameServer : IDisposable
 				foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal))
 				{
 					string fileName = Path.GetRelativePath(folder, file).Replace('\\', '/');
+					sourceFiles[fileName] = file;
 					db.Execute("INSERT INTO bundle_info (bundle_name, bundle_size, bundle_md5, file_name, file_size, file_md5, tags, types) VALUES (?, ?, ?, ?, ?, ?, ?, ?)",
 						name, bundleSize.ToString(), bundleMd5, fileName, new FileInfo(file).Length.ToString(), Md5(file), tags, types);
 				}
@@ -227,6 +235,8 @@ public sealed partial class GameServer : IDisposable
 			else if (file.StartsWith(contentFolder + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(file))
 				SendFile(context, file);
 			else if (madeFiles.TryGetValue(path.Substring(path.LastIndexOf('/') + 1), out made))
+				SendFile(context, made);
+			else if (path.StartsWith(SourcesPath, StringComparison.Ordinal) && sourceFiles.TryGetValue(path.Substring(SourcesPath.Length), out made))
 				SendFile(context, made);
 			else
 				response.StatusCode = 404;
