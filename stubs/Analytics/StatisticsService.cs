@@ -10,9 +10,9 @@ namespace OurMallGame.Services
 	{
 		public enum TransactionType { coins_in, coins_out, gems_in, gems_out, xp_in }
 
-		public enum TransactionSubType { none, assist_shopper, cheat, deal, design, level_up, look_item, poll }
+		public enum TransactionSubType { assist_shopper, cheat, deal, design, level_up, look_item, poll }
 
-		public enum TransactionSubSubType { none, customer, seasonal_deal, special_deal, fashion, look, beauty, accessory }
+		public enum TransactionSubSubType { none, customer, seasonal_deal, special_deal, fashion, beauty, accessory }
 
 		public enum PlayerActionTargetType { product, you_customization, pose, contest_reward_item }
 

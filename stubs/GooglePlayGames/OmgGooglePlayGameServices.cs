@@ -4,11 +4,6 @@ namespace OurMallGame.Services
 {
 	public class OmgGooglePlayGameServices
 	{
-		public bool IsSignedIn
-		{
-			get { return false; }
-		}
-
 		public void AutoSignInGooglePlay()
 		{
 			UnityEngine.Debug.Log("Google Play Games: no account to sign in");

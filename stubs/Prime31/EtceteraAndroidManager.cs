@@ -7,10 +7,5 @@ namespace Prime31
 	public static class EtceteraAndroidManager
 	{
 		public static event Action<string> promptFinishedWithTextEvent;
-
-		public static bool HasPromptListener
-		{
-			get { return promptFinishedWithTextEvent != null; }
-		}
 	}
 }

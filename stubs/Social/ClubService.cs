@@ -6,7 +6,6 @@ namespace OurMallGame.Services
 	{
 		public class ClubInfo
 		{
-			public string ClubId = string.Empty;
 			public string ClubDisplayName = string.Empty;
 		}
 

@@ -3,8 +3,6 @@ namespace OurMallGame.Services
 {
 	public enum ClubStatus
 	{
-		DISCONNECTED,
-		CONNECTING,
-		CONNECTED
+		DISCONNECTED
 	}
 }

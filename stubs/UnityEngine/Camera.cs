@@ -9,9 +9,7 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		SolidColor = 2
 	}
 
 	public class Camera : Behaviour
@@ -27,17 +25,11 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
-		public static Camera main
-		{
-			get { return allCameras.FirstOrDefault(x => x.CompareTag("MainCamera")); }
-		}
 
 		public static Camera[] allCameras
 		{

@@ -6,12 +6,6 @@ namespace UnityEngine
 	{
 		private static System.Random generator = new System.Random();
 
-		public static void InitState(int seed)
-		{
-			lock (typeof(Random))
-				generator = new System.Random(seed);
-		}
-
 		public static float value
 		{
 			get

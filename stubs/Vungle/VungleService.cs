@@ -6,11 +6,6 @@ namespace OurMallGame.Services
 	{
 		public bool IsPaused { get; private set; }
 
-		public bool IsAdAvailable
-		{
-			get { return false; }
-		}
-
 		public void OnPause()
 		{
 			IsPaused = true;

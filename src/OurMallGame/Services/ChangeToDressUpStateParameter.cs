@@ -16,7 +16,6 @@ namespace OurMallGame.Services
         public enum DressupObjectType
         {
             Product,
-            YouCustomization,
             DailySpecial
         }
 

@@ -24,11 +24,6 @@ namespace OurMallGame.Services
 
         public int ActiveContestId { get; private set; }
 
-        public Contest ActiveContest
-        {
-            get { return ActiveContestId > 0 ? _userDataService.GetContest(ActiveContestId) : null; }
-        }
-
         /// <summary>
         /// The active contest's requirements with their progress.
         /// </summary>
@@ -37,17 +32,6 @@ namespace OurMallGame.Services
         public bool IsAllRequirementsMet
         {
             get { return Requirements.All(x => x.IsMetRequirement); }
-        }
-
-        public void SetActiveContest(int contestId)
-        {
-            ActiveContestId = contestId;
-            UserConfigService.Instance.SetInt(ActiveContestKey, contestId);
-            Requirements = _userDataService.Connection.Table<ContestRequirement>().ToList().Where(x => x.ContestId == contestId).ToList();
-            List<ContestRequirementContent> contents = _userDataService.Connection.Table<ContestRequirementContent>().ToList();
-            foreach (ContestRequirement requirement in Requirements)
-                requirement.Conditions = contents.Where(x => x.ContestRequirementId == requirement.ContestRequirementId).ToList();
-            CheckRequirements();
         }
 
         public void RemoveActiveContest()
@@ -65,7 +49,14 @@ namespace OurMallGame.Services
             int contestId = UserConfigService.Instance.GetInt(ActiveContestKey);
             Contest contest = contestId > 0 ? _userDataService.GetContest(contestId) : null;
             if (contest != null && ContestService.IsEnterable(contest, ContestService.Now))
-                SetActiveContest(contestId);
+            {
+                ActiveContestId = contestId;
+                Requirements = _userDataService.Connection.Table<ContestRequirement>().ToList().Where(x => x.ContestId == contestId).ToList();
+                List<ContestRequirementContent> contents = _userDataService.Connection.Table<ContestRequirementContent>().ToList();
+                foreach (ContestRequirement requirement in Requirements)
+                    requirement.Conditions = contents.Where(x => x.ContestRequirementId == requirement.ContestRequirementId).ToList();
+                CheckRequirements();
+            }
             else if (contestId > 0)
                 RemoveActiveContest();
         }

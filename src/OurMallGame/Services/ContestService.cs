@@ -293,43 +293,6 @@ namespace OurMallGame.Services
             return contest.RewardGreatType == type;
         }
 
-        /// <summary>
-        /// Collects the result of a finished contest the player entered: a score of the contest's
-        /// GreatResultPercent or more gives its great reward. Quests hear of the score and the
-        /// ranking. Gives the score, or -1 when there is nothing to collect.
-        /// </summary>
-        public int CollectReward(Contest contest)
-        {
-            UserContest userContest = GetUserContest(contest.ContestId);
-            if (userContest == null || userContest.Rewarded != 0 || string.IsNullOrEmpty(userContest.SubmittedPath))
-                return -1;
-
-            int score = GetScore(userContest.Ranking, userContest.TotalUser, contest.BasePercent);
-            if (score >= contest.GreatResultPercent)
-                GiveReward(contest.RewardGreatType, contest.RewardGreatValue);
-
-            userContest.Rewarded = 1;
-            userContest.Save();
-            if (GameController.Instance.QuestService != null)
-            {
-                GameController.Instance.QuestService.GetContestReward(contest, score);
-                GameController.Instance.QuestService.GetContestTopResult(contest, userContest.Ranking);
-            }
-            return score;
-        }
-
-        private void GiveReward(string type, int value)
-        {
-            if (value <= 0)
-                return;
-            if (type == "gem")
-                _userDataService.EarnGem(value, TransactionPlace.CHALLENGE);
-            else if (type == "coin")
-                _userDataService.EarnCoin(value, TransactionPlace.CHALLENGE);
-            else if (type == "item" && !_userDataService.HasUserUnlockItem("item", value))
-                _userDataService.AddUserUnlockItem("item", value);
-        }
-
         #endregion
 
         #region Entries
@@ -377,29 +340,6 @@ namespace OurMallGame.Services
                     maxLevel = Math.Max(maxLevel, product.UnlockLevel);
             }
             notFoundListStr = string.Join(",", notFound);
-        }
-
-        /// <summary>
-        /// Enters the open contest with the snapshot, for the contest's keys.
-        /// </summary>
-        public void SubmitSnapshot(Contest contest, byte[] png, Action<bool, int> callback)
-        {
-            if (!IsEnterable(contest, Now) && !CheatContestList.Contains(contest))
-            {
-                callback(false, 1);
-                return;
-            }
-            if (_userDataService.UserData.UserKey < contest.ReqKey)
-            {
-                callback(false, 2);
-                return;
-            }
-            Submit(contest, png, (success, errorCode) =>
-            {
-                if (success && contest.ReqKey > 0)
-                    _userDataService.SpendKey(contest.ReqKey);
-                callback(success, errorCode);
-            });
         }
 
         /// <summary>

@@ -110,21 +110,6 @@ namespace OurMallGame.Services
             return furniture;
         }
 
-        /// <summary>
-        /// A preview of a piece to place; RemoveAllPlaceHolder takes the previews away.
-        /// </summary>
-        public FurnitureView CreatePlaceHolder(Furniture furniture)
-        {
-            UserFurniture preview = new UserFurniture { FurnitureId = furniture.FurnitureId, Furniture = furniture, UserBoutiqueId = BoutiqueId };
-            GameObject go = new GameObject("PlaceHolder_" + furniture.FurnitureId);
-            go.transform.SetParent(_root.transform, false);
-            FurnitureView view = go.AddComponent<FurnitureView>();
-            view.IsPlaceHolder = true;
-            view.Setup(new OmgFurniture(preview, furniture));
-            _furnitureViews.Add(view);
-            return view;
-        }
-
         public void RemoveAllPlaceHolder()
         {
             foreach (FurnitureView view in _furnitureViews.Where(x => x.IsPlaceHolder).ToList())
@@ -200,28 +185,6 @@ namespace OurMallGame.Services
         #endregion
 
         #region Stock and sales
-
-        /// <summary>
-        /// Puts the received product of a ready slot on display on the piece, which frees the
-        /// slot.
-        /// </summary>
-        public bool StockProduct(OmgFurniture furniture, UserSlot userSlot)
-        {
-            if (furniture.ProductId > 0 || userSlot.ProductId <= 0 || userSlot.SlotState != SlotState.IsReady)
-                return false;
-            Product product = _userDataService.GetProduct(userSlot.ProductId);
-            if (product == null)
-                return false;
-
-            furniture.UserFurniture.ProductId = product.ProductId;
-            furniture.UserFurniture.Product = product;
-            furniture.UserFurniture.StockQuantity = Mathf.Max(1, product.Quantity);
-            furniture.UserFurniture.Save();
-            _userDataService.RemoveAsset(userSlot);
-            _userDataService.UpdateFirstStockTime(product.ProductId);
-            furniture.RaiseStateChanged();
-            return true;
-        }
 
         /// <summary>
         /// Sales while the game runs, for the given seconds: coins are earned at once.
@@ -306,43 +269,6 @@ namespace OurMallGame.Services
                     shown.RaiseStateChanged();
             }
             return coinsByBoutique;
-        }
-
-        /// <summary>
-        /// Cleans the piece: a sold-out display is taken down for the product's clean-up coins and
-        /// XP, and a dirty piece is cleaned for a ticket. Gives the reward (empty when there was
-        /// nothing to clean).
-        /// </summary>
-        public UserDataService.Reward CleanUp(OmgFurniture furniture)
-        {
-            UserDataService.Reward reward = new UserDataService.Reward();
-            UserFurniture userFurniture = furniture.UserFurniture;
-            if (furniture.IsSoldOut)
-            {
-                Product product = userFurniture.Product ?? _userDataService.GetProduct(userFurniture.ProductId);
-                if (product != null)
-                {
-                    reward.AssetCleanUpCoinGain = product.CleanUpCoinGain;
-                    reward.AssetCleanUpXpGain = product.CleanUpXpGain;
-                }
-                userFurniture.ProductId = 0;
-                userFurniture.Product = null;
-            }
-            if (userFurniture.IsDirty)
-            {
-                userFurniture.IsDirty = false;
-                int tickets = _userDataService.GetTicketFromCleanup();
-                if (tickets > 0)
-                    _userDataService.EarnTicket(tickets, TransactionPlace.CLEAN_UP);
-            }
-            userFurniture.Save();
-
-            if (reward.TotalCoinGain > 0)
-                _userDataService.EarnCoin(reward.TotalCoinGain, TransactionPlace.CLEAN_UP);
-            if (reward.TotalXpGain > 0)
-                _userDataService.EarnXp(reward.TotalXpGain);
-            furniture.RaiseStateChanged();
-            return reward;
         }
 
         #endregion

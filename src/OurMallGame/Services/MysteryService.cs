@@ -188,30 +188,5 @@ namespace OurMallGame.Services
             RefreshBoxes(9);
             WaitingToInitialize = false;
         }
-
-        /// <summary>
-        /// Opens a closed box for one pick and gives its content. Returns the content, or null
-        /// when no pick is left or the box is open, empty or unknown.
-        /// </summary>
-        public MysterySetContent OpenBox(int boxIndex)
-        {
-            UserMysteryBox box = Boxes.FirstOrDefault(x => x.BoxIndex == boxIndex);
-            if (box == null || box.IsOpened || _userDataService.UserData.MysteryBoxPick <= 0)
-                return null;
-            MysterySetContent content = FullMysterySetDict.Values.SelectMany(x => x).FirstOrDefault(x => x.MysterySetContentId == box.MysterySetContentId);
-            if (content == null)
-                return null;
-
-            _userDataService.UserData.MysteryBoxPick -= 1;
-            _userDataService.UserData.Save();
-            box.IsOpened = true;
-            box.Save();
-            if (!_userDataService.HasUserUnlockItem(content.ContentTypeName, content.ContentId))
-                _userDataService.AddUserUnlockItem(content.ContentTypeName, content.ContentId);
-            Debug.Log(string.Format("Mystery box {0} opened: {1} {2}", boxIndex, content.ContentTypeName, content.ContentId));
-
-            UpdateAvailableMysterySet(_userDataService.UserData.IsCheating);
-            return content;
-        }
     }
 }

@@ -20,11 +20,6 @@ namespace OurMallGame.Services
 
         private static readonly List<Notification> scheduled = new List<Notification>();
 
-        public static IList<Notification> ScheduledNotifications
-        {
-            get { lock (scheduled) return scheduled.ToList(); }
-        }
-
         /// <summary>
         /// Replaces the scheduled notifications with those of the game's state now.
         /// </summary>

@@ -39,11 +39,6 @@ namespace OurMallGame.Services
             get { return Quest.OpenDialogId; }
         }
 
-        public string Title
-        {
-            get { return Quest.Title; }
-        }
-
         /// <summary>
         /// True until the player has seen the quest's opening; kept in the player's record.
         /// </summary>

@@ -34,12 +34,6 @@ namespace OurMallGame.Services
         /// <summary>How many times the music was (re)started.</summary>
         public int MusicStarts { get; private set; }
 
-        /// <summary>The effects played, oldest first.</summary>
-        public IList<string> PlayedEffects
-        {
-            get { return _playedEffects.AsReadOnly(); }
-        }
-
         /// <summary>
         /// Plays the effect; with canOverlap false, the same effect playing already is restarted
         /// rather than layered.

@@ -4,11 +4,6 @@ namespace UnityEngine.Rendering
 {
 	public enum GraphicsDeviceType
 	{
-		Null = 4,
-		OpenGLES2 = 8,
-		OpenGLES3 = 11,
-		Metal = 16,
-		OpenGLCore = 17,
-		Vulkan = 21
+		Null = 4
 	}
 }
