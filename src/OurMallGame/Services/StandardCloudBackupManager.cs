@@ -22,7 +22,8 @@ namespace OurMallGame.Services
         private const string LastBackupKey = "cloud_backup_last_time";
 
         private static Hashtable _latestData;
-        private static bool _latestDataAsked;
+        // The game (its controller) whose start asked for the latest backup; a later start asks again.
+        private static GameController _latestDataAskedBy;
 
         private static string UserId
         {
@@ -31,18 +32,18 @@ namespace OurMallGame.Services
 
         /// <summary>
         /// The latest backup's details ("user_level", "upload_time", "url"), asked of the server
-        /// on first use; null when there is none or the server does not answer.
+        /// on first use in each start of the game; null when there is none or the server does not
+        /// answer.
         /// </summary>
         public static Hashtable latestData
         {
             get
             {
-                if (!_latestDataAsked)
+                if (_latestDataAskedBy == null || _latestDataAskedBy != GameController.Instance)
                 {
-                    _latestDataAsked = true;
+                    _latestDataAskedBy = GameController.Instance;
                     byte[] answer;
-                    if (GameServerRequest.SendSync(BackupServerUrl + "latest?user=" + Uri.EscapeDataString(UserId), null, out answer))
-                        _latestData = Parse(answer);
+                    _latestData = GameServerRequest.SendSync(BackupServerUrl + "latest?user=" + Uri.EscapeDataString(UserId), null, out answer) ? Parse(answer) : null;
                 }
                 return _latestData;
             }
@@ -121,7 +122,7 @@ namespace OurMallGame.Services
                     return;
                 }
                 _latestData = data;
-                _latestDataAsked = true;
+                _latestDataAskedBy = GameController.Instance;
                 LastBackupDateTime = DateTime.UtcNow;
             });
         }
