@@ -730,7 +730,7 @@ public partial class DressupViewModel : BaseViewModel
         var contest = UserDataService.GetContest(ContestIndicatorViewModel.ActiveContestId);
         // The contest tip runs one delayed frame later, after the views have bound to the new
         // state.
-        GameController.Instance.DelayFrame(1, delegate
+        GameController.Instance.DelayFrame(DressupPlaySwipeRightAnimationId, delegate
         {
             _onContestDressupShown(contest, showContestTip);
         });

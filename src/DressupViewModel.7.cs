@@ -14,6 +14,9 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 	/// <summary>The face animation played while a dressed character idles.</summary>
 	public const int DressupIdleFaceAnimationAssetId = 633;
 
+	/// <summary>Frames the contest tip waits after the contest dress-up is shown.</summary>
+	private const int DressupPlaySwipeRightAnimationId = 1;
+
 	/// <summary>Cells the grid keeps and reuses while it scrolls.</summary>
 	private const int ElementPoolSize = 16;
 
