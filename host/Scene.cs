@@ -1,6 +1,6 @@
 // The game's scene as the engine loads it: the GameController object and the scene objects its
-// fields point at (sound, the close-up, orthographic, snapshot and dialog cameras, the snow), as
-// a scene file would hold them.
+// fields point at (sound, the close-up, orthographic, snapshot and dialog cameras, the snow) and
+// the world overlay camera, as a scene file would hold them.
 using OurMallGame.Services;
 using UnityEngine;
 
@@ -21,6 +21,8 @@ public static class Scene
 		controller.OthographicScreenCapturer = Add<OthographicScreenCapturer>(root, "OrthographicSnapshotCamera", typeof(Camera));
 		controller.DialogCamera = Add<Camera>(root, "DialogCamera");
 		controller.SnowEffect = Add<Transform>(root, "SnowEffect");
+		// The camera of the world-space UI over the boutique, found by its tag.
+		Add<Camera>(root, "WorldOverlayCamera").gameObject.tag = "WorldOverlayCamera";
 		return controller;
 	}
 

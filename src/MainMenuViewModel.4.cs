@@ -497,7 +497,7 @@ public partial class MainMenuViewModel : BaseViewModel {
         {
             // The state is queued first and entered only when CanGoPopupState allows it. Otherwise
             // it stays queued.
-            GameController.Instance.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.Levelup);
+            GameController.Instance.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.ContestWinner);
             if (GameController.Instance.CanGoPopupState())
             {
                 StateService.Instance.GoToPopupState();

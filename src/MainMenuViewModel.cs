@@ -181,6 +181,7 @@ public partial class MainMenuViewModel : BaseViewModel
             AddDisposable(this.UserDataService.UserData.WeakSubscribe(() => this.UserDataService.UserData.UserXp, UpdateXp));
             AddDisposable(this.UserDataService.UserData.WeakSubscribe(() => this.UserDataService.UserData.UserKey, UpdateKey));
             AddDisposable(this.UserDataService.UserData.WeakSubscribe(() => this.UserDataService.UserData.UserContestCount, this.RefreshReadyContestCount));
+            AddDisposable(this.UserDataService.UserData.WeakSubscribe(() => this.UserDataService.UserData.UserLevel, UpdateLevel));
 
 
             AskForAdvice = new AskForAdviceViewModel();
