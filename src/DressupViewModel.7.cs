@@ -93,7 +93,8 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 		OnSaleDressupObjectList = new ObservableCollection<DailySpecialElementViewModel>();
 		CategoryList = new List<ElementViewModel>();
 		BrandList = new List<ElementViewModel>();
-		ContestIndicatorViewModel = GameController.Instance.MainMenuViewModel.StatusBar.ContestIndicatorViewModel;
+		// The dress-up room's contest indicator: its shortcuts jump within the room.
+		ContestIndicatorViewModel = new ContestIndicatorViewModel(userDataService) { Callback = OnContestRequirementGoCallback };
 		// A filter chosen on the filter panel is applied to the list on show.
 		AddDisposable(UserDataService.WeakSubscribe(() => UserDataService.DressupFilterParm, OnDressupFilterParmChanged));
 	}
@@ -547,6 +548,8 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 			return;
 		if (IsObjectUnlocked(element.DressupObject))
 		{
+			// A preview still on (of the object before it was unlocked) goes first, so it is put on for good.
+			_cancelCurrentPreview(true);
 			if (!_dressupManager.IsWearing(element.DressupObject))
 				OnAssetSelectedEquipUnequipItem(element);
 		}

@@ -376,16 +376,20 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
         var currentSavedOutfit = this.GetUserCharacterWornItemTable()
             .Where(x => x.UserCharacterId == userCharacter.UserCharacterId).ToArray();
 
-        // Only saved rows whose item is absent from newOutfit are removed. Items in newOutfit that
-        // have no saved row are not added here.
+        // Saved rows whose item is absent from newOutfit are removed, and items of newOutfit that
+        // have no saved row are added.
         var removeItems = currentSavedOutfit.Where(x => !newOutfit.Select(y => y.ItemId).Contains(x.ItemId)).ToArray();
 
-        // All removals run in one transaction, so they are committed together.
+        // All changes run in one transaction, so they are committed together.
         this.Connection.RunInTransaction(() =>
             {
                 foreach (var item in removeItems)
                 {
                     item.Remove();
+                }
+                foreach (var item in newOutfit.Where(x => !currentSavedOutfit.Any(y => y.ItemId == x.ItemId)))
+                {
+                    AddUserWormItem(userCharacter.UserCharacterId, item.ItemId);
                 }
             }
         );

@@ -612,12 +612,12 @@ INSERT INTO "animation" ("animation_id", "name") VALUES
 	(40, 'smile'),
 	(41, 'wink');
 INSERT INTO "character" ("character_id", "name", "display_name", "character_type", "character_thumbnail", "spawn_level", "unlock_level", "boutique_id", "start_deactivated") VALUES
-	(1, 'you', 'You', 'player', 'Images/2x/Characters/1.png', 1, 1, 1, NULL),
+	(1, 'you', 'You', 'staff', 'Images/2x/Characters/1.png', 1, 1, 1, NULL),
 	(2, 'mia', 'Mia', 'customer', 'Images/2x/Characters/2.png', 1, 1, 1, NULL),
 	(3, 'leo', 'Leo', 'customer', 'Images/2x/Characters/3.png', 1, 1, 1, 1),
 	(4, 'ava', 'Ava', 'unique customer', 'Images/2x/Characters/4.png', 3, 3, 1, NULL),
 	(5, 'nora', 'Nora', 'staff', 'Images/2x/Characters/5.png', 1, 1, 1, NULL),
-	(190, 'you_b', 'You', 'player', 'Images/2x/Characters/190.png', 1, 1, 1, NULL);
+	(190, 'you_b', 'You', 'staff', 'Images/2x/Characters/190.png', 1, 1, 1, NULL);
 INSERT INTO "character_item" ("character_item_id", "character_id", "item_id") VALUES
 	(1, 1, 101),
 	(2, 1, 102),

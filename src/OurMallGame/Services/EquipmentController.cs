@@ -76,7 +76,7 @@ namespace OurMallGame.Services
                 return CosmeticPart.None;
             _equipped.Remove(worn);
             CosmeticPart changed = GetCosmeticPart(worn);
-            Item fallback = defaultItems == null ? null : defaultItems.FirstOrDefault(x => x.CategoryId == worn.CategoryId && x.ItemId != worn.ItemId);
+            Item fallback = defaultItems == null ? null : defaultItems.FirstOrDefault(x => x.CategoryId == worn.CategoryId);
             if (fallback != null)
             {
                 _equipped.Add(fallback);
