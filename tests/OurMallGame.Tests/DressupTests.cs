@@ -259,5 +259,28 @@ namespace OurMallGame.Tests
 			Assert.Equal(DressupViewModel.DressupTabEnum.Brand, d.SelectedTab);
 			Assert.Equal("Denim Skirt,Leather Bag", Names(d.DressupObjects));
 		}
+	
+		[Fact]
+		public void CategoriesAboveThePlayersLevelAreLockedAndTheVipShopWarnsBelowLevelThree()
+		{
+			var d = OpenStaff();
+			d.CategoryList.First(x => x.Name == "Tops").SelectCommand.Execute(null);
+			// Choosing the tab already shown keeps its list.
+			d.OnTabSelectedCommand.Execute((int)DressupViewModel.DressupTabEnum.Fashion);
+			Assert.Equal("White T-shirt,Silk Blouse", Names(d.DressupObjects));
+
+			d.OnTabSelectedCommand.Execute((int)DressupViewModel.DressupTabEnum.Look);
+			var bags = d.CategoryList.First(x => x.Name == "Bags");
+			Assert.True(bags.IsLocked);
+			Assert.Equal("Lv. 2", bags.LockText);
+			Assert.False(d.CategoryList.First(x => x.Name == "Hair").IsLocked);
+			bags.SelectCommand.Execute(null);
+			Assert.Equal("Black Hair,Rose Lipstick,Wavy Hair", Names(d.DressupObjects));
+
+			d.OnTabSelectedCommand.Execute((int)DressupViewModel.DressupTabEnum.VipShop);
+			Assert.Equal("VIP Shop", OpenAlert().Title);
+			Assert.Equal(DressupViewModel.DressupTabEnum.VipShop, d.SelectedTab);
+			Assert.True(d.ShowVipShopDressupBg);
+		}
 	}
 }

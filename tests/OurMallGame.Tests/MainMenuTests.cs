@@ -342,5 +342,63 @@ namespace OurMallGame.Tests
 			Assert.NotNull(Shown<ContestWinnerPanelViewModel>());
 			Assert.False(User.IsCheating);
 		}
+	
+		[Fact]
+		public void TheContestTabNeedsTheNetworkAndIsClosedToAConfirmedCheater()
+		{
+			Enter();
+			Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				Menu.TabCommand.Execute(3);
+				Assert.Equal("Network Problem", OpenAlert().Title);
+				Assert.Equal(MainState.Normal, Menu.CurrentState);
+			}
+			finally
+			{
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+			OpenAlert().Confirm();
+			Game.IsConfirmedCheat = true;
+			Menu.TabCommand.Execute(0);
+			Menu.TabCommand.Execute(3);
+			Assert.Equal("Not Available", OpenAlert().Title);
+			Assert.False(Game.IsOrderTabOpen);
+			OpenAlert().Confirm();
+			Menu.ShowProfileCommand.Execute(null);
+			Assert.Equal("Not Available", OpenAlert().Title);
+			Assert.Equal(0, Game.QueuePopupService.QueueCount);
+		}
+
+		[Fact]
+		public void ThePopupChainSkipsAResultWithoutDataAndALevelUpAlreadyShown()
+		{
+			Enter();
+			foreach (var popup in new[] { QueuePopupService.QueuePopupState.ContestResult, QueuePopupService.QueuePopupState.Levelup,
+				QueuePopupService.QueuePopupState.Levelup, QueuePopupService.QueuePopupState.SalesReport })
+				Game.QueuePopupService.EnqueuePopupState(popup);
+			StateService.Instance.GoToPopupState();
+			Assert.Null(Shown<ContestResultPanelViewModel>());
+			Shown<LevelUpPanelViewModel>().CloseCommand.Execute(null);
+			Assert.Null(Shown<LevelUpPanelViewModel>());
+			Shown<SalesReportPanelViewModel>().CloseCommand.Execute(null);
+			Assert.Equal(MainState.Normal, Menu.CurrentState);
+		}
+
+		[Fact]
+		public void TheBackButtonLeavesATabThenClosesTheChatThenHidesTheSlotBar()
+		{
+			Enter();
+			Menu.TabCommand.Execute(0);
+			Menu.AndroidBack();
+			Assert.Equal(MainState.Normal, Menu.CurrentState);
+			Game.StatusBarViewModel.IsOpenChat = true;
+			Menu.SlotPanel.IsShow = true;
+			Menu.AndroidBack();
+			Assert.False(Game.StatusBarViewModel.IsOpenChat);
+			Assert.True(Menu.SlotPanel.IsShow);
+			Menu.AndroidBack();
+			Assert.False(Menu.SlotPanel.IsShow);
+		}
 	}
 }
