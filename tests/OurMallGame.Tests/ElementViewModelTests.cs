@@ -71,6 +71,7 @@ namespace OurMallGame.Tests
 			Menu.OnTapScreen();
 
 			var shopper = Game.CharacterService.AddCustomer(Game.UserDataService.GetCharacter(2));
+			shopper.NeedAssist = false;
 			shopper.NeedAdvice = true;
 			var advice = Shown<CharacterListViewModel>().List.Single(x => x.Character == shopper);
 			advice.UpdateButton();
