@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,12 @@ namespace OurMallGame.Tests
 			RunFolder = Path.Combine(Path.GetTempPath(), "omg-tests", Guid.NewGuid().ToString("N"));
 			Program.SetFolders(RunFolder);
 			PlayerLoop.FrameMilliseconds = 1;
+			// Each test is a new run of the app: the cloud backup answer it asked for is asked again.
+			foreach (string cached in new[] { "_latestData", "_latestDataAsked" })
+			{
+				var field = typeof(OurMallGame.Services.StandardCloudBackupManager).GetField(cached, BindingFlags.NonPublic | BindingFlags.Static);
+				field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			}
 			Root = Scene.Create().gameObject;
 			// The game starts from GameController when the scene starts; a test lets it with StartGame.
 			Root.GetComponent<GameController>().enabled = false;
