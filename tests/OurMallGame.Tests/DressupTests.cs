@@ -85,7 +85,9 @@ namespace OurMallGame.Tests
 			d.DoneCommand.Execute(null);
 			Assert.False(d.DisplayMannequin);
 
-			Game.ContestRequirementService.SetActiveContest(1);
+			// The contest worked on, as a start takes it up again from the saved config.
+			UserConfigService.Instance.SetInt("active_contest_id", 1);
+			Game.ContestRequirementService.ResumeActiveBoutiqueContest();
 			Publish(new ChangeToDressUpStateParameter(ChangeToDressUpStateParameter.DressupSubState.Contest) { Character = You, ContestId = 1, ShowContestTip = true });
 			Assert.True(d.IsContest);
 			Assert.Equal("Summer Garden Party", d.TitleBarText);

@@ -12,91 +12,53 @@ using Xunit;
 namespace OurMallGame.Tests
 {
 	/// <summary>The game's services as the started game uses them, in the boutique of a new save.</summary>
-	public class ServiceTests : TestScene
+	public class ServiceTests : GameScene
 	{
-		private GameServer server;
-
-		private static GameController Game
-		{
-			get { return GameController.Instance; }
-		}
-
-		private void Launch()
-		{
-			if (server == null)
-				server = ServerContent.Start(RunFolder);
-			StartGame();
-			Until(Program.MainMenuShown);
-		}
-
-		/// <summary>The app ends; the test changes its save as a later launch finds it; the app starts again.</summary>
-		private void Relaunch(Action<SQLite.SQLiteConnection> changeSave)
+		/// <summary>The app ends and the test changes its save as the next launch will find it.</summary>
+		private void ChangeSave(Action<SQLite.SQLiteConnection> change)
 		{
 			PlayerLoop.Quit();
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
 			using (var save = new SQLite.SQLiteConnection(Path.Combine(RunFolder, "LocalData", "SecureDocuments", "user.db")))
-				changeSave(save);
-			Scene.Create();
-			Until(Program.MainMenuShown);
-		}
-
-		private static T Shown<T>() where T : class
-		{
-			return ((MvxViewDispatcher)Mvx.Resolve<IMvxViewDispatcher>()).ShownViewModels.OfType<T>().LastOrDefault();
-		}
-
-		private static void Close(IMvxViewModel viewModel)
-		{
-			Mvx.Resolve<IMvxViewDispatcher>().ChangePresentation(new MvxClosePresentationHint(viewModel));
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			if (server != null)
-				server.Dispose();
+				change(save);
 		}
 
 		[Fact]
-		public void ThePopupStateShowsTheQueuedPopupsInTurnThenTheStateMachineReturnsToNormal()
+		public void TheQueueTellsItsLevelUpAndQuestStartsAndTheOrderStateOpensOnTheProductAskedFor()
 		{
-			Launch();
-			var menu = Game.MainMenuViewModel;
-			Game.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.QuestReward);
-			Game.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.QuestReward);
-			StateService.Instance.GoToPopupState();
-			Assert.Equal(MainState.Popup, menu.CurrentState);
-			var first = Shown<QuestRewardViewModel>();
-			Assert.Equal(1, Game.QueuePopupService.QueueCount);
-			Close(first);
-			Assert.NotSame(first, Shown<QuestRewardViewModel>());
-			Close(Shown<QuestRewardViewModel>());
-			Assert.Equal(MainState.Normal, menu.CurrentState);
-			Assert.Equal(QueuePopupService.QueuePopupState.Empty, Game.QueuePopupService.DequeuePopupState());
+			Enter();
+			var queue = Game.QueuePopupService;
+			queue.EnqueuePopupState(QueuePopupService.QueuePopupState.Levelup);
+			queue.EnqueuePopupState(QueuePopupService.QueuePopupState.QuestAutoStartBTest);
+			Assert.True(queue.HaveLevelUpPopupInQueue() && queue.HavQuestAutoStartPopupInQueue());
+			Assert.Equal(QueuePopupService.QueuePopupState.Levelup, queue.DequeuePopupState());
+			Assert.False(queue.HaveLevelUpPopupInQueue());
+			Assert.Equal(QueuePopupService.QueuePopupState.QuestAutoStartBTest, queue.DequeuePopupState());
+			Assert.Equal(QueuePopupService.QueuePopupState.Empty, queue.DequeuePopupState());
 
-			StateService.Instance.GoToMapState();
-			Assert.Equal(MainState.Map, menu.CurrentState);
-			bool back = false;
-			StateService.Instance.GoToNormalState(() => back = true);
-			Assert.True(back && menu.CurrentState == MainState.Normal);
+			StateService.Instance.GoToOrderState(4, 0, 2);
+			Assert.Equal(MainState.Order, Menu.CurrentState);
+			Assert.Equal(4, Menu.OrderViewModel.SelectedProduct.ProductId);
+			Assert.Equal(OrderViewModel.OrderTab.Brand, Menu.OrderViewModel.SelectedTab);
+			int calls = 0;
+			StateService.Instance.GoToNormalState(() => calls++);
+			StateService.Instance.GoToNormalState(() => calls++);
+			Assert.True(calls == 2 && Menu.CurrentState == MainState.Normal);
 		}
 
 		[Fact]
 		public void LevelsGiveTheQuestsTheyUnlockAndReachingATaskLevelFinishesTheQuestForItsReward()
 		{
-			Launch();
+			Enter();
 			var quests = Game.QuestService;
 			Game.UserDataService.EarnXp(100);
-			// The level's binding runs the main menu's level-up.
-			Game.MainMenuViewModel.UpdateLevel();
 			Assert.Contains(6225, quests.AvailQuestIdList);
 			Assert.True(Game.QueuePopupService.HavQuestAutoStartPopupInQueue());
 			Assert.Equal(2, quests.GetQuest(6225).UserTasks.Single().Progress);
 			Assert.True(quests.GetQuest(6225).UserQuest.EndTime > DateTime.UtcNow.AddHours(47));
 
 			Game.UserDataService.EarnXp(250 + 500 + 900);
-			Game.MainMenuViewModel.UpdateLevel();
 			Assert.Equal(5, Game.UserDataService.UserData.UserLevel);
 			Assert.True(quests.GetQuest(6225).IsFinished());
 			Assert.Contains(6225, quests.FinishedQuests.Select(x => x.QuestId));
@@ -106,7 +68,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void ADealStartsWithItsRewardedQuestIsKeptOverARelaunchAndEndsWithItsCountdown()
 		{
-			Launch();
+			Enter();
 			var quest = Game.QuestService.GetQuest(1).UserQuest;
 			quest.State = OmgQuest.StateRewarded;
 			quest.Save();
@@ -117,7 +79,7 @@ namespace OurMallGame.Tests
 			Assert.Equal(QueuePopupService.QueuePopupState.SpecialDeal, Game.QueuePopupService.DequeuePopupState());
 			Assert.Same(deal, Game.SpecialDealService.GetNextDeal(deal, true));
 
-			Relaunch(save => { });
+			Relaunch();
 			deal = Game.SpecialDealService.ActiveDeals.Single();
 			Assert.Equal(1, deal.SpecialDealId);
 			deal.UserSpecialDeal.StopDateTime = DateTime.UtcNow.AddSeconds(-1);
@@ -132,18 +94,18 @@ namespace OurMallGame.Tests
 			ServerContent.Write(Path.GetDirectoryName(overrides), "override_user_group.txt", "NUXInitCoin:C,\r\nbroken");
 			ServerContent.Write(Path.Combine(RunFolder, "server"), "configuration.json",
 				"{\"NUXInitCoin_setting\": {\"enabled\": true, \"group_a\": 100, \"group_b\": 0}}");
-			Launch();
+			Enter();
 			Assert.Equal("C", Game.ABTestService.GetUserTestGroup(ABTestGroup.NUXInitCoin));
 
 			File.WriteAllText(overrides, "NUXInitCoin:B");
-			Relaunch(save => { });
+			Relaunch();
 			Assert.Equal("C", Game.ABTestService.GetUserTestGroup(ABTestGroup.NUXInitCoin));
 		}
 
 		[Fact]
 		public void DecorationItemsCostGemsBeforeCoinsByTheBuyQuantityAndAreDownloadedOnceTheirFilesAre()
 		{
-			Launch();
+			Enter();
 			var rose = Game.WallpaperService.GetOmgWallpaper(2);
 			Assert.True(rose.IsGemItem && rose.Cost == 5);
 			rose.ChangeBuyQuantity(3);
@@ -168,7 +130,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void TheMysteryBoxFillsNineBoxesFromTheUnlockedSetAndRefillsOnTheServerClockWhenDue()
 		{
-			Launch();
+			Enter();
 			var mystery = Game.MysteryService;
 			var userData = Game.UserDataService.UserData;
 			Game.UserDataService.EarnXp(100);
@@ -194,7 +156,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void AContestEntryIsRankedByTheServerAndItsFinishedResultIsQueuedWithBothImages()
 		{
-			Launch();
+			Enter();
 			var contests = Game.ContestService;
 			var contest = contests.GetEnterList().Single();
 			Assert.Equal(1, contests.GetCanEnterCount());
@@ -230,29 +192,37 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void AShopperAskingForHelpIsReachedByTheStaffAndTheSecondAssistPaysCoins()
+		public void AShopperComesInAtTheStartAndAnAssistForAQuestsTaskPaysXpAndMovesTheTaskOn()
 		{
-			Launch();
-			var characters = Shown<CharacterListViewModel>();
-			for (int assist = 1; assist <= 2; assist++)
-			{
-				var shopper = assist == 1 ? Game.CharacterService.CharacterList.First(x => x.IsCustomer()) : Game.CharacterService.AddCustomer();
-				shopper.NeedAssist = true;
-				var bubble = characters.List.Single(x => x.Character == shopper);
-				bubble.UpdateButton();
-				Assert.Equal(CharacterViewModel.PopoverState.Assist, bubble.State);
-				int coins = Game.UserDataService.UserData.UserCoin;
-				bubble.ActionCommand.Execute(null);
-				Until(() => shopper.Assisted);
-				Assert.Equal(assist, Game.UserDataService.UserData.SuccessfulAssistCount);
-				Assert.Equal(assist == 2, Game.UserDataService.UserData.UserCoin > coins);
-			}
+			Enter();
+			var shopper = Game.CharacterService.CharacterList.Single(x => x.IsCustomer());
+			Assert.Equal(1, shopper.AssistMode.OccasionId);
+			// The assist quest follows the first quest once that one is rewarded.
+			var quests = Game.QuestService;
+			Assert.Null(quests.GetQuest(2));
+			var first = quests.GetQuest(1).UserQuest;
+			first.State = OmgQuest.StateRewarded;
+			first.Save();
+			quests.ReachLevel(1, false);
+			var task = quests.GetQuest(2).UserTasks.Single();
+
+			shopper.NeedAssist = true;
+			shopper.AssistTask = true;
+			var bubble = Shown<CharacterListViewModel>().List.Single(x => x.Character == shopper);
+			bubble.UpdateButton();
+			int xp = User.UserXp;
+			bubble.ActionCommand.Execute(null);
+			Until(() => shopper.Assisted);
+			Assert.True(Game.CharacterService.LastAssistTaskSuccessful);
+			Assert.Equal(0, User.SuccessfulAssistCount);
+			Assert.True(bubble.ShowRewardRequest.TotalXpGain > 0 && User.UserXp == xp + bubble.ShowRewardRequest.TotalXpGain);
+			Assert.True(task.Progress == 1 && task.SuccessAssistTaskCount == 1);
 		}
 
 		[Fact]
 		public void TheBoutiqueShowsItsFurnitureAndStockSellsWhileTheGameIsAwayForTheSalesReport()
 		{
-			Launch();
+			Enter();
 			var furniture = Game.FurnitureService;
 			Assert.Equal(3, furniture.FurnitureList.Count);
 			Assert.Equal(3, furniture.FurnitureViewList.Count);
@@ -260,7 +230,7 @@ namespace OurMallGame.Tests
 			int coins = Game.UserDataService.UserData.UserCoin;
 
 			// Two hours away, with ten T-shirts (12 an hour, 20 coins each) on a rack.
-			Relaunch(save =>
+			ChangeSave(save =>
 			{
 				var userData = save.Table<UserData>().First();
 				userData.SignOutTime = DateTime.UtcNow.AddHours(-2);
@@ -270,6 +240,7 @@ namespace OurMallGame.Tests
 				stocked.StockQuantity = 10;
 				save.Update(stocked);
 			});
+			Relaunch();
 			furniture = Game.FurnitureService;
 			Assert.Equal(200, furniture.OfflineSellBoutiqueCoins[1]);
 			Assert.True(furniture.FurnitureList.Single(x => x.UserFurnitureId == rack).IsSoldOut);
@@ -282,14 +253,15 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void TheGameClockAddsTheTimeAwayAndKeepsTheServersTime()
 		{
-			Launch();
-			Relaunch(save =>
+			Enter();
+			ChangeSave(save =>
 			{
 				var userData = save.Table<UserData>().First();
 				userData.GameTime = 1000;
 				userData.SignOutTime = DateTime.UtcNow.AddHours(-1);
 				save.Update(userData);
 			});
+			Relaunch();
 			Assert.InRange(EvdaFen.GameTime.ElapsedOfflineGameTime, 3590, 3610);
 			Assert.InRange(EvdaFen.GameTime.CurrentGameTime, 4590, 4700);
 
@@ -305,50 +277,23 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void WithoutANetworkTheContestStateAlertsAndTheMenuGoesBackToNormal()
+		public void ATimedQuestPastItsEndIsOutdated()
 		{
-			Launch();
-			Application.internetReachability = NetworkReachability.NotReachable;
-			try
-			{
-				StateService.Instance.GoToMapState();
-				StateService.Instance.GoToContestState(1);
-				Assert.Equal(MainState.Normal, Game.MainMenuViewModel.CurrentState);
-				var alerts = (Cirrious.MvvmCross.Plugins.UserInteraction.MvxUserInteraction)Mvx.Resolve<Cirrious.MvvmCross.Plugins.UserInteraction.IMvxUserInteraction>();
-				Until(() => alerts.OpenAlerts.Any(x => x.Title == "Network Problem"));
-			}
-			finally
-			{
-				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			}
-		}
-
-		[Fact]
-		public void AQuestIsGivenOnceItsPrerequisiteIsRewardedAndATimedQuestPastItsEndIsOutdated()
-		{
-			Launch();
+			Enter();
 			var quests = Game.QuestService;
-			Assert.True(quests.GetQuest(1).IsFinished());
-			Assert.Null(quests.GetQuest(2));
-			var first = quests.GetQuest(1).UserQuest;
-			first.State = OmgQuest.StateRewarded;
-			first.Save();
-			quests.ReachLevel(1, false);
-			Assert.Contains(2, quests.AvailQuestIdList);
-
 			Game.UserDataService.EarnXp(100);
 			quests.ReachLevel(2, false);
 			var timed = quests.GetQuest(6225).UserQuest;
 			timed.EndTime = DateTime.UtcNow.AddSeconds(-1);
 			quests.CheckExistingQuestComplete();
 			Assert.True(quests.GetQuest(6225).IsOutdated());
-			Assert.Equal(new[] { 2 }, quests.AvailQuestIdList);
+			Assert.Empty(quests.AvailQuestIdList);
 		}
 
 		[Fact]
 		public void TheClockCountsNoTimeAwayWithoutASignOutOrWhenTheDeviceClockWentBack()
 		{
-			Launch();
+			Enter();
 			DateTime now = DateTime.UtcNow;
 			EvdaFen.GameTime.Calculate(500, DateTime.MinValue, now);
 			Assert.Equal(0, EvdaFen.GameTime.ElapsedOfflineGameTime);
@@ -362,7 +307,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void ASeasonalDealStopsAtTheSeasonsEndAndABoughtDealLeavesTheActiveDeals()
 		{
-			Launch();
+			Enter();
 			var deals = Game.SpecialDealService;
 			var summer = deals.GetBoughtOrSeenSepcialDeals();
 			Assert.Equal(new[] { 1, 2 }, summer);

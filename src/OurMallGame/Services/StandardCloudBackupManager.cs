@@ -22,8 +22,7 @@ namespace OurMallGame.Services
         private const string LastBackupKey = "cloud_backup_last_time";
 
         private static Hashtable _latestData;
-        // The game (its controller) whose start asked for the latest backup; a later start asks again.
-        private static GameController _latestDataAskedBy;
+        private static bool _latestDataAsked;
 
         private static string UserId
         {
@@ -32,18 +31,18 @@ namespace OurMallGame.Services
 
         /// <summary>
         /// The latest backup's details ("user_level", "upload_time", "url"), asked of the server
-        /// on first use in each start of the game; null when there is none or the server does not
-        /// answer.
+        /// on first use; null when there is none or the server does not answer.
         /// </summary>
         public static Hashtable latestData
         {
             get
             {
-                if (_latestDataAskedBy == null || _latestDataAskedBy != GameController.Instance)
+                if (!_latestDataAsked)
                 {
-                    _latestDataAskedBy = GameController.Instance;
+                    _latestDataAsked = true;
                     byte[] answer;
-                    _latestData = GameServerRequest.SendSync(BackupServerUrl + "latest?user=" + Uri.EscapeDataString(UserId), null, out answer) ? Parse(answer) : null;
+                    if (GameServerRequest.SendSync(BackupServerUrl + "latest?user=" + Uri.EscapeDataString(UserId), null, out answer))
+                        _latestData = Parse(answer);
                 }
                 return _latestData;
             }
@@ -122,7 +121,7 @@ namespace OurMallGame.Services
                     return;
                 }
                 _latestData = data;
-                _latestDataAskedBy = GameController.Instance;
+                _latestDataAsked = true;
                 LastBackupDateTime = DateTime.UtcNow;
             });
         }
