@@ -179,7 +179,8 @@ public partial class GameController : MonoBehaviour
     public bool ShowUpdateMessage;
     public Product currentCloseupProduct;
     public Vector3 currentProductCloseup;
-    public DateTime StartGameTimeInUTC;
+    /// <summary>When this run of the game started; the quest repairs of the start count from it.</summary>
+    public DateTime StartGameTimeInUTC = UnbiasedTime.Instance.Now(true).ToUniversalTime();
     public Vector3 LastCameraPosition;
 
     #endregion
@@ -249,7 +250,6 @@ public partial class GameController : MonoBehaviour
     public void Init(UserDataService userDataService)
     {
         UserDataService = userDataService;
-        StartGameTimeInUTC = EvdaFen.GameTime.StartGameServerTime;
 
         QueuePopupService = new QueuePopupService();
         MysteryService = new MysteryService(userDataService);

@@ -430,7 +430,6 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
             foreach (var item in currentSavedOutfit)
             {
                 item.Remove();
-                item.Save();
             }
             return true;
         }

@@ -35,11 +35,7 @@ namespace OurMallGame.Tests
 				int coins = userData.UserCoin;
 				Assert.Equal(1, LoggedCount("bundle_launch_stage stage=CheckForUpdate state=Complete"));
 
-				// The app ends (its files close as the process would close them) and starts again.
-				PlayerLoop.Quit();
-				System.GC.Collect();
-				System.GC.WaitForPendingFinalizers();
-				Scene.Create();
+				Relaunch();
 				Until(Program.MainMenuShown);
 				Assert.Equal(coins, GameController.Instance.UserDataService.UserData.UserCoin);
 				Assert.Equal(1, LoggedCount("bundle_launch_stage stage=CheckForUpdate state=Complete"));
@@ -141,16 +137,6 @@ namespace OurMallGame.Tests
 			Assert.Equal("B", game.ABTestService.GetUserTestGroup(ABTestGroup.NUXInitCoin));
 			Assert.True(game.ABTestService.IsABTestEnable(ABTestGroup.NUXInitCoin));
 			Assert.False(game.ABTestService.IsABTestEnable(ABTestGroup.NUXNewYou));
-		}
-
-		/// <summary>The app ends (its files close as the process would close them) and starts again.</summary>
-		private void Relaunch()
-		{
-			PlayerLoop.Quit();
-			System.GC.Collect();
-			System.GC.WaitForPendingFinalizers();
-			Scene.Create();
-			PlayerLoop.RunFrame();
 		}
 
 		private static void SetLevel(int level)

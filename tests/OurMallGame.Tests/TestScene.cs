@@ -35,6 +35,16 @@ namespace OurMallGame.Tests
 			PlayerLoop.RunFrame();
 		}
 
+		/// <summary>The app ends (its files close as the process would close them) and starts again.</summary>
+		public void Relaunch()
+		{
+			PlayerLoop.Quit();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Scene.Create();
+			PlayerLoop.RunFrame();
+		}
+
 		public void Frames(int count)
 		{
 			PlayerLoop.RunFrames(count);
