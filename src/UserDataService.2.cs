@@ -376,13 +376,17 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
         var currentSavedOutfit = this.GetUserCharacterWornItemTable()
             .Where(x => x.UserCharacterId == userCharacter.UserCharacterId).ToArray();
 
-        // Only saved rows whose item is absent from newOutfit are removed. Items in newOutfit that
-        // have no saved row are not added here.
+        // Saved rows whose item is absent from newOutfit are removed, and items in newOutfit that
+        // have no saved row are added.
         var removeItems = currentSavedOutfit.Where(x => !newOutfit.Select(y => y.ItemId).Contains(x.ItemId)).ToArray();
 
-        // All removals run in one transaction, so they are committed together.
+        // All changes run in one transaction, so they are committed together.
         this.Connection.RunInTransaction(() =>
             {
+                foreach (var item in newOutfit.Where(y => !currentSavedOutfit.Any(x => x.ItemId == y.ItemId)))
+                {
+                    AddUserWormItem(userCharacter.UserCharacterId, item.ItemId);
+                }
                 foreach (var item in removeItems)
                 {
                     item.Remove();

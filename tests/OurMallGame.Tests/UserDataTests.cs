@@ -24,7 +24,7 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void TheFirstLaunchFillsTheSaveAndALaterOneRestartsOutdatedEventAndDurationQuests()
+		public void TheFirstLaunchFillsTheSaveAndALaterOneRepairsItsQuestsSlotsUnlocksAndTasks()
 		{
 			using (EnterGame())
 			{
@@ -45,10 +45,29 @@ namespace OurMallGame.Tests
 				eventQuest.Save();
 				new UserQuest { QuestId = 6225, State = "outdated" }.Save();
 				UserConfigService.Instance.SetBool("restarted_quest_event_first_included_finish23", false);
+				// A slot holding a product gone from the catalogue, an unlock stamped in the future,
+				// and no task left without assists.
+				var slot = data.GetUserSlot(2);
+				slot.ProductId = 999;
+				slot.Save();
+				data.AddUserUnlockItem("item", 101);
+				var unlock = data.getUserUnlockItemByUnlockId("item", 101);
+				unlock.DressupLastUpdateGameTime = DateTime.UtcNow.AddDays(5);
+				unlock.Save();
+				foreach (var task in data.GetUserTaskTable().ToList())
+				{
+					task.SuccessAssistTaskCount = 3;
+					task.Save();
+				}
+				string device = user.DeviceId;
 				Relaunch();
 				Until(Program.MainMenuShown);
 				data = GameController.Instance.UserDataService;
 				data.WaitThreadInit3();
+				Assert.Equal(0, data.GetUserSlot(2).ProductId);
+				Assert.True(data.getUserUnlockItemByUnlockId("item", 101).DressupLastUpdateGameTime <= DateTime.UtcNow);
+				Assert.All(data.GetUserTaskTable().ToList(), x => Assert.Equal(0, x.SuccessAssistTaskCount));
+				Assert.Equal(device, data.UserData.DeviceId);
 				// Both run their full length again from now (the event quest, having no task, is done at once).
 				var quests = data.GetUserQuestTable().ToDictionary(x => x.QuestId);
 				Assert.Equal("new_quest", quests[6225].State);
@@ -100,8 +119,7 @@ namespace OurMallGame.Tests
 
 				var you = data.GetUserCharacterByCharacterId(1);
 				Assert.Equal("You", you.Character.DisplayName);
-				data.SaveUserCharacterWornItems(you, new[] { data.GetItem(101) });
-				data.AddUserWormItem(you.UserCharacterId, 103);
+				data.SaveUserCharacterWornItems(you, new[] { data.GetItem(101), data.GetItem(103) });
 				Assert.Equal(new[] { 101, 103 }, data.GetUserCharacterWornItemList(you).Select(x => x.ItemId).OrderBy(x => x));
 				Assert.True(data.RemoveUserWornItem(103));
 				Assert.False(data.RemoveUserWornItem(103));
@@ -194,13 +212,15 @@ namespace OurMallGame.Tests
 				data.EarnXp(10000);
 				Assert.Equal(new[] { 5, 1500, 2550 }, new[] { user.UserLevel, user.UserXp, user.UserCoin });
 
-				data.EarnVIP_Pt(150);
-				Assert.Equal(1, user.UserVIP_Level);
-				Assert.Equal(6, user.UserMaxKey);
+				// Two VIP levels at once: the first level's gifts come too, once.
+				data.EarnVIP_Pt(400);
+				Assert.Equal(2, user.UserVIP_Level);
+				Assert.Equal(7, user.UserMaxKey);
 				Assert.True(data.HasUserUnlockItem("item", 105));
 				Assert.Equal(1, data.GetUserFurnitureInventory(3).Quantity);
-				Assert.Equal(1, UserConfigService.Instance.GetInt(UserConfigKey.VIPContentLevel));
-				data.EarnVIP_Pt(10);
+				Assert.Equal(2, UserConfigService.Instance.GetInt(UserConfigKey.VIPContentLevel));
+				data.EarnVIP_Pt(-400);
+				Assert.Equal(2, user.UserVIP_Level);
 				Assert.Equal(1, data.GetUserFurnitureInventory(3).Quantity);
 				Assert.Equal(new[] { 54, 110, 6 }, new[] { data.getVipOrderTime(1, 60), data.getVipIapBonus(1, 100), data.getVipAssistCap(1, 5) });
 				Assert.Equal(2, data.GetVIP_LevelConfigByPoint(5000).VipLevel);
@@ -225,8 +245,10 @@ namespace OurMallGame.Tests
 				Assert.Equal(2, data.GetUserFurnitureInventory(2).Quantity);
 				Assert.Equal(2, data.GetFurnitureCountOnMap(2));
 				Assert.Same(table, data.GetUserFurniture(table.UserFurnitureId));
+				// Taken back, it stays owned.
 				data.RemoveFurniture(table);
 				Assert.Equal(3, data.GetUserFurnitureListByBoutiqueId(1).Count);
+				Assert.Equal(2, data.GetUserFurnitureInventory(2).Quantity);
 
 				// At its cap of two the mannequin sells for gems.
 				Assert.Equal(200, data.GetFurniturePrice(3, out gems));
@@ -299,7 +321,7 @@ namespace OurMallGame.Tests
 			{
 				var game = GameController.Instance;
 				game.EnableGameTick(false);
-				float now = data.GameTime;
+				float now = (float)Math.Ceiling(data.GameTime);
 				// A customer each 15 s at level 1 (4 a minute).
 				data.GameTick(now + 20);
 				int customers = game.CharacterService.CustomerCount;
@@ -359,6 +381,8 @@ namespace OurMallGame.Tests
 				Assert.InRange((data.UserData.NextCleanupTicketDate - DateTime.UtcNow).TotalHours, 47.9, 120);
 				Assert.InRange(data.GetTicketFromSpendGem(), 1, 2);
 				Assert.Equal(0, data.GetTicketFromSpendGem());
+				GameController.Instance.IsMysteryLocked = true;
+				Assert.Equal(0, data.GetTicketFromVote());
 
 				// The four items a level-1 player could buy and does not own are today's specials.
 				data.DailySpecialItems = null;
@@ -440,6 +464,122 @@ namespace OurMallGame.Tests
 				Assert.Equal("yes", data.GetUserConfigValue("logged"));
 				data.ListAccess();
 				Assert.Contains("GetContestTable", System.IO.File.ReadAllText("TableAccess.txt"));
+			}
+		}
+
+		[Fact]
+		public void TheQuestRepairsRunOncePerEventOrQuestUnlessForced()
+		{
+			using (EnterGame())
+			{
+				var spring = data.GetUserQuestTable().First(x => x.QuestId == 801);
+				spring.EndTime = DateTime.UtcNow.AddDays(-3);
+				spring.Save();
+				// The launch repaired event 8 already; forced, its finished quest runs 72 hours from now.
+				Assert.False(data.UDS_HackRestartQuestEvent(8));
+				Assert.True(data.UDS_HackRestartQuestEvent(8, true));
+				spring = data.GetUserQuestTable().First(x => x.QuestId == 801);
+				Assert.Equal("finished", spring.State);
+				Assert.InRange((spring.EndTime - DateTime.UtcNow).TotalHours, 71, 73);
+
+				// A duration quest not yet given is left for later; one given and running is only marked repaired.
+				Assert.True(data.UDS_HackRestartQuestDuration(6364));
+				var daily = new UserQuest { QuestId = 6364, State = "new_quest" };
+				daily.Save();
+				Assert.True(data.UDS_HackRestartQuestDuration(6364));
+				daily.State = "outdated";
+				daily.Save();
+				Assert.False(data.UDS_HackRestartQuestDuration(6364));
+				Assert.True(data.UDS_HackRestartQuestDuration(6364, true));
+				daily = data.GetUserQuestTable().First(x => x.QuestId == 6364);
+				Assert.Equal("new_quest", daily.State);
+				Assert.InRange((daily.EndTime - DateTime.UtcNow).TotalHours, 23, 25);
+			}
+		}
+
+		[Fact]
+		public void TheMysteryBoxStartsItsTimerThenRefillsAtThePeriodBoundaryAfterItsDate()
+		{
+			using (EnterGame())
+			{
+				bool checkedDate = false;
+				data.CheckAndUpdateNextGachaDate(x => checkedDate = true);
+				Until(() => checkedDate);
+				var now = EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn);
+				Assert.InRange((data.UserData.NextMysteryBoxDate - now).TotalHours, 3.99, 4.01);
+				int picks = data.UserData.MysteryBoxPick;
+				Assert.True(picks >= 3);
+
+				// Not due yet: nothing changes.
+				data.UserData.MysteryBoxPick = 0;
+				checkedDate = false;
+				data.CheckAndUpdateNextGachaDate(x => checkedDate = true);
+				Until(() => checkedDate);
+				Assert.Equal(0, data.UserData.MysteryBoxPick);
+
+				// Due 9.5 hours ago in 4-hour periods: the next boundary is 2.5 hours away.
+				data.UserData.NextMysteryBoxDate = now.AddHours(-9.5);
+				checkedDate = false;
+				data.CheckAndUpdateNextGachaDate(x => checkedDate = true);
+				Until(() => checkedDate);
+				Assert.InRange((data.UserData.NextMysteryBoxDate - now).TotalHours, 2.49, 2.51);
+				Assert.Equal(picks, data.UserData.MysteryBoxPick);
+			}
+		}
+
+		[Fact]
+		public void ADrawOfNewDailyItemsDatesTheExtraOnesAndTheDaysListIsKeptAndDatesExpire()
+		{
+			using (EnterGame())
+			{
+				Until(() => EvdaFen.GameTime.IsStartGameServerTimeReady);
+				// At level 3 six items qualify: four are drawn, the two left are dated today.
+				data.UserData.UserLevel = 3;
+				data.RandomDailyNewItemIfNoItemToday = true;
+				data.DailySpecialItems = null;
+				var specials = data.DailySpecialItems.Values.ToList();
+				Assert.Equal(new[] { 101, 102, 103, 104, 201, 202 }, specials.Select(x => x.GetItemId()).OrderBy(x => x));
+				Assert.Equal(4, specials.Count(x => data.IsDailyOnSaleItem(x)));
+				var dated = specials.Where(x => !data.IsDailyOnSaleItem(x)).ToList();
+				Assert.All(dated, x => Assert.True(data.IsDailyItemForToday(x) && !data.IsOutDatedDailyTItem(x)));
+
+				data.RandomDailyNewItemIfNoItemToday = false;
+				data.DailySpecialItems = null;
+				Assert.Equal(specials.Select(x => x.GetItemId()).OrderBy(x => x), data.DailySpecialItems.Keys.OrderBy(x => x));
+				var product = data.GetProduct(1);
+				product.DailyLimitedDate = DateTime.UtcNow.AddDays(-1);
+				Assert.True(data.IsOutDatedDailyTItem(product));
+			}
+		}
+
+		[Fact]
+		public void OwnedItemsAreOpenAndOthersWaitForTheirQuestEventMysterySetVipAndLevel()
+		{
+			using (EnterGame())
+			{
+				var shirt = data.GetProduct(1);
+				// Quest 1 is done, quest 77 unknown.
+				shirt.UnlockQuestId = 1;
+				Assert.False(data.IsLocked(shirt));
+				shirt.UnlockQuestId = 77;
+				Assert.True(data.IsLocked(shirt));
+				shirt.UnlockQuestId = 0;
+				// Event 8 is running, event 9 is not.
+				shirt.QuestEventId = 8;
+				Assert.False(data.IsLocked(shirt));
+				shirt.QuestEventId = 9;
+				Assert.True(data.IsLocked(shirt));
+				shirt.QuestEventId = 0;
+
+				data.UserData.UserLevel = 5;
+				var wavyHair = data.GetYouCustomization(3);
+				Assert.True(data.IsLocked(wavyHair));
+				data.AddUserUnlockItem(wavyHair);
+				Assert.False(data.IsLocked(wavyHair));
+				shirt.MinVipLevel = 1;
+				Assert.True(data.IsLocked(shirt));
+				data.EarnVIP_Pt(100);
+				Assert.False(data.IsLocked(shirt));
 			}
 		}
 	}
