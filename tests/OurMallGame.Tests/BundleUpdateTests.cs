@@ -215,7 +215,8 @@ namespace OurMallGame.Tests
 				Assert.Equal(extracted + 1, BundleFileExtractionManager.TotalExtracted);
 				var bundle = BundleUpdateInfo.GetOrCreate(service, "general").BundleFiles.Single(x => x.Name == "level-2.bun");
 				Assert.Equal(bundle.Md5, service.BundleHistoryInfo.GetMd5("level-2.bun"));
-				Assert.Equal("{}", File.ReadAllText(StoragePath.Instance.GetSecureDocumentPath("bundle-queue.default.default.ggl-hd_pvretc1-2x.json")));
+				// The queue is saved as the bundle leaves it, which may end just after the completion.
+				Until(() => File.ReadAllText(StoragePath.Instance.GetSecureDocumentPath("bundle-queue.default.default.ggl-hd_pvretc1-2x.json")) == "{}");
 				Assert.True(service.IsBundleReady(tags));
 				Assert.True(service.HaveFile("Items/item-1.txt"));
 				Assert.Equal(tags, service.GetTags("Items/item-1.txt").ToArray());

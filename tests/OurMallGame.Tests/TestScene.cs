@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,8 @@ namespace OurMallGame.Tests
 			RunFolder = Path.Combine(Path.GetTempPath(), "omg-tests", Guid.NewGuid().ToString("N"));
 			Program.SetFolders(RunFolder);
 			PlayerLoop.FrameMilliseconds = 1;
+			// A fresh run of the app asks the cloud backup's server again (another test's backup is not this one's).
+			typeof(OurMallGame.Services.StandardCloudBackupManager).GetField("_latestDataAsked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Root = Scene.Create().gameObject;
 			// The game starts from GameController when the scene starts; a test lets it with StartGame.
 			Root.GetComponent<GameController>().enabled = false;

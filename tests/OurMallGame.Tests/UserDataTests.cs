@@ -535,6 +535,7 @@ namespace OurMallGame.Tests
 				Until(() => EvdaFen.GameTime.IsStartGameServerTimeReady);
 				// At level 3 six items qualify: four are drawn, the two left are dated today.
 				data.UserData.UserLevel = 3;
+				UserConfigService.Instance.SetArrayList(UserConfigKey.LastSaleItemList, new System.Collections.ArrayList());
 				data.RandomDailyNewItemIfNoItemToday = true;
 				data.DailySpecialItems = null;
 				var specials = data.DailySpecialItems.Values.ToList();
