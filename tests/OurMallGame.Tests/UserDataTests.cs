@@ -374,7 +374,8 @@ namespace OurMallGame.Tests
 				data.RefillMysteryPicks(true);
 				bool weekend = today.DayOfWeek == DayOfWeek.Saturday || today.DayOfWeek == DayOfWeek.Sunday;
 				Assert.Equal(weekend ? 5 : 3, data.UserData.MysteryBoxPick);
-				Assert.InRange((data.UserData.NextMysteryBoxDate - today).TotalHours, 3.9, 4.1);
+				var now = today.AddSeconds(EvdaFen.GameTime.TimeSinceReturn);
+				Assert.InRange((data.UserData.NextMysteryBoxDate - now).TotalHours, 3.99, 4.01);
 
 				Assert.Equal(1, data.GetTicketFromCleanup());
 				Assert.Equal(0, data.GetTicketFromCleanup());
