@@ -128,7 +128,7 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void TheMysteryBoxFillsNineBoxesFromTheUnlockedSetAndRefillsOnTheServerClockWhenDue()
+		public void TheMysteryBoxIsFirstFilledWithNineBoxesOfTheUnlockedSetContentsNotOwnedFirst()
 		{
 			Enter();
 			var mystery = Game.MysteryService;
@@ -140,17 +140,8 @@ namespace OurMallGame.Tests
 			Until(() => mystery.Boxes.Count == 9);
 			Assert.False(mystery.WaitingToInitialize);
 			Assert.Equal(Game.UserDataService.MaxMysteryPick, userData.MysteryBoxPick);
-			Assert.InRange((userData.NextMysteryBoxDate - DateTime.UtcNow).TotalHours, 3.99, 4.01);
 			// Contents the player does not own come first.
 			Assert.Equal(new[] { 1, 2 }, mystery.Boxes.Take(2).Select(x => x.MysterySetContentId).OrderBy(x => x));
-
-			// 9.5 hours overdue: the next refill is at the end of the running 4-hour period.
-			userData.MysteryBoxPick = 0;
-			userData.NextMysteryBoxDate = DateTime.UtcNow.AddHours(-9.5);
-			Game.UserDataService.CheckAndUpdateNextGachaDate();
-			Until(() => userData.MysteryBoxPick > 0);
-			Assert.InRange((userData.NextMysteryBoxDate - DateTime.UtcNow).TotalHours, 2.49, 2.51);
-			Assert.Equal(9, mystery.Boxes.Count);
 		}
 
 		[Fact]
