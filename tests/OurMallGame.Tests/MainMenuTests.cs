@@ -135,8 +135,9 @@ namespace OurMallGame.Tests
 			Assert.Equal(2, Shown<LevelUpPanelViewModel>().LevelConfig.UserLevel);
 			Assert.Equal("30/250", Menu.XpBarLabelText);
 			Shown<LevelUpPanelViewModel>().CloseCommand.Execute(null);
-			// Reaching level 1 is the first quest's task: its reward comes next.
+			// Reaching level 1 is the first quest's task: its reward comes next, then the deal it starts.
 			Shown<QuestRewardViewModel>().CloseCommand.Execute(null);
+			Shown<SpecialDealViewModel>().CloseCommand.Execute(null);
 			Assert.Equal(MainState.Normal, Menu.CurrentState);
 		}
 

@@ -69,10 +69,15 @@ namespace OurMallGame.Tests
 		public void ADealStartsWithItsRewardedQuestIsKeptOverARelaunchAndEndsWithItsCountdown()
 		{
 			Enter();
-			var quest = Game.QuestService.GetQuest(1).UserQuest;
-			quest.State = OmgQuest.StateRewarded;
-			quest.Save();
-			Game.SpecialDealService.OnQuestComplete(1);
+			Assert.True(Game.QuestService.GetQuest(1).IsFinished());
+			int coins = User.UserCoin + Game.QuestService.FinishedQuests.Sum(x => x.Quest.RewardCoin);
+			Game.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.QuestReward);
+			StateService.Instance.GoToPopupState();
+			Assert.NotNull(Shown<QuestRewardViewModel>());
+			Assert.True(Game.QuestService.GetQuest(1).IsRewarded());
+			Assert.Equal(coins, User.UserCoin);
+			Assert.False(Game.QuestService.HaveFinishedQuest);
+			Assert.Contains(2, Game.QuestService.AvailQuestIdList);
 			var deal = Game.SpecialDealService.ActiveDeals.Single();
 			Assert.Equal(1, deal.SpecialDealId);
 			Assert.InRange((deal.UserSpecialDeal.StopDateTime - DateTime.UtcNow).TotalHours, 23.9, 24);

@@ -445,6 +445,35 @@ namespace OurMallGame.Services
 
         #endregion
 
+        #region Rewards
+
+        /// <summary>
+        /// Collects a finished quest's reward: its coins, gems and XP (the XP raised by the VIP
+        /// bonus), then the deals tied to it and the quests that follow it.
+        /// </summary>
+        public void RewardQuest(OmgQuest quest)
+        {
+            quest.UserQuest.State = OmgQuest.StateRewarded;
+            quest.UserQuest.Save();
+
+            if (quest.Quest.RewardCoin > 0)
+                _userDataService.EarnCoin(quest.Quest.RewardCoin, TransactionPlace.NONE);
+            if (quest.Quest.RewardGem > 0)
+                _userDataService.EarnGem(quest.Quest.RewardGem, TransactionPlace.NONE);
+            if (quest.Quest.RewardXp > 0)
+                _userDataService.EarnXp(_userDataService.getVipQuestXP(_userDataService.UserData.UserVIP_Level, quest.Quest.RewardXp));
+
+            Debug.Log(string.Format("Quest {0} rewarded", quest.Quest.QuestId));
+
+            if (GameController.Instance.SpecialDealService != null)
+                GameController.Instance.SpecialDealService.OnQuestComplete(quest.Quest.QuestId);
+
+            GiveUnlockedQuests(true);
+            RefreshNewQuestIndicator();
+        }
+
+        #endregion
+
         private OmgQuest Build(Quest quest, UserQuest userQuest)
         {
             IList<Task> tasks = TasksOf(quest.QuestId);
