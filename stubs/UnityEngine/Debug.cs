@@ -41,11 +41,6 @@ namespace UnityEngine
 			Log(string.Format(format, args));
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			LogWarning(string.Format(format, args));
-		}
-
 		public static void LogErrorFormat(string format, params object[] args)
 		{
 			LogError(string.Format(format, args));

@@ -130,11 +130,6 @@ namespace UnityEngine
 			return FindGameObjectsWithTag(tag).FirstOrDefault();
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			lock (All)

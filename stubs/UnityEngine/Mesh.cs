@@ -15,10 +15,5 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; }
 		public int[] triangles { get; set; }
 		public Vector2[] uv { get; set; }
-
-		public int vertexCount
-		{
-			get { return vertices.Length; }
-		}
 	}
 }

@@ -55,11 +55,6 @@ namespace UnityEngine
 			SendMessageTo(methodName);
 		}
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		/// <summary>Calls the named message method if the script declares one; returns its result.</summary>
 		internal object SendMessageTo(string methodName, params object[] args)
 		{

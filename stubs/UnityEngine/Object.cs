@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		private static int nextInstanceId = 1;
@@ -20,13 +18,6 @@ namespace UnityEngine
 		{
 			get { return _name; }
 			set { _name = value; }
-		}
-
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return instanceId;
 		}
 
 		public static void Destroy(Object obj, float t = 0f)

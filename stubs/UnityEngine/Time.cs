@@ -11,13 +11,11 @@ namespace UnityEngine
 
 		public static float timeScale = 1f;
 		public static float maximumDeltaTime = 1f / 3f;
-		public static float fixedDeltaTime = 0.02f;
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 
 		public static float realtimeSinceStartup

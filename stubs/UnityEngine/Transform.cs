@@ -55,19 +55,6 @@ namespace UnityEngine
 			return Children[index];
 		}
 
-		public int GetSiblingIndex()
-		{
-			return _parent == null ? 0 : _parent.Children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent == null)
-				return;
-			_parent.Children.Remove(this);
-			_parent.Children.Insert(Mathf.Clamp(index, 0, _parent.Children.Count), this);
-		}
-
 		/// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
 		public Transform Find(string path)
 		{
@@ -79,14 +66,6 @@ namespace UnityEngine
 					return null;
 			}
 			return current;
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for (var t = this; t != null; t = t._parent)
-				if (t == other)
-					return true;
-			return false;
 		}
 
 		public Vector3 position
