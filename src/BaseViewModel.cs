@@ -77,7 +77,7 @@ public class BaseViewModel : MvxViewModel, IDisposable
 		Close(this);
 	}
 
-	protected new bool ShowViewModel<T>(object param = null, IMvxBundle bundle = null, Action<object> onClose = null) where T : IMvxViewModel
+	protected bool ShowViewModel<T>(object param = null, IMvxBundle bundle = null, Action<object> onClose = null) where T : IMvxViewModel
 	{
 		return ViewDispatcher.ShowViewModel(new MvxViewModelRequest(typeof(T), param, bundle) { OnClosed = onClose });
 	}

@@ -41,12 +41,6 @@ public class DevManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>The titles of the registered panels.</summary>
-	public IList<string> PanelTitles
-	{
-		get { return _panels.ConvertAll(x => x.Attribute.Title); }
-	}
-
 	void OnGUI()
 	{
 		if (!visible)

@@ -69,20 +69,6 @@ public class FilterViewModel : BaseViewModel
 		}
 	}
 
-	private ICommand _ToggleFeatureTagCommand;
-	public ICommand ToggleFeatureTagCommand
-	{
-		get
-		{
-			return _ToggleFeatureTagCommand ?? (_ToggleFeatureTagCommand = new MvxCommand<int>(id =>
-			{
-				if (!Filter.FeatureTagIds.Remove(id))
-					Filter.FeatureTagIds.Add(id);
-				RaisePropertyChanged(() => Filter);
-			}));
-		}
-	}
-
 	private ICommand _ApplyCommand;
 	public ICommand ApplyCommand
 	{

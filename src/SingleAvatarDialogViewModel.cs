@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Windows.Input;
-using Cirrious.MvvmCross.ViewModels;
 using OurMallGame.Models.DB;
 
 /// <summary>
-/// A character's dialog: the slides of a slideshow, one at a time; going past the last closes it.
+/// A character's dialog: the slides of a slideshow, shown from the first.
 /// With AutoSwitchStatusBar the status bar is hidden while the dialog shows.
 /// </summary>
 public class SingleAvatarDialogViewModel : BaseViewModel
@@ -43,21 +41,6 @@ public class SingleAvatarDialogViewModel : BaseViewModel
 		SlideIndex = 0;
 		if (parameters.AutoSwitchStatusBar)
 			GameController.Instance.StatusBarViewModel.SetStatus(StatusBarViewModel.StatusBarType.None);
-	}
-
-	private ICommand _NextCommand;
-	public ICommand NextCommand
-	{
-		get
-		{
-			return _NextCommand ?? (_NextCommand = new MvxCommand(() =>
-			{
-				if (SlideIndex + 1 < Slides.Count)
-					SlideIndex++;
-				else
-					DoClose();
-			}));
-		}
 	}
 
 	protected override bool DoClose()

@@ -16,16 +16,6 @@ namespace Cirrious.CrossCore
 			Container.RegisterSingleton<TInterface>(service);
 		}
 
-		public static void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class
-		{
-			Container.RegisterSingleton<TInterface>(constructor);
-		}
-
-		public static void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
-		{
-			Container.RegisterType(typeof(TInterface), typeof(TType));
-		}
-
 		public static T Resolve<T>() where T : class
 		{
 			return (T)Container.Resolve(typeof(T));
@@ -42,11 +32,6 @@ namespace Cirrious.CrossCore
 		public static bool CanResolve<T>() where T : class
 		{
 			return Container.CanResolve(typeof(T));
-		}
-
-		public static T IocConstruct<T>() where T : class
-		{
-			return (T)Container.IoCConstruct(typeof(T));
 		}
 
 		public static object IocConstruct(Type type)

@@ -4,14 +4,7 @@ using System.Windows.Input;
 
 namespace Cirrious.MvvmCross.ViewModels
 {
-	public interface IMvxCommand : ICommand
-	{
-		void RaiseCanExecuteChanged();
-		void Execute();
-		bool CanExecute();
-	}
-
-	public class MvxCommand : IMvxCommand
+	public class MvxCommand : ICommand
 	{
 		private readonly Action _execute;
 		private readonly Func<bool> _canExecute;
@@ -22,7 +15,7 @@ namespace Cirrious.MvvmCross.ViewModels
 			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		public event EventHandler CanExecuteChanged { add { } remove { } }
 
 		public bool CanExecute()
 		{
@@ -44,16 +37,9 @@ namespace Cirrious.MvvmCross.ViewModels
 		{
 			Execute();
 		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
-		}
 	}
 
-	public class MvxCommand<T> : IMvxCommand
+	public class MvxCommand<T> : ICommand
 	{
 		private readonly Action<T> _execute;
 		private readonly Func<T, bool> _canExecute;
@@ -64,34 +50,17 @@ namespace Cirrious.MvvmCross.ViewModels
 			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
-
-		public bool CanExecute()
-		{
-			return CanExecute(null);
-		}
+		public event EventHandler CanExecuteChanged { add { } remove { } }
 
 		public bool CanExecute(object parameter)
 		{
 			return _canExecute == null || _canExecute((T)Convert(parameter));
 		}
 
-		public void Execute()
-		{
-			Execute(null);
-		}
-
 		public void Execute(object parameter)
 		{
 			if (CanExecute(parameter))
 				_execute((T)Convert(parameter));
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
 		}
 
 		/// <summary>A missing parameter becomes the type's default; a value of another type is converted to T.</summary>

@@ -39,7 +39,6 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 	public interface IMvxMessenger
 	{
 		MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
-		void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
 		void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
 	}
 
@@ -68,11 +67,6 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 			lock (_lock)
 				_subscriptions.Add(subscription);
 			return new MvxSubscriptionToken(subscription.Id, () => Unsubscribe(subscription.Id));
-		}
-
-		public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage
-		{
-			Unsubscribe(subscriptionToken.Id);
 		}
 
 		private void Unsubscribe(Guid id)

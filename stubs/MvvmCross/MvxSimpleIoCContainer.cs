@@ -1,5 +1,5 @@
-// Stand-in for MvvmCross 3's IoC container (Cirrious.CrossCore.IoC): singletons, lazy singletons,
-// types made on each resolve, and constructor injection from what is registered.
+// Stand-in for MvvmCross 3's IoC container (Cirrious.CrossCore.IoC): singletons and constructor
+// injection from what is registered.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,31 +26,6 @@ namespace Cirrious.CrossCore.IoC
 		{
 			lock (_lock)
 				_resolvers[typeof(TInterface)] = () => service;
-		}
-
-		public void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class
-		{
-			var made = false;
-			TInterface instance = null;
-			lock (_lock)
-				_resolvers[typeof(TInterface)] = () =>
-				{
-					lock (constructor)
-					{
-						if (!made)
-						{
-							instance = constructor();
-							made = true;
-						}
-						return instance;
-					}
-				};
-		}
-
-		public void RegisterType(Type interfaceType, Type constructType)
-		{
-			lock (_lock)
-				_resolvers[interfaceType] = () => IoCConstruct(constructType);
 		}
 
 		public bool CanResolve(Type type)

@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross 3's view models (Cirrious.MvvmCross.ViewModels): IMvxViewModel,
-// MvxNavigatingObject (show by type, close) and MvxViewModel, over the view dispatcher.
+// MvxNavigatingObject (the view dispatcher, close) and MvxViewModel, over the view dispatcher.
 using System;
 using Cirrious.CrossCore;
 
@@ -29,11 +29,6 @@ namespace Cirrious.MvvmCross.ViewModels
 				}
 				return dispatcher;
 			}
-		}
-
-		protected bool ShowViewModel<TViewModel>(object parameterValuesObject = null, IMvxBundle presentationBundle = null) where TViewModel : IMvxViewModel
-		{
-			return ViewDispatcher.ShowViewModel(new MvxViewModelRequest(typeof(TViewModel), parameterValuesObject, presentationBundle));
 		}
 
 		protected bool Close(IMvxViewModel viewModel)

@@ -112,11 +112,6 @@ namespace Cirrious.CrossCore.WeakSubscription
 
 	public static class MvxWeakSubscriptionExtensionMethods
 	{
-		public static MvxNotifyPropertyChangedEventSubscription WeakSubscribe(this INotifyPropertyChanged source, EventHandler<PropertyChangedEventArgs> eventHandler)
-		{
-			return new MvxNotifyPropertyChangedEventSubscription(source, null, eventHandler);
-		}
-
 		/// <summary>Subscribes to the changes of the one property the expression names.</summary>
 		public static MvxNotifyPropertyChangedEventSubscription WeakSubscribe<T>(this INotifyPropertyChanged source, Expression<Func<T>> property, EventHandler<PropertyChangedEventArgs> eventHandler)
 		{

@@ -48,10 +48,5 @@ namespace PathologicalGames
 	public class PrefabPool
 	{
 		public Transform prefab;
-
-		public PrefabPool(Transform prefab)
-		{
-			this.prefab = prefab;
-		}
 	}
 }

@@ -4,9 +4,7 @@ namespace Prime31
 {
 	public enum GooglePurchaseState
 	{
-		Purchased,
-		Canceled,
-		Refunded
+		Purchased
 	}
 
 	public class GooglePurchase

@@ -55,7 +55,6 @@ namespace SQLite
 		ITableQuery<T> Where(Expression<Func<T, bool>> predExpr);
 		ITableQuery<T> OrderBy<U>(Expression<Func<T, U>> orderExpr);
 		int Count();
-		int Count(Expression<Func<T, bool>> predExpr);
 		T First();
 		T FirstOrDefault();
 		T FirstOrDefault(Expression<Func<T, bool>> predExpr);
@@ -63,31 +62,14 @@ namespace SQLite
 
 	public interface ISQLiteCommand
 	{
-		int ExecuteNonQuery();
 	}
 
 	public interface ITableMapping
 	{
-		string TableName { get; }
-		Type MappedType { get; }
 	}
 
 	/// <summary>A row that takes its column values by property name.</summary>
 	public interface IDataSetter
 	{
-		void SetInt(string columnName, int value);
-		void SetFloat(string columnName, float value);
-		void SetDouble(string columnName, double value);
-		void SetBool(string columnName, bool value);
-		void SetString(string columnName, string value);
-		void SetDateTime(string columnName, DateTime value);
-		void SetByte(string columnName, byte value);
-		void SetSByte(string columnName, sbyte value);
-		void SetInt16(string columnName, short value);
-		void SetUInt16(string columnName, ushort value);
-		void SetUInt32(string columnName, uint value);
-		void SetLong(string columnName, long value);
-		void SetDecimal(string columnName, decimal value);
-		void SetByteArray(string columnName, byte[] value);
 	}
 }

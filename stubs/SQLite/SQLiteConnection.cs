@@ -331,11 +331,6 @@ namespace SQLite
 			{
 				_command = command;
 			}
-
-			public int ExecuteNonQuery()
-			{
-				return _command.ExecuteNonQuery();
-			}
 		}
 
 		private sealed class Mapping : ITableMapping
@@ -346,9 +341,6 @@ namespace SQLite
 			{
 				Inner = inner;
 			}
-
-			public string TableName { get { return Inner.TableName; } }
-			public Type MappedType { get { return Inner.MappedType; } }
 		}
 	}
 }

@@ -38,11 +38,6 @@ namespace SQLite
 			return _query.Count();
 		}
 
-		public int Count(Expression<Func<T, bool>> predExpr)
-		{
-			return _query.Count(predExpr);
-		}
-
 		public T First()
 		{
 			return _query.First();

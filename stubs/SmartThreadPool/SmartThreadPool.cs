@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace Amib.Threading
 {
-	public enum WorkItemPriority { Lowest, BelowNormal, Normal, AboveNormal, Highest }
+	public enum WorkItemPriority { Lowest, Normal, AboveNormal, Highest }
 
 	public delegate void WorkItemsGroupIdleHandler(IWorkItemsGroup workItemsGroup);
 
@@ -38,24 +38,17 @@ namespace Amib.Threading
 
 	public interface IWorkItemResult<TResult>
 	{
-		bool IsCompleted { get; }
-		bool IsCanceled { get; }
-		bool Cancel();
-		TResult GetResult();
 	}
 
 	public interface IWorkItemsGroup
 	{
 		event WorkItemsGroupIdleHandler OnIdle;
 		IWorkItemResult QueueWorkItem(Action action);
-		IWorkItemResult QueueWorkItem(Action action, WorkItemPriority priority);
 		IWorkItemResult<TResult> QueueWorkItem<TResult>(Func<TResult> func);
-		IWorkItemResult<TResult> QueueWorkItem<TResult>(Func<TResult> func, WorkItemPriority priority);
 		void Start();
 		void Cancel();
 		void Cancel(bool abortExecution);
 		void WaitForIdle();
-		bool WaitForIdle(int millisecondsTimeout);
 	}
 
 	public class WorkItemCancelException : Exception
@@ -185,19 +178,6 @@ namespace Amib.Threading
 		internal WorkItemResult(WorkItem item)
 		{
 			this.item = item;
-		}
-
-		public bool IsCompleted { get { return item.IsCompleted; } }
-		public bool IsCanceled { get { return item.IsCanceled; } }
-
-		public bool Cancel()
-		{
-			return item.Cancel();
-		}
-
-		public TResult GetResult()
-		{
-			return (TResult)item.GetResult();
 		}
 	}
 
@@ -437,11 +417,6 @@ namespace Amib.Threading
 		public IWorkItemsGroup CreateWorkItemsGroup(int concurrency, WIGStartInfo startInfo)
 		{
 			return new WorkItemsGroup(this, concurrency, startInfo);
-		}
-
-		public void Shutdown()
-		{
-			Shutdown(true, 0);
 		}
 
 		/// <summary>Drops what is queued, tells running items they are cancelled and waits for them

@@ -6,11 +6,11 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-		Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8,
+		Android = 11, LinuxPlayer = 13, LinuxEditor = 16
 	}
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Application
 	{

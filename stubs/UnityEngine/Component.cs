@@ -14,35 +14,9 @@ namespace UnityEngine
 			set { if (gameObject != null) gameObject.name = value; else base.name = value; }
 		}
 
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
-		public bool CompareTag(string value)
-		{
-			return gameObject.CompareTag(value);
-		}
-
 		public T GetComponent<T>()
 		{
 			return gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return gameObject.GetComponents<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return gameObject.GetComponentInChildren<T>(includeInactive);
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)

@@ -31,11 +31,6 @@ namespace UnityEngine
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		}
 
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			Log(string.Format(format, args));

@@ -37,7 +37,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get; private set; }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; }
 		public int layer { get; set; }
 		public bool activeSelf { get { return _activeSelf; } }
@@ -55,11 +54,6 @@ namespace UnityEngine
 			_activeSelf = value;
 			if (was != activeInHierarchy)
 				PlayerLoop.ActiveChanged(this, activeInHierarchy);
-		}
-
-		public bool CompareTag(string value)
-		{
-			return tag == value;
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -89,16 +83,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			return Components.FirstOrDefault(type.IsInstanceOfType);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return Components.OfType<T>().ToArray();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)

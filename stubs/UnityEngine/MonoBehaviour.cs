@@ -23,36 +23,9 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)SendMessageTo(methodName));
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.Stop();
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			PlayerLoop.StopCoroutines(this, routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			PlayerLoop.StopCoroutines(this, null);
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(InvokeLater(methodName, time));
-		}
-
-		private IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			SendMessageTo(methodName);
 		}
 
 		/// <summary>Calls the named message method if the script declares one; returns its result.</summary>

@@ -21,11 +21,6 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public Transform root
-		{
-			get { return _parent == null ? this : _parent.root; }
-		}
-
 		public int childCount
 		{
 			get { return Children.Count; }

@@ -9,8 +9,6 @@ namespace EvdaFen.IO
 	{
 		ApplicationPreferences ApplicationPreferences { get; }
 
-		void OpenOrCreate(string path);
-
 		void Close();
 
 		void Save();

@@ -25,8 +25,6 @@ namespace EvdaFen.Services
 
 		void Purchase(String sku);
 
-		void Consume(String[] orderIds, params String[] skus);
-
 		void ReStorePurchase();
 
 		bool Inited { get; }

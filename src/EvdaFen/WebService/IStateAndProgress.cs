@@ -2,7 +2,7 @@ namespace EvdaFen.WebService
 {
 	/// <summary>
 	/// What the launch screen and the download callbacks read of a stage or a download: its state,
-	/// progress from 0 to 1, and once it failed, why and how much space it needs.
+	/// progress from 0 to 1, and once it failed, why.
 	/// </summary>
 	public interface IStateAndProgress
 	{
@@ -13,8 +13,5 @@ namespace EvdaFen.WebService
 		BundleErrorType ErrorType { get; }
 
 		string GetErrorMessage();
-
-		/// <summary>Bytes of free space the stage or download still needs.</summary>
-		long GetDiskSpaceRequired();
 	}
 }

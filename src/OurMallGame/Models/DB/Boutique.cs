@@ -1,4 +1,3 @@
-using System;
 using EvdaFen.Data;
 using SQLite;
 
@@ -10,97 +9,6 @@ namespace OurMallGame.Models.DB
 	[Table("boutique")]
 	public class Boutique : IDataAccessObject, IDataSetter
 	{
-		public virtual void SetInt(string columnName, int value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "BoutiqueId":
-					this.BoutiqueId = value;
-					break;
-				case "UnlockLevel":
-					this.UnlockLevel = value;
-					break;
-				case "StartingCapacity":
-					this.StartingCapacity = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetFloat(string columnName, float value)
-		{
-		}
-
-		public virtual void SetDouble(string columnName, double value)
-		{
-		}
-
-		public virtual void SetBool(string columnName, bool value)
-		{
-		}
-
-		public virtual void SetString(string columnName, string value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "DisplayName":
-					this.DisplayName = value;
-					break;
-				case "BoutiqueNameShort":
-					this.BoutiqueNameShort = value;
-					break;
-				case "DressupScreen":
-					this.DressupScreen = value;
-					break;
-				case "DefaultFloorTileIdGrid":
-					this.DefaultFloorTileIdGrid = value;
-					break;
-				case "DefaultWallpaperIdGrid":
-					this.DefaultWallpaperIdGrid = value;
-					break;
-				case "FloorTilePrefab":
-					this.FloorTilePrefab = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetDateTime(string columnName, System.DateTime value)
-		{
-		}
-
-		public virtual void SetByte(string columnName, byte value)
-		{
-		}
-
-		public virtual void SetSByte(string columnName, sbyte value)
-		{
-		}
-
-		public virtual void SetInt16(string columnName, Int16 value)
-		{
-		}
-
-		public virtual void SetUInt16(string columnName, UInt16 value)
-		{
-		}
-
-		public virtual void SetUInt32(string columnName, UInt32 value)
-		{
-		}
-
-		public virtual void SetLong(string columnName, Int64 value)
-		{
-		}
-
-		public virtual void SetDecimal(string columnName, decimal value)
-		{
-		}
-
-		public virtual void SetByteArray(string columnName, byte[] value)
-		{
-		}
-
 		[PrimaryKey]
 		[Column("boutique_id")]
 		public int BoutiqueId { get; set; }

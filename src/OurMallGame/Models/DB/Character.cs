@@ -1,4 +1,3 @@
-using System;
 using EvdaFen.Data;
 using SQLite;
 
@@ -11,101 +10,6 @@ namespace OurMallGame.Models.DB
 	[Table("character")]
 	public class Character : IDataAccessObject, IDataSetter
 	{
-		public virtual void SetInt(string columnName, int value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "CharacterId":
-					this.CharacterId = value;
-					break;
-				case "SpawnLevel":
-					this.SpawnLevel = value;
-					break;
-				case "UnlockLevel":
-					this.UnlockLevel = value;
-					break;
-				case "BoutiqueId":
-					this.BoutiqueId = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetFloat(string columnName, float value)
-		{
-		}
-
-		public virtual void SetDouble(string columnName, double value)
-		{
-		}
-
-		public virtual void SetBool(string columnName, bool value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "StartDeactivated":
-					this.StartDeactivated = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetString(string columnName, string value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "Name":
-					this.Name = value;
-					break;
-				case "DisplayName":
-					this.DisplayName = value;
-					break;
-				case "CharacterType":
-					this.CharacterType = value;
-					break;
-				case "CharacterThumbnail":
-					this.CharacterThumbnail = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetDateTime(string columnName, System.DateTime value)
-		{
-		}
-
-		public virtual void SetByte(string columnName, byte value)
-		{
-		}
-
-		public virtual void SetSByte(string columnName, sbyte value)
-		{
-		}
-
-		public virtual void SetInt16(string columnName, Int16 value)
-		{
-		}
-
-		public virtual void SetUInt16(string columnName, UInt16 value)
-		{
-		}
-
-		public virtual void SetUInt32(string columnName, UInt32 value)
-		{
-		}
-
-		public virtual void SetLong(string columnName, Int64 value)
-		{
-		}
-
-		public virtual void SetDecimal(string columnName, decimal value)
-		{
-		}
-
-		public virtual void SetByteArray(string columnName, byte[] value)
-		{
-		}
-
 		[PrimaryKey]
 		[Column("character_id")]
 		public int CharacterId { get; set; }

@@ -1,4 +1,3 @@
-using System;
 using EvdaFen.Data;
 using SQLite;
 
@@ -10,76 +9,6 @@ namespace OurMallGame.Models.DB
 	[Table("quest_event")]
 	public class QuestEvent : IDataAccessObject, IDataSetter
 	{
-		public virtual void SetInt(string columnName, int value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "QuestEventId":
-					this.QuestEventId = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetFloat(string columnName, float value)
-		{
-		}
-
-		public virtual void SetDouble(string columnName, double value)
-		{
-		}
-
-		public virtual void SetBool(string columnName, bool value)
-		{
-		}
-
-		public virtual void SetString(string columnName, string value)
-		{
-			if (columnName != null) {
-				switch (columnName) {
-				case "DisplayName":
-					this.DisplayName = value;
-					break;
-				}
-			}
-		}
-
-		public virtual void SetDateTime(string columnName, System.DateTime value)
-		{
-		}
-
-		public virtual void SetByte(string columnName, byte value)
-		{
-		}
-
-		public virtual void SetSByte(string columnName, sbyte value)
-		{
-		}
-
-		public virtual void SetInt16(string columnName, Int16 value)
-		{
-		}
-
-		public virtual void SetUInt16(string columnName, UInt16 value)
-		{
-		}
-
-		public virtual void SetUInt32(string columnName, UInt32 value)
-		{
-		}
-
-		public virtual void SetLong(string columnName, Int64 value)
-		{
-		}
-
-		public virtual void SetDecimal(string columnName, decimal value)
-		{
-		}
-
-		public virtual void SetByteArray(string columnName, byte[] value)
-		{
-		}
-
 		[PrimaryKey]
 		[Column("quest_event_id")]
 		public int QuestEventId { get; set; }
