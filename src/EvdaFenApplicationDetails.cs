@@ -40,6 +40,5 @@ public class EvdaFenApplicationDetails : ApplicationDetails
 				ApplicationDetails.CurrentDetails = new EvdaFenApplicationDetails(current.FolderName, current.ApplicationVersion);
 			return ApplicationDetails.CurrentDetails as EvdaFenApplicationDetails;
 		}
-		set { ApplicationDetails.CurrentDetails = value; }
 	}
 }

@@ -379,7 +379,6 @@ namespace Amib.Threading
 		public int Concurrency
 		{
 			get { return MaxThreads; }
-			set { MaxThreads = value; }
 		}
 
 		public int ActiveThreads

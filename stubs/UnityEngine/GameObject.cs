@@ -15,10 +15,6 @@ namespace UnityEngine
 		/// <summary>An asset loaded from a bundle (a prefab): never part of the running scene.</summary>
 		internal bool IsAsset;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;

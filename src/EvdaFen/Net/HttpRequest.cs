@@ -15,7 +15,7 @@ namespace EvdaFen.Net
 		}
 
 		/// <summary>Released builds load from the public servers; ACP is the studio's content server.</summary>
-		public static LoadLocation CurrentLoadLocation { get; set; } = LoadLocation.EvdaFenPublic;
+		public static LoadLocation CurrentLoadLocation { get; } = LoadLocation.EvdaFenPublic;
 
 		public static bool UnityIsInternetReachable
 		{

@@ -29,7 +29,7 @@ namespace EvdaFen.Services
 
 		bool Inited { get; }
 
-		bool Available { get; set; }
+		bool Available { get; }
 
 		List<IapProductInfo> IapInfoList { get; }
 

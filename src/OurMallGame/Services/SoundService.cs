@@ -28,7 +28,6 @@ namespace OurMallGame.Services
         public bool SoundEffectsOn
         {
             get { return PlayerPrefs.GetInt(SoundEffectsOnKey, 1) == 1; }
-            set { PlayerPrefs.SetInt(SoundEffectsOnKey, value ? 1 : 0); }
         }
 
         /// <summary>How many times the music was (re)started.</summary>
