@@ -1,6 +1,7 @@
 // The game's scene as the engine loads it: the GameController object and the scene objects its
-// fields point at (sound, the close-up, orthographic, snapshot and dialog cameras, the snow) and
-// the world overlay camera, as a scene file would hold them.
+// fields point at (sound, the avatar assets, the close-up, orthographic, snapshot and dialog
+// cameras, the snow), the avatar assets' spawn pools and the world overlay camera, as a scene file
+// would hold them.
 using OurMallGame.Services;
 using UnityEngine;
 
@@ -15,6 +16,9 @@ public static class Scene
 		var controller = root.AddComponent<GameController>();
 		root.AddComponent<MainThreadCaller>();
 		controller.SoundService = Add<SoundService>(root, "SoundService");
+		controller.AssetEfaService = Add<AssetEfaService>(root, "AssetEfaService");
+		foreach (string pool in new[] { "SpawnPool (Asset)", "SpawnPool (Asset Boutique)", "SpawnPool (Baked)", "SpawnPool (Baked CloseUp)" })
+			Add<PathologicalGames.SpawnPool>(root, pool);
 		controller.CloseUpCameraService = Add<CloseUpCameraService>(root, "CloseUpCamera", typeof(Camera));
 		controller.OrthographicCameraSetup = Add<OrthographicCameraSetup>(root, "OrthographicCamera", typeof(Camera));
 		controller.ScreenCapturer = Add<ScreenCapturer>(root, "SnapshotCamera", typeof(Camera));

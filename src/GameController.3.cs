@@ -49,6 +49,7 @@ public partial class GameController : MonoBehaviour
     // Scene objects
     public SoundService SoundService;
     public CloseUpCameraService CloseUpCameraService;
+    public AssetEfaService AssetEfaService;
     public OrthographicCameraSetup OrthographicCameraSetup;
     public ScreenCapturer ScreenCapturer;
     public OthographicScreenCapturer OthographicScreenCapturer;

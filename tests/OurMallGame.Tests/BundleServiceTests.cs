@@ -67,7 +67,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void NewBundleUpdateServiceDecidesWhatIsOutdated()
 		{
-			using (var server = ServerContent.Start(RunFolder))
+			using (var server = ServerContent.Start(RunFolder, false))
 			{
 				var storage = ServerContent.Storage(server);
 				var nbus = new NewBundleUpdateService(storage.SecureDocumentPath, storage.StreamingAssetsPath);

@@ -9,7 +9,7 @@ namespace OurMallGame.Tests
 		[Fact]
 		public void BundleInfoDbLooksUpByFileBundleNamesAndTags()
 		{
-			using (var server = ServerContent.Start(RunFolder))
+			using (var server = ServerContent.Start(RunFolder, false))
 			{
 				var db = BundleInfoDB.Instance;
 				db.SetupBundleInfoDb(Path.Combine(server.SiteFolder, GameServer.BundleInfoDbName));

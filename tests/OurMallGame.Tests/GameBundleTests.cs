@@ -27,6 +27,7 @@ namespace OurMallGame.Tests
 				+ "\"seasonal\": {\"tags\": \"seasonal\", \"types\": \"common\"}, \"contest-bg-1\": {\"tags\": \"contest-bg-1\", \"types\": \"common\"},"
 				+ "\"level-1\": {\"tags\": \"level-1\", \"types\": \"level\"}, \"level-5\": {\"tags\": \"level-5\", \"types\": \"level\"},"
 				+ "\"item-101\": {\"tags\": \"item-101\", \"types\": \"common\"}, \"extras\": {\"tags\": \"extras\", \"types\": \"common\"}}");
+			ServerContent.Avatars(content);
 			ServerContent.Write(content, "configuration.json", "{\"general_setting\": {\"FurnitureDownloadPath\": \"Furniture\"}}");
 			var server = GameServer.Start(content);
 			System.Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);

@@ -17,9 +17,13 @@ namespace EvdaFen.IO
 			return LoadAbsoluteAsStream(File.Exists(downloaded) ? downloaded : StoragePath.Instance.GetApplicationStreamingAssetsPath(path));
 		}
 
+		/// <summary>
+		/// Opens a file by its full path; null when there is none (not downloaded yet), which its
+		/// reader reports as a failed load.
+		/// </summary>
 		public Stream LoadAbsoluteAsStream(string path)
 		{
-			return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+			return File.Exists(path) ? new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read) : null;
 		}
 	}
 }

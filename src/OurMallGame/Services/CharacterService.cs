@@ -230,6 +230,7 @@ namespace OurMallGame.Services
         public void RemoveCharacter(OmgCharacter character)
         {
             CharacterList.Remove(character);
+            character.EquipmentController.DespawnModel();
             Object.Destroy(character.Model);
         }
 

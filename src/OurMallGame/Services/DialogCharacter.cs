@@ -23,9 +23,9 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// The body animation played when no pose is chosen.
+        /// The body animation played when no pose is chosen: the catalogue's "stand".
         /// </summary>
-        public const int IdleBodyAnimationAssetId = 1;
+        public const int IdleBodyAnimationAssetId = 30;
 
         private readonly UserDataService _userDataService;
 
@@ -117,6 +117,7 @@ namespace OurMallGame.Services
             FaceAnimationPath = faceAnimationPath;
             BodyAnimationPath = bodyAnimationPath;
             IsPlayingAction = false;
+            EquipmentController.PlayAnimations(faceAnimationPath, bodyAnimationPath);
         }
 
         public void DoAction(string faceAnimationPath, string bodyAnimationPath)
@@ -124,12 +125,15 @@ namespace OurMallGame.Services
             FaceAnimationPath = faceAnimationPath;
             BodyAnimationPath = bodyAnimationPath;
             IsPlayingAction = true;
+            EquipmentController.PlayAnimations(faceAnimationPath, bodyAnimationPath);
         }
 
         public void Destroy()
         {
-            if (CharacterComponent != null)
-                Object.Destroy(CharacterComponent.gameObject);
+            if (CharacterComponent == null)
+                return;
+            EquipmentController.DespawnModel();
+            Object.Destroy(CharacterComponent.gameObject);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using EvdaFen.Efa;
+using EvdaFen.Efa.Character;
 using OurMallGame.Models.DB;
 using UnityEngine;
 
@@ -8,16 +10,39 @@ namespace OurMallGame.Services
     /// <summary>
     /// What a character wears: one item per category. Equipping replaces the item of the same
     /// category; unequipping puts the character's default item of that category back. Reloading
-    /// a part rebuilds the model's item children ("Item_{id}") for the items of that part.
+    /// a part rebuilds the model's item children ("Item_{id}") for the items of that part. The
+    /// model is a rig of the body and head spawned by the scene's AssetEfaService, with the
+    /// items' assets bound to it and a legacy Animation playing its clips.
     /// </summary>
     public class EquipmentController
     {
         private readonly List<Item> _equipped = new List<Item>();
         private readonly GameObject _model;
+        private readonly CharacterComponent _rig;
+        private readonly List<AnimationClip> _clips = new List<AnimationClip>();
 
         public EquipmentController(GameObject model)
         {
             _model = model;
+            _rig = model.GetComponent<CharacterComponent>() ?? model.AddComponent<CharacterComponent>();
+            _rig.Animation = model.AddComponent<UnityEngine.Animation>();
+            _rig.Body = Assets.SpawnBody(OnMissingAsset);
+            _rig.Head = Assets.SpawnHead(OnMissingAsset);
+            _rig.Body.transform.SetParent(model.transform, false);
+            _rig.Head.transform.SetParent(model.transform, false);
+        }
+
+        private static AssetEfaService Assets
+        {
+            get { return GameController.Instance.AssetEfaService; }
+        }
+
+        /// <summary>
+        /// A package not downloaded yet: the character shows without that part.
+        /// </summary>
+        private static void OnMissingAsset(string assetId)
+        {
+            Debug.LogWarning("Asset not available yet: " + assetId);
         }
 
         /// <summary>
@@ -128,18 +153,82 @@ namespace OurMallGame.Services
             foreach (Transform child in _model.transform.Cast<Transform>().ToList())
             {
                 if (child.name.StartsWith("Item_") && !wanted.Contains(child.name) && (PartOfChild(child.name) & parts) != 0)
-                {
-                    child.SetParent(null);
-                    Object.Destroy(child.gameObject);
-                }
+                    Despawn(child);
             }
-            foreach (string name in wanted)
-            {
-                if (_model.transform.Find(name) == null)
-                    new GameObject(name).transform.SetParent(_model.transform, false);
-            }
+            foreach (Item item in _equipped.Where(x => wanted.Contains(ChildName(x)) && _model.transform.Find(ChildName(x)) == null))
+                Spawn(item);
             if (refreshMaterials)
                 RefreshMaterials(parts);
+        }
+
+        /// <summary>
+        /// An .efa item is spawned from its template and texture packages and bound to the rig
+        /// (left out while its package is missing); another item is a plain child.
+        /// </summary>
+        private void Spawn(Item item)
+        {
+            EfaRootComponent asset = null;
+            if (item.IsEfaAsset)
+            {
+                asset = Assets.SpawnAsset(item.TemplatePackageFileName, item.MaterialColorHdPvretc1PackageFileName, OnMissingAsset);
+                if (asset == null)
+                    return;
+                _rig.Apply(asset);
+            }
+            GameObject child = asset != null ? asset.gameObject : new GameObject(ChildName(item));
+            child.name = ChildName(item);
+            child.transform.SetParent(_model.transform, false);
+        }
+
+        private void Despawn(Transform child)
+        {
+            child.SetParent(null);
+            EfaRootComponent asset = child.GetComponent<EfaRootComponent>();
+            if (asset == null)
+            {
+                Object.Destroy(child.gameObject);
+                return;
+            }
+            _rig.Unapply(asset);
+            Assets.DespawnAsset(asset);
+        }
+
+        /// <summary>
+        /// Plays the clips of the face and body animations at the given paths (a null path plays
+        /// none) on the model's Animation, and gives back the clips they replace.
+        /// </summary>
+        public void PlayAnimations(string faceAnimationPath, string bodyAnimationPath)
+        {
+            List<AnimationClip> clips = new[] { faceAnimationPath, bodyAnimationPath }.Where(x => x != null)
+                .Select(x => Assets.GetAnimationClip(x, AnimLayers.All, false, OnMissingAsset)).Where(x => x != null).ToList();
+            ReleaseClips();
+            _rig.Animation.Stop();
+            foreach (AnimationClip clip in clips)
+            {
+                _rig.Animation.AddClip(clip, clip.name);
+                _rig.Animation[clip.name].enabled = true;
+            }
+            _clips.AddRange(clips);
+        }
+
+        private void ReleaseClips()
+        {
+            foreach (AnimationClip clip in _clips)
+                Assets.ReleaseAnimationClip(clip);
+            _clips.Clear();
+        }
+
+        /// <summary>
+        /// Gives the model's parts back as the character leaves: its items, body and head are
+        /// despawned and its clips released.
+        /// </summary>
+        public void DespawnModel()
+        {
+            foreach (Transform child in _model.transform.Cast<Transform>().Where(x => x.name.StartsWith("Item_")).ToList())
+                Despawn(child);
+            ReleaseClips();
+            Assets.DespawnAsset(_rig.Body);
+            Assets.DespawnAsset(_rig.Head);
         }
 
         public void RefreshMaterials(CosmeticPart parts)

@@ -29,6 +29,7 @@ namespace OurMallGame.Services
             Model = new GameObject(string.Format("Character_{0}_{1}", character.CharacterId, characterCount));
             Model.transform.SetParent(parent, false);
             EquipmentController = new EquipmentController(Model);
+            EquipmentController.PlayAnimations(null, AssetEfaService.GetAnimationPath(DialogCharacter.IdleBodyAnimationAssetId));
         }
 
         protected UserDataService UserDataService { get; private set; }
