@@ -7,6 +7,7 @@ public class SettingsViewModel : BaseViewModel
 	{
 		GameController.Instance.IsSettingPanelShowing = false;
 		GameController.Instance.CharacterService.ShowCharacters();
+		GameController.Instance.MainMenuViewModel.SlotPanel.IsShow = true;
 		return base.DoClose();
 	}
 }

@@ -195,6 +195,8 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		
 		// GameController Init -> MainMenuViewModel
 		ShowViewModel<MainMenuViewModel>();
+		// After the main menu's, so its pause saves before this closes the database (resume: start first).
+		Subscribe<PauseGameMessage>(PauseGame);
 		StatisticsService.LogEnterGame();
 		CloseLogger();
 		UserDataService.Instance.StopLog();
@@ -333,7 +335,6 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		{
 			BundleState = "Starting";
 			
-			Subscribe<PauseGameMessage>(PauseGame);
 			Subscribe<ResumeGameMessage>(ResumeGame);
 			
 			GameController.Instance.Init(UserDataService);

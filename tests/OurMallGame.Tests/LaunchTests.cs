@@ -170,22 +170,5 @@ namespace OurMallGame.Tests
 				Assert.Equal(1, LoggedCount("transfer_player_preferences"));
 			}
 		}
-
-		[Fact]
-		public void PausingTheGameClosesTheDatabaseAndResumingOpensIt()
-		{
-			using (ServerContent.Start(RunFolder))
-			{
-				StartGame();
-				Until(Program.MainMenuShown);
-			}
-			var database = Mvx.Resolve<DatabaseManager>();
-			PlayerLoop.Pause(true);
-			Assert.False(database.IsConnected);
-			Assert.Null(GameController.Instance.UserDataService.Connection);
-			PlayerLoop.Pause(false);
-			Assert.True(database.IsConnected);
-			Assert.NotNull(GameController.Instance.UserDataService.Connection);
-		}
 	}
 }

@@ -260,19 +260,37 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void APausedGameHoldsItsPopupsUntilItResumes()
+		public void APauseSavesTheGameTimeStopsTheTickAndClosesTheDatabaseAndAResumeGoesOn()
 		{
 			Enter();
+			Until(() => Game.UserDataService.GameTime > 1f);
 			PlayerLoop.Pause(true);
+			float gameTime = Game.UserDataService.GameTime;
 			Assert.True(Menu.IsPaused);
+			Assert.Null(Game.UserDataService.Connection);
+			using (var save = new SQLite.SQLiteConnection(StoragePath.Instance.GetSecureDocumentPath("user.db")))
+				Assert.Equal(gameTime, save.Table<UserData>().First().GameTime);
+			Frames(20);
+			Assert.Equal(gameTime, Game.UserDataService.GameTime);
 			Game.QueuePopupService.EnqueuePopupState(QueuePopupService.QueuePopupState.QuestPanelShow);
 			Menu.DoPopup();
 			Assert.Equal(1, Game.QueuePopupService.QueueCount);
 
 			PlayerLoop.Pause(false);
-			Assert.False(Menu.IsPaused);
+			Assert.NotNull(Game.UserDataService.Connection);
+			Until(() => Game.UserDataService.GameTime > gameTime);
 			StateService.Instance.GoToPopupState();
 			Assert.NotNull(Shown<QuestPanelViewModel>());
+		}
+
+		[Fact]
+		public void ClosingTheSettingsShowsTheSlotBarAgain()
+		{
+			Enter();
+			Menu.ShowSettingsCommand.Execute(null);
+			Assert.False(Menu.SlotPanel.IsShow);
+			Shown<SettingsViewModel>().CloseCommand.Execute(null);
+			Assert.True(Menu.SlotPanel.IsShow);
 		}
 
 		[Fact]
