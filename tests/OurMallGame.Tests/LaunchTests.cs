@@ -170,5 +170,24 @@ namespace OurMallGame.Tests
 				Assert.Equal(1, LoggedCount("transfer_player_preferences"));
 			}
 		}
+
+		[Fact]
+		public void ALaterLaunchDownloadsTheOneInitialFileTheServerChangedAndEntersTheGame()
+		{
+			using (ServerContent.Start(RunFolder))
+			{
+				StartGame();
+				Until(Program.MainMenuShown);
+			}
+			string content = Path.Combine(RunFolder, "server");
+			ServerContent.Write(content, "bundles/initial-1/Animations/run.txt", "sprint");
+			using (var server = GameServer.Start(content))
+			{
+				System.Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);
+				Relaunch();
+				Until(Program.MainMenuShown);
+				Assert.Equal("sprint", File.ReadAllText(StoragePath.Instance.GetStreamingAssetsPath("Animations/run.txt")));
+			}
+		}
 	}
 }

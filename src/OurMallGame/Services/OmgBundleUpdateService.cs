@@ -298,6 +298,7 @@ namespace OurMallGame.Services
                                 }
                                 else if (initialBundleFileNameList.Contains(fileName))
                                 {
+                                    initialBundleTotalCount++;
                                     needDownloadBundleInfoNames.Insert(0, fileName);
                                 }
                                 else
@@ -357,7 +358,7 @@ namespace OurMallGame.Services
                                 {
                                     lock (bundleFileInfoDictLock)
                                     {
-                                        if (initialBundleNameList.Contains(fileName))
+                                        if (initialBundleNameList.Contains(fileName) || initialBundleFileNameList.Contains(fileName))
                                         {
                                             downloadedInitialBundleCount++;
 
