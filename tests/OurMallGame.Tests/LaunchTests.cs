@@ -172,20 +172,22 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void PausingTheGameClosesTheDatabaseAndResumingOpensIt()
+		public void ALaterLaunchDownloadsTheOneInitialFileTheServerChangedAndEntersTheGame()
 		{
 			using (ServerContent.Start(RunFolder))
 			{
 				StartGame();
 				Until(Program.MainMenuShown);
 			}
-			var database = Mvx.Resolve<DatabaseManager>();
-			PlayerLoop.Pause(true);
-			Assert.False(database.IsConnected);
-			Assert.Null(GameController.Instance.UserDataService.Connection);
-			PlayerLoop.Pause(false);
-			Assert.True(database.IsConnected);
-			Assert.NotNull(GameController.Instance.UserDataService.Connection);
+			string content = Path.Combine(RunFolder, "server");
+			ServerContent.Write(content, "bundles/initial-1/Animations/run.txt", "sprint");
+			using (var server = GameServer.Start(content))
+			{
+				System.Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);
+				Relaunch();
+				Until(Program.MainMenuShown);
+				Assert.Equal("sprint", File.ReadAllText(StoragePath.Instance.GetStreamingAssetsPath("Animations/run.txt")));
+			}
 		}
 	}
 }
