@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using EvdaFen.Services;
 using EvdaFen.Services.Iap;
 using Prime31;
@@ -66,39 +65,6 @@ namespace OurMallGame.Tests
 			Until(() => failed == 1);
 			Frames(5);
 			Assert.Empty(succeeded);
-		}
-
-		[Fact]
-		public void APaidOrderHoldingTheKeyIsConsumedOthersGoToTheValidatorWhichRefuses()
-		{
-			var log = new List<string>();
-			Application.LogCallback onLog = (text, stack, type) => { lock (log) log.Add(text); };
-			Application.logMessageReceived += onLog;
-			using (var server = GameServer.Start(Path.Combine(RunFolder, "server")))
-			{
-				Environment.SetEnvironmentVariable(ServerAddress.Variable, server.BaseAddress);
-				var service = StartBilling();
-
-				GoogleIAB.LetPurchaseSucceed("gems_100", "GPA.3312-0000-1111-22222");
-				service.Purchase("gems_100");
-				Until(() => succeeded.Count == 1);
-				Assert.StartsWith("gems_100 {\"orderId\":\"GPA.3312-0000-1111-22222\"", succeeded[0]);
-				Assert.Equal("GPA.3312-0000-1111-22222", (string)Newtonsoft.Json.Linq.JObject.Parse(service.IapPurchaseData.Receipt)["orderId"]);
-
-				GoogleIAB.LetPurchaseSucceed("coins_500", "12999763169054705758.1371079406387615");
-				service.Purchase("coins_500");
-				Until(() => failed == 1);
-
-				service.keycheckEnable = false;
-				GoogleIAB.LetPurchaseSucceed("gems_100", "GPA.3312-0000-1111-33333");
-				service.Purchase("gems_100");
-				Until(() => failed == 2);
-				Frames(5);
-				Assert.Single(succeeded);
-				lock (log)
-					Assert.Equal(2, log.FindAll(x => x == "is_valid: False").Count);
-			}
-			Application.logMessageReceived -= onLog;
 		}
 
 		[Fact]

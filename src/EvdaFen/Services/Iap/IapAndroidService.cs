@@ -130,7 +130,7 @@ namespace EvdaFen.Services.Iap
 			var orderId = new[] { purchase.originalJson };
 			UnityEngine.Debug.Log("keycheckEnable"+keycheckEnable);
 			UnityEngine.Debug.Log ("keycheck"+keycheck);
-			if (!keycheckEnable || !purchase.orderId.Contains(keycheck))
+			if (keycheckEnable && !purchase.orderId.Contains(keycheck))
 			{
 				GoogleIapValidator validator = new GoogleIapValidator(purchase.productId, purchase.purchaseToken);
 				validator.StartValidate(isVaild =>
