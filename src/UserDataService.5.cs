@@ -540,6 +540,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
         }
 
         UpdateBoosterTimer();
+        GameController.Instance.SpecialDealService.CheckDealStatus();
 
     }
     #endregion

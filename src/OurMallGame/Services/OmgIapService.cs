@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using EvdaFen.CustomerService;
 using EvdaFen.Services.Iap;
 
@@ -6,18 +7,31 @@ namespace OurMallGame.Services
 {
 	/// <summary>
 	/// Delivers the game's purchases: a purchase of a deal's SKU unlocks the deal's contents and
-	/// earns its VIP points, and the player counts as paying. While the database is closed (the app
-	/// paused) a delivery waits in the user data's IAP queue, which runs when it reconnects.
+	/// earns its VIP points, the player counts as paying and the deal leaves the active ones. While
+	/// the database is closed (the app paused) a delivery waits in the user data's IAP queue, which
+	/// runs when it reconnects.
 	/// </summary>
 	public class OmgIapService
 	{
 		private UserDataService _userDataService;
 
-		/// <summary>Starts delivering the store's purchases into the user data.</summary>
+		/// <summary>
+		/// Starts delivering the store's purchases into the user data, and once starts billing (no
+		/// store licence key is held here) with the SKUs of the catalogue's deals.
+		/// </summary>
 		public void PrepareForIap(UserDataService userDataService)
 		{
 			if (_userDataService == null)
+			{
 				IapService.Instance.PurchaseSucceeded += OnPurchaseSucceeded;
+				var skus = userDataService.GetSpecialDeals().Select(x => x.Sku).ToArray();
+				IapService.Instance.PropertyChanged += (s, e) =>
+				{
+					if (e.PropertyName == "Inited" && IapService.Instance.Inited)
+						IapService.Instance.RegisterProducts(skus);
+				};
+				IapService.Instance.Init(string.Empty);
+			}
 			_userDataService = userDataService;
 		}
 
@@ -38,6 +52,7 @@ namespace OurMallGame.Services
 			_userDataService.UnlockSpecialDealContents(deal);
 			_userDataService.EarnVIP_Pt(deal.VipPoint);
 			CustomerService.Instance.RecordPurchase();
+			GameController.Instance.SpecialDealService.UpdateActiveDeals();
 		}
 	}
 }

@@ -205,6 +205,8 @@ namespace OurMallGame.Services
 
             omgSpecialDeal.UserSpecialDeal.StopDateTime = dt;
             omgSpecialDeal.UserSpecialDeal.Save();
+            if (_nextTimeup == DateTime.MinValue || dt < _nextTimeup)
+                _nextTimeup = dt;
 
             // New deals go to the front, so the most recently shown deal comes first in the list.
             ActiveDeals.Insert(0, omgSpecialDeal);
