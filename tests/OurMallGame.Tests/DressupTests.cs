@@ -162,6 +162,20 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
+		public void ThePreviewCharacterShowsTheItemPutOnAndHerOwnAgainWhenItIsTakenOff()
+		{
+			OpenStaff(3);
+			UnityEngine.Transform model = Game.CharacterService.DialogCharacters.Last().CharacterComponent.transform;
+			Cell("Silk Blouse").SelectProductCommand.Execute(null);
+			Assert.NotNull(model.Find("Item_103").GetComponent<EvdaFen.Efa.EfaRootComponent>());
+			Assert.Null(model.Find("Item_101"));
+			Settle();
+			Cell("Silk Blouse").SelectProductCommand.Execute(null);
+			Assert.NotNull(model.Find("Item_101").GetComponent<EvdaFen.Efa.EfaRootComponent>());
+			Assert.Null(model.Find("Item_103"));
+		}
+
+		[Fact]
 		public void LeavingSavesTheLookOnTheStaffInTheBoutique()
 		{
 			var d = OpenStaff(3);

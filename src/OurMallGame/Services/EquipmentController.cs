@@ -46,11 +46,6 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// The parts whose materials were last refreshed.
-        /// </summary>
-        public CosmeticPart LastRefreshedParts { get; private set; }
-
-        /// <summary>
         /// Ids of the worn items whose asset animations are playing.
         /// </summary>
         public List<int> PlayingAnimationItemIds { get; private set; }
@@ -231,9 +226,12 @@ namespace OurMallGame.Services
             Assets.DespawnAsset(_rig.Head);
         }
 
+        /// <summary>
+        /// Brings the model's item children of the given parts in line with what is worn.
+        /// </summary>
         public void RefreshMaterials(CosmeticPart parts)
         {
-            LastRefreshedParts = parts;
+            ReloadJsonItems(parts, false);
         }
 
         /// <summary>
