@@ -138,7 +138,8 @@ namespace OurMallGame.Services
         }
 
         /// <summary>
-        /// Rebuilds the model's item children of the given parts from the worn items.
+        /// Rebuilds the model's item children of the given parts from the worn items. A spawned
+        /// item carries its own materials, so refreshMaterials asks for nothing more.
         /// </summary>
         public void ReloadJsonItems(CosmeticPart parts, bool refreshMaterials)
         {
@@ -152,8 +153,6 @@ namespace OurMallGame.Services
             }
             foreach (Item item in _equipped.Where(x => wanted.Contains(ChildName(x)) && _model.transform.Find(ChildName(x)) == null))
                 Spawn(item);
-            if (refreshMaterials)
-                RefreshMaterials(parts);
         }
 
         /// <summary>
