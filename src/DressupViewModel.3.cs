@@ -473,7 +473,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 				if (itemInDB != null)
 				{
 					Category category = this.UserDataService.GetCategory(itemInDB.CategoryId);
-					if (category.CanDressup)
+					if (category.CanDressup && (DressupMode != DressupModeEnum.Mannequin || _whiteList.Contains(category)))
 					{
 						tempList2.Add(item);
 					}
@@ -569,8 +569,8 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 			}
 			else if (SelectedTab == DressupTabEnum.Accessory && DressupMode == DressupModeEnum.Mannequin)
 			{
-				// These branches union onto the current _dressupObjects instead of replacing it,
-				// so items from the previous list stay in.
+				// These branches start from an empty list and union in each whitelisted category.
+				_dressupObjects = new IDressupObject[0];
 				foreach (Category category in _whiteList)
 				{
 					_dressupObjects = _dressupObjects.Union(this.UserDataService.GetYouCustomizationListByCategory(category.CategoryId).ToArray<YouCustomization>()).ToArray();
@@ -578,6 +578,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 			}
 			else if (SelectedTab == DressupTabEnum.Fashion && DressupMode == DressupModeEnum.Mannequin)
 			{
+				_dressupObjects = new IDressupObject[0];
 				foreach (Category category in _whiteList)
 				{
 					_dressupObjects = _dressupObjects.Union(this.UserDataService.GetYouCustomizationListByCategory(category.CategoryId).ToArray<YouCustomization>()).ToArray();
