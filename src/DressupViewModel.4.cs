@@ -23,6 +23,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
         // The out flag picks the currency for the whole purchase; the item cost is read before any
         // daily sale price is applied.
         int cost = UserDataService.GetUnlockItemCost(dressupObject, out isGemItem);
+        int baseCost = cost;
         OurMallGame.Models.DB.Item item = UserDataService.GetItem(dressupObject.GetItemId());
 
         TransactionPlace place = tp;
@@ -44,11 +45,11 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
                 // away.
                 if (dressupObject.GetUnlockLevel() > UserDataService.UserData.UserLevel)
                 {
-                    _unlockOrBuy(dressupObject, item, cost, isGemItem, isFromPostUnlock, tempCallback);
+                    _unlockOrBuy(dressupObject, item, baseCost, isGemItem, isFromPostUnlock, tempCallback);
                 }
                 else
                 {
-                    _commitBuyGemLookItem(dressupObject, isGemItem, cost, item, tempCallback);
+                    _commitBuyGemLookItem(dressupObject, isGemItem, baseCost, item, tempCallback);
                 }
             }
             else

@@ -213,6 +213,30 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
+		public void ADailySpecialIsChargedItsSalePriceOnceAheadOfOrWithinItsLevel()
+		{
+			var d = OpenStaff();
+			var data = Game.UserDataService;
+			var blouse = data.GetProduct(3);
+			var hair = data.GetYouCustomizationByItemId(203);
+			Game.IsDailySpecialLocked = false;
+			data.DailySpecialItems = new Dictionary<int, IDressupObject> { { 103, blouse }, { 203, hair } };
+			// Two levels ahead the blouse costs 15 + 7 + 5 gems.
+			Cell("Silk Blouse").SelectProductCommand.Execute(null);
+			Cell("Silk Blouse").UnlockCommand.Execute(null);
+			Assert.Equal(20 - data.GetDailySpecialCost(blouse, 27), User.UserGem);
+			Shown<UnlockPopupViewModel>().CloseCommand.Execute(null);
+
+			// At its level the hair costs its 10 gems.
+			User.UserLevel = 4;
+			d.OnTabSelectedCommand.Execute((int)DressupViewModel.DressupTabEnum.Look);
+			Settle();
+			int gems = User.UserGem;
+			Cell("Wavy Hair").UnlockCommand.Execute(null);
+			Assert.Equal(gems - data.GetDailySpecialCost(hair, 10), User.UserGem);
+		}
+
+		[Fact]
 		public void ProductsAreDesignedWithCoinsOrGemsAndThenPutOn()
 		{
 			OpenStaff();
