@@ -206,9 +206,10 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 					else
 					{
                         // FirstOrDefault returns null when no "item" entry has a product, and
-                        // reading UnlockId then throws NullReferenceException.
-                        int dealItemId = UserDataService.GetSpecialDealContent(value).Where(x => x.UnlockType.Equals("item") && UserDataService.GetProductByItemId(x.UnlockId) != null).FirstOrDefault().UnlockId;
-                        Item item1 = UserDataService.GetItem(dealItemId);
+                        // then no item is looked up or selected.
+                        var dealContent = UserDataService.GetSpecialDealContent(value).Where(x => x.UnlockType.Equals("item") && UserDataService.GetProductByItemId(x.UnlockId) != null).FirstOrDefault();
+                        int dealItemId = dealContent != null ? dealContent.UnlockId : 0;
+                        Item item1 = dealContent != null ? UserDataService.GetItem(dealItemId) : null;
 						if (item1 != null)
                         {
                             Product product = GameController.Instance.UserDataService.GetProductByItemId(dealItemId);
