@@ -200,7 +200,7 @@ public static class ETC1Encoder
     }
 
     /// <summary>
-    /// Builds an ETC_RGB4 texture without mipmaps from the encoded data. Apply with
+    /// Builds an ETC_RGB4 texture with the source's mip levels from the encoded data. Apply with
     /// makeNoLongerReadable true drops the CPU copy.
     /// </summary>
     public static Texture2D Encode(Texture2D src)
@@ -245,9 +245,9 @@ public static class ETC1Encoder
         IntPtr dataPtr = dstHnd.AddrOfPinnedObject();
         ETC1EncoderWrapper.CopyCompressedData(compressor, dataPtr);
 
-        // The encoding covers all mip levels, but the texture is created without mipmaps. The raw
-        // data must match the size of that single level.
-        dst = new Texture2D(src.width, src.height, TextureFormat.ETC_RGB4, false);
+        // The encoding covers all mip levels, so the texture is created with mipmaps when the source
+        // has them. The raw data must match the size of those levels.
+        dst = new Texture2D(src.width, src.height, TextureFormat.ETC_RGB4, src.mipmapCount > 1);
         dst.LoadRawTextureData(encodedBytes);
         dst.Apply(false, true);
         dst.name = "ETC1Encoder Default";

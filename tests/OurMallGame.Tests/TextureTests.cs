@@ -185,7 +185,7 @@ namespace OurMallGame.Tests
 			Assert.Equal(56, ETC1Encoder.EncodeBytes(Readable(8, true)).Length);
 			var etc1 = ETC1Encoder.Encode(Readable(8, true));
 			Assert.Equal(TextureFormat.ETC_RGB4, etc1.format);
-			Assert.Equal(1, etc1.mipmapCount);
+			Assert.Equal(4, etc1.mipmapCount);
 
 			// 16x16 is 4x4 blocks; every other block of every other row stays.
 			byte[] half = ETC1Encoder.HalfScaleETC1(Enumerable.Range(0, 128).Select(i => (byte)(i / 8)).ToArray(), 16, 16);
