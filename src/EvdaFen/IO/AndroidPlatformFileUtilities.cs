@@ -130,15 +130,18 @@ namespace EvdaFen.IO
 			{
 				ZipFile zip = null;
 				
-				if (!apkThreadDictionary.ContainsKey(thread))
+				lock (apkThreadDictionary)
 				{
-					string apkpath = GetApplicationSourcePath();
-					zip = new ZipFile (apkpath);
-					apkThreadDictionary.Add(thread, zip);
-				}
-				else
-				{
-					zip = apkThreadDictionary[thread];
+					if (!apkThreadDictionary.ContainsKey(thread))
+					{
+						string apkpath = GetApplicationSourcePath();
+						zip = new ZipFile (apkpath);
+						apkThreadDictionary.Add(thread, zip);
+					}
+					else
+					{
+						zip = apkThreadDictionary[thread];
+					}
 				}
 				
 				if (File.Exists(dest)) {
