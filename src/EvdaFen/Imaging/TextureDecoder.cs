@@ -289,9 +289,9 @@ namespace EvdaFen.Imaging
 		[Conditional("COMPRESSED_STREAMS")]
 		protected void CompressRawData() {
 				Debug.Log("Compressing raw data");
-			// RawDataList.Length counts every element across both dimensions, so the array may
-			// have more slots than there are textures; only mip 0 of each row is compressed.
-			CompressedRawDataList = new byte[RawDataList.Length][];
+			// The first dimension of RawDataList counts the textures; only mip 0 of each row
+			// is compressed.
+			CompressedRawDataList = new byte[RawDataList.GetLength(0)][];
 				if (Width >= 512 || Height >= 512)
 				{
 					for (int i = 0; i < CompressedRawDataList.Length; i++)
