@@ -141,6 +141,9 @@ namespace EvdaFen.WebService
 			if(!IsActivated){ 
 				UnityEngine.Debug.Log("Download Eachfile called but not activated returning");
 				this.State = ProgressState.Idle;
+				this.ParallelBundleUpdateService.BundleFileDownloadProgressManager.GetOrCreate(bfi).State = ProgressState.Idle;
+				CurrentBundleFile = null;
+				IsDownloading = false;
 				return ; 
 			}
 			if(bfi == null){
@@ -271,12 +274,12 @@ namespace EvdaFen.WebService
 						
 					}
 					
-					// Inline extraction reports success here but does not call
-					// OnFileDownloadComplete, so CurrentBundleFile and IsDownloading keep their
-					// values on this path.
+					// Inline extraction reports success here and then frees this stream through
+					// OnFileDownloadComplete.
 					if (downloaded)
 					{
-						this.OnFileDownloadSuccess();
+						this.OnFileDownloadSuccess(bundleFile);
+						this.OnFileDownloadComplete();
 					}
 					
 					if (requeued)
