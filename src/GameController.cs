@@ -90,7 +90,6 @@ public partial class GameController : MonoBehaviour
                     }
                 });
 
-            MainMenuViewModel.ShowAlert(AlertFactory.CreateBundleDealItemLockedPopup(pose.Name, specialDeal.DealName));
             return true;
         }
 
@@ -163,7 +162,6 @@ public partial class GameController : MonoBehaviour
         {
             SpecialDeal specialDeal = UserDataService.GetSpecialDeal(specialDealContent.ContentDealId);
 
-            MainMenuViewModel.ShowAlert(AlertFactory.CreateBundleDealItemLockedPopup(expression.Name, specialDeal.DealName));
             MainMenuViewModel.ShowAlert(
                 AlertFactory.CreateBundleDealItemLockedPopup(expression.Name, specialDeal.DealName),
                 () =>

@@ -15,7 +15,8 @@ namespace OurMallGame.Tests
 
 		/// <summary>
 		/// The game entered; here item 106, in a deal, is also a reward of the second reward deal set,
-		/// and pose 2, the first collection's reward, is among its contents too.
+		/// pose 2, the first collection's reward, is among its contents too, and expression 2 comes
+		/// with the first deal.
 		/// </summary>
 		private GameServer EnterGame()
 		{
@@ -23,6 +24,7 @@ namespace OurMallGame.Tests
 			{
 				catalogue.Execute("INSERT INTO reward_deal_set_content (reward_deal_set_content_id, reward_deal_set_id, content_type_name, content_id, quantity) VALUES (9, 20, 'item', 106, 1)");
 				catalogue.Execute("INSERT INTO mystery_set_content (mystery_set_content_id, mystery_set_id, content_type_name, content_id) VALUES (9, 1, 'pose', 2)");
+				catalogue.Execute("INSERT INTO special_deal_content (special_deal_content_id, content_type, content_deal_id, special_deal_id, unlock_type, unlock_id, quantity) VALUES (9, 0, 1, 1, 'expression', 2, 1)");
 			}
 			var server = ServerContent.Start(RunFolder);
 			StartGame();
@@ -79,6 +81,10 @@ namespace OurMallGame.Tests
 				LastAlert().Cancel();
 				Assert.True(game.ShowPopupWhenWallpaperIsHidden(data.GetWallpaper(3)));
 				Assert.Equal("Blue Tiles is part of the Starry Night collection. See the collection?", LastAlert().Message);
+				LastAlert().Cancel();
+				// The expression comes with a deal, and one alert tells it.
+				Assert.True(game.ShowPopupWhenExpressionIsHidden(data.GetExpression(2)));
+				Assert.Single(((MvxUserInteraction)Mvx.Resolve<IMvxUserInteraction>()).OpenAlerts);
 				LastAlert().Cancel();
 
 				// The pose is the reward of a collection the player has not opened.
