@@ -611,7 +611,7 @@ public partial class MainMenuViewModel : BaseViewModel
                     OnLeaveMapState();
                     break;
                 case MainState.Profile:
-                    OnEnterMapState(param);
+                    OnLeaveMapState();
                     break;
                 case MainState.BoostSoldOut:
                     OnLeaverBoostSoldOutState();
