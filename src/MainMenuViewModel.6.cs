@@ -15,10 +15,6 @@ public partial class MainMenuViewModel : BaseViewModel
 	{
 		yield return new WaitForEndOfFrame();
 
-		// When the panel may not be shown, the server start time is reset to MinValue before any
-		// other check in this method runs.
-		if (!canShowPanel)
-			EvdaFen.GameTime.StartGameServerTime = DateTime.MinValue;
 		if(!GameController.Instance.IsMysteryLocked){
 			if (canShowPanel && !GameController.Instance.IsMysteryPanelShowing) {
 				if (EvdaFen.GameTime.IsStartGameServerTimeReady && UserDataService.UserData.MysteryBoxPick > 0) {

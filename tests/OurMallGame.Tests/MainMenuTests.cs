@@ -281,6 +281,16 @@ namespace OurMallGame.Tests
 			Until(() => Game.UserDataService.GameTime > gameTime);
 			StateService.Instance.GoToPopupState();
 			Assert.NotNull(Shown<QuestPanelViewModel>());
+
+			// A player with a mystery set unlocked comes back, and the server's time, which the daily
+			// specials and the mystery box go by, is still known.
+			Until(() => EvdaFen.GameTime.IsStartGameServerTimeReady);
+			User.UserLevel = 2;
+			Game.MysteryService.UpdateAvailableMysterySet(false);
+			PlayerLoop.Pause(true);
+			PlayerLoop.Pause(false);
+			Frames(2);
+			Assert.True(EvdaFen.GameTime.IsStartGameServerTimeReady);
 		}
 
 		[Fact]
