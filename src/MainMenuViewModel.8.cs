@@ -63,6 +63,7 @@ public partial class MainMenuViewModel : BaseViewModel {
   private void OnLeaveSnapshotBoutique() {
     CurrentBoutiqueSnapshotMode = BoutiqueSnapshotMode.Null;
     _currentBoutiqueSnapshotCallback = null;
+    GameController.Instance.CharacterService.ShowCharacters(true);
     GameController.Instance.FurnitureService.CanSelectFurniture = true;
     GameController.Instance.SetSnapCamera(false);
     SlotPanel.IsShow = _slotBarIsActive;

@@ -328,7 +328,7 @@ namespace OurMallGame.Tests
 			OpenAlert().Confirm();
 			Assert.Null(Menu.BoutiqueSnapshotTexture);
 			Assert.Equal(MainMenuViewModel.BoutiqueSnapshotMode.Null, Menu.CurrentBoutiqueSnapshotMode);
-			Assert.True(Menu.ShowMainMenuBar && Game.CanClickToClose);
+			Assert.True(Menu.ShowMainMenuBar && Game.CanClickToClose && Game.CharacterService.CanSelectCharacter);
 		}
 
 		private static ContestRequirement Requirement(string type, string label, int value)
