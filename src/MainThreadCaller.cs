@@ -16,8 +16,8 @@ public class MixedThreadClass
 // Call some work in "main thread" by polling in Update
 public class MainThreadCaller : MonoBehaviour {
 
-	private Queue<MixedThreadClass> TaskList;
-	private Queue<MixedThreadClass> RequeueList;
+	private Queue<MixedThreadClass> TaskList = new Queue<MixedThreadClass>();
+	private Queue<MixedThreadClass> RequeueList = new Queue<MixedThreadClass>();
 	private SmartThreadPool _MTCSTP;
 
 	public static MainThreadCaller Instance;
@@ -36,8 +36,13 @@ public class MainThreadCaller : MonoBehaviour {
 	void Start () 
 	{
 		Instance = this;
-		TaskList = new Queue<MixedThreadClass>();
-		RequeueList = new Queue<MixedThreadClass>();
+	}
+
+	private static MainThreadCaller GetInstance()
+	{
+		if(Instance == null)
+			Instance = FindObjectOfType<MainThreadCaller>();
+		return Instance;
 	}
 
 	void Update () 
@@ -74,7 +79,7 @@ public class MainThreadCaller : MonoBehaviour {
 			Result = wait,
 			Callback = Callback
 		};
-		Instance.TaskList.Enqueue(mtc);
+		GetInstance().TaskList.Enqueue(mtc);
 	}
 
 	/// <summary>
@@ -82,11 +87,11 @@ public class MainThreadCaller : MonoBehaviour {
 	/// </summary>
 	public static void EnqueueTask(Action ThreadWork, Action Callback)
 	{
-		IWorkItemResult wait = Instance.MTCSTP.QueueWorkItem(ThreadWork);
+		IWorkItemResult wait = GetInstance().MTCSTP.QueueWorkItem(ThreadWork);
 		MixedThreadClass mtc = new MixedThreadClass(){
 			Result = wait,
 			Callback = Callback
 		};
-		Instance.TaskList.Enqueue(mtc);
+		GetInstance().TaskList.Enqueue(mtc);
 	}
 }
