@@ -37,6 +37,7 @@ public class NewBundleUpdateService
     private Dictionary<string, bool> DownloadFolderCreated = new Dictionary<string, bool>();
 
     private System.Object DownloadFolderDictLock = new object();
+    private System.Object ExtractTasksLock = new object();
 
     private Dictionary<string, string> BundleHistoryDict = new Dictionary<string, string>();
     private object SaveHistoryLock = new object();
@@ -399,6 +400,8 @@ public class NewBundleUpdateService
     {
 
         // Once the pool is shutting down, nothing runs and callback is never invoked.
+        lock (ExtractTasksLock)
+        {
         if (ExtractStp.IsShuttingdown)
         {
             return;
@@ -499,6 +502,7 @@ public class NewBundleUpdateService
             }
 
         })));
+        }
 
     }
 
