@@ -288,7 +288,7 @@ using EvdaFen.Data;
 
             public int TotalGemGain
             {
-                get { return ShopperAssistGemGain; }
+                get { return AssetCleanUpGemGain + ShopperAssistGemGain; }
             }
 
             /// <summary>
