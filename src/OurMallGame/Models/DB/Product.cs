@@ -220,6 +220,7 @@ namespace OurMallGame.Models.DB
 			switch(columnName)
 			{
 				case "DailyLimitedDate" : DailyLimitedDate = value; break;
+				case "Expiry" : Expiry = value; break;
 				default: break;
 			}
 		}
