@@ -908,6 +908,10 @@ namespace OurMallGame.Services
                 // array through property overrides. Every spawn that reaches this line retains the
                 // texture once, and DespawnAsset releases it once.
                 Texture2D[] texture2D = GetTexture(textureEfaFileName, exceptionCallback, textureMipLevel, minTextureRes);
+                if (texture2D == null || texture2D.Length == 0)
+                {
+                    return assetComponent;
+                }
 
                 MaterialPropertyBlockSetter materialProperties = asset.GetComponent<MaterialPropertyBlockSetter>();
                 if (!materialProperties)
@@ -1216,7 +1220,23 @@ namespace OurMallGame.Services
 
         public bool IsReferenceCounted(Texture texture)
         {
-            return (null != texture) && _texturesReferenceCounter.ContainsKey(texture.name);
+            if (null == texture)
+            {
+                return false;
+            }
+            if (_texturesReferenceCounter.ContainsKey(texture.name))
+            {
+                return true;
+            }
+            string textureName = texture.name;
+            int nameLastIndex = textureName.LastIndexOf('_');
+            int resIndex = textureName.LastIndexOf(':');
+            int resolution;
+            Dictionary<string, ReferenceCounter> counters;
+            return nameLastIndex != -1 && resIndex != -1
+                && int.TryParse(textureName.Substring(resIndex + 1), out resolution)
+                && _textureQualityRefCounter.TryGetValue(resolution, out counters)
+                && counters.ContainsKey(textureName.Substring(0, nameLastIndex));
         }
 
         public void ImportAnimation(EfaBundle assetEfa,
