@@ -1107,7 +1107,7 @@ namespace OurMallGame.Services
 
             for (int i = 0; i < requireDownloadFileNames.Count; i++)
             {
-                lock (NewBundleDownloadProgressDict)
+                lock (_NewBundleDownloadProgressDictLock)
                 {
                     var tempFileName = requireDownloadFileNames[i];
                     if (!NewBundleDownloadProgressDict.ContainsKey(tempFileName))
@@ -2914,12 +2914,12 @@ namespace OurMallGame.Services
                         finishedCheckCount = 21;
                     }else
                     {
-                        finishedCheckCount = 0;
+                        finishedCheckCount = GameController.ContestService.AllFinishContestList.Count;
                     }
                     Debug.Log(string.Format("count:{0},GameController.ContestService.AllFinishContestList.Count:{1}",finishedCheckCount, GameController.ContestService.AllFinishContestList.Count));
                     if(GameController.ContestService.AllFinishContestList.Count > 0 )
                     {
-                        for (int i = GameController.ContestService.AllFinishContestList.Count - 1; i >= 0 && i < GameController.ContestService.AllFinishContestList.Count - finishedCheckCount; i--)
+                        for (int i = GameController.ContestService.AllFinishContestList.Count - 1; i >= 0 && i >= GameController.ContestService.AllFinishContestList.Count - finishedCheckCount; i--)
                         {
                             var contest = GameController.ContestService.AllFinishContestList[i];
                             bundleTag = string.Format(ContestItemTag, contest.ContestId);
@@ -3074,7 +3074,7 @@ namespace OurMallGame.Services
             CurrentCompletedCheckForBundleTask++;
             yield return CurrentCompletedCheckForBundleTask;
 
-            lock (NewBundleDownloadProgressDict)
+            lock (_NewBundleDownloadProgressDictLock)
             {
                 for (int i = 0; i < needDownloadBundleInfoNames.Count; i++)
                 {
@@ -3657,6 +3657,7 @@ namespace OurMallGame.Services
                 catch (System.Exception e)
                 {
                     Debug.LogException(e);
+                    break;
                 }
             }
 
