@@ -688,6 +688,7 @@ namespace OurMallGame.Services
                 bool Error = false;
 
                 HttpStatusCode = 0;
+                ms.SetLength(0);
                 HTTPRequestFileDownloader httpfiledownloader = new HTTPRequestFileDownloader(path, ms);
                 httpfiledownloader.OnComplete += (EvdaFen.Net.FileDownloader.IFileDownloader theobj) =>
                 {
