@@ -505,7 +505,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
         }
         if (SystemInfo.systemMemorySize < 3500)
         {
-            maxCharacter = HideAssetLevel;
+            maxCharacter = 15;
         }
         if (SystemInfo.systemMemorySize < 2500)
         {
