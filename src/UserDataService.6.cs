@@ -362,7 +362,8 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Reset();
                 stopwatch.Start();
-                if (!Connection.IsInTransaction)
+                bool startedTransaction = !Connection.IsInTransaction;
+                if (startedTransaction)
                 {
                     Connection.BeginTransaction();
                 }
@@ -398,7 +399,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 
                 }
 
-                if (Connection.IsInTransaction)
+                if (startedTransaction && Connection.IsInTransaction)
                 {
                     Connection.Commit();
                 }
@@ -638,7 +639,8 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Reset();
                 stopwatch.Start();
-                if (!Connection.IsInTransaction)
+                bool startedTransaction = !Connection.IsInTransaction;
+                if (startedTransaction)
                     Connection.BeginTransaction();
 
                 var lists = Connection.Table<UserUnlockCharacter>();
@@ -652,7 +654,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 
                 }
 
-                if (Connection.IsInTransaction)
+                if (startedTransaction && Connection.IsInTransaction)
                     Connection.Commit();
 
                 stopwatch.Stop();
