@@ -495,11 +495,11 @@ public partial class UserDataService : IDataAccessObject, System.ComponentModel.
 	    public string GetColorTagNamesWithoutSymbol(params int[] ids)
 	    {
 	        string name = string.Empty;
-	        // Only the name of the last matching id is returned. For ids {3, 5} that is tag 5's
-	        // name, and it is empty when none match.
+	        // The names of the matching ids are joined by spaces. For ids whose tags are named Red
+	        // and Blue, the result is "Red Blue", and it is empty when none match.
 	        foreach (ColorTag tag in GetColorTag(ids))
 	        {
-	            name = tag.DisplayName;
+	            name += (string.IsNullOrEmpty(name) ? string.Empty : " ") + tag.DisplayName;
 	        }
 	        return name;
 	    }

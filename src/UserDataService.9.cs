@@ -49,7 +49,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
 		var tags = GetFeatureTag(ids);
 		foreach (var tag in tags)
 		{
-			ret = tag.DisplayName;
+			ret += (string.IsNullOrEmpty(ret) ? string.Empty : " ") + tag.DisplayName;
 		}
 		
 		return ret;
