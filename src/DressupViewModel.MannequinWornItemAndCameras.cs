@@ -449,63 +449,63 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
         {
             get
             {
-                return Product == null ? Item.ColorTagId1 : ((IDressupObject)Product).ColorTagId1;
+                return Product == null ? Item.ColorTagId1 : Product.ColorTagId1;
             }
         }
         public int ColorTagId2
         {
             get
             {
-                return Product == null ? Item.ColorTagId2 : ((IDressupObject)Product).ColorTagId2;
+                return Product == null ? Item.ColorTagId2 : Product.ColorTagId2;
             }
         }
         public int ColorTagId3
         {
             get
             {
-                return Product == null ? Item.ColorTagId3 : ((IDressupObject)Product).ColorTagId3;
+                return Product == null ? Item.ColorTagId3 : Product.ColorTagId3;
             }
         }
         public int FeatureTagId1
         {
             get
             {
-                return Product == null ? Item.FeatureTagId1 : ((IDressupObject)Product).FeatureTagId1;
+                return Product == null ? Item.FeatureTagId1 : Product.FeatureTagId1;
             }
         }
         public int FeatureTagId2
         {
             get
             {
-                return Product == null ? Item.FeatureTagId2 : ((IDressupObject)Product).FeatureTagId2;
+                return Product == null ? Item.FeatureTagId2 : Product.FeatureTagId2;
             }
         }
         public int FeatureTagId3
         {
             get
             {
-                return Product == null ? Item.FeatureTagId3 : ((IDressupObject)Product).FeatureTagId3;
+                return Product == null ? Item.FeatureTagId3 : Product.FeatureTagId3;
             }
         }
         public int FeatureTagId4
         {
             get
             {
-                return Product == null ? Item.FeatureTagId4 : ((IDressupObject)Product).FeatureTagId4;
+                return Product == null ? Item.FeatureTagId4 : Product.FeatureTagId4;
             }
         }
         public int FeatureTagId5
         {
             get
             {
-                return Product == null ? Item.FeatureTagId5 : ((IDressupObject)Product).FeatureTagId5;
+                return Product == null ? Item.FeatureTagId5 : Product.FeatureTagId5;
             }
         }
         public int FeatureTagId6
         {
             get
             {
-                return Product == null ? Item.FeatureTagId6 : ((IDressupObject)Product).FeatureTagId6;
+                return Product == null ? Item.FeatureTagId6 : Product.FeatureTagId6;
             }
         }
 

@@ -552,7 +552,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
             // Products always cost gems, with a level penalty of ceil(200 * levels short / 60).
             // 200 * levels is integer math before the float division. For example, 3 levels short
             // gives 600 / 60 = 10, and 1 level short gives 3.33, which rounds up to 4.
-            return (int)HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, product.UnlockLevel - UserData.UserLevel) / 60.0f) + product.GemDesignCost;
+            return HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, product.UnlockLevel - UserData.UserLevel) / 60.0f) + product.GemDesignCost;
         }
         else if (unlockable is YouCustomization)
         {
@@ -567,7 +567,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
             else
             {
                 isGemItem = true;
-                return (int)HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, customObj.UnlockLevel - UserData.UserLevel) / 60.0f) + customObj.GemCost;
+                return HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, customObj.UnlockLevel - UserData.UserLevel) / 60.0f) + customObj.GemCost;
             }
         }
         else if (unlockable is ContestRewardItem)
@@ -592,7 +592,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
             else
             {
                 isGemItem = true;
-                return (int)HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, poseObj.UnlockLevel - UserData.UserLevel) / 60.0f) + poseObj.GemCost;
+                return HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, poseObj.UnlockLevel - UserData.UserLevel) / 60.0f) + poseObj.GemCost;
             }
         }
         else if (unlockable is Expression)
@@ -606,7 +606,7 @@ public partial class UserDataService : IDataAccessObject, INotifyPropertyChanged
             else
             {
                 isGemItem = true;
-                return (int)HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, exp.UnlockLevel - UserData.UserLevel) / 60.0f) + exp.GemCost;
+                return HideAssetLevel + Mathf.CeilToInt(200 * Math.Max(0, exp.UnlockLevel - UserData.UserLevel) / 60.0f) + exp.GemCost;
             }
         }
 
