@@ -206,10 +206,10 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 					else
 					{
                         // FirstOrDefault returns null when no "item" entry has a product, and
-                        // then no item is looked up or selected.
+                        // then the id is 0, which names no item, so nothing is selected.
                         var dealContent = UserDataService.GetSpecialDealContent(value).Where(x => x.UnlockType.Equals("item") && UserDataService.GetProductByItemId(x.UnlockId) != null).FirstOrDefault();
                         int dealItemId = dealContent != null ? dealContent.UnlockId : 0;
-                        Item item1 = dealContent != null ? UserDataService.GetItem(dealItemId) : null;
+                        Item item1 = UserDataService.GetItem(dealItemId);
 						if (item1 != null)
                         {
                             Product product = GameController.Instance.UserDataService.GetProductByItemId(dealItemId);
