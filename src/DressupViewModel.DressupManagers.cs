@@ -777,8 +777,7 @@ public partial class DressupViewModel : BaseViewModel, IDressupViewModel
 		
 		public override void ResetCharacterRotation()
 		{
-            // Rotate(0, 0, 0) adds no rotation, so the model keeps its current angle.
-            DressupCharacter.CharacterComponent.transform.Rotate(0, 0, 0);
+            DressupCharacter.CharacterComponent.transform.localEulerAngles = new Vector3(0, 0, 0);
 		}
 		
 		public override void lerpRotateCharacter (float deltaY, float sizeX)

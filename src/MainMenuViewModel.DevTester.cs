@@ -300,7 +300,7 @@ public partial class MainMenuViewModel : BaseViewModel {
             TimeSpan timeSpan = new TimeSpan(0, 0, (int)@float);
             // MysteryService.TimePeriod is stored in hours.
             MysteryService.TimePeriod = (float)timeSpan.TotalHours;
-            base.UserDataService.UserData.NextMysteryBoxDate = EvdaFen.GameTime.StartGameServerTime.AddSeconds((double)(EvdaFen.GameTime.TimeSinceReturn + MysteryService.TimePeriod));
+            base.UserDataService.UserData.NextMysteryBoxDate = EvdaFen.GameTime.StartGameServerTime.AddSeconds((double)EvdaFen.GameTime.TimeSinceReturn).AddHours(MysteryService.TimePeriod);
         }
         
         if (this.CreateGUIButton("Count Remove furniture"))

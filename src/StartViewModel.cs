@@ -937,14 +937,14 @@ public class StartViewModel : BaseViewModel, IOmgBundleUpdateServiceCallback
 		
 		var tempDbPath = StoragePath.Instance.GetTemporaryPath("app.db");
 		
-		// A copy in the temporary path takes priority over the shipped app.db. File.Copy without
-		// overwrite throws if appDbPath already exists.
+		// A copy in the temporary path takes priority over the shipped app.db and replaces the
+		// working copy.
 		if (File.Exists(tempDbPath))
 		{
 			sw.Reset();
 			sw.Start();
 			
-			File.Copy(tempDbPath, appDbPath);
+			File.Copy(tempDbPath, appDbPath, true);
 			
 			Debug.Log ("copy test app db=" + sw.Elapsed.TotalSeconds + "s");
 		}

@@ -442,14 +442,15 @@ public class UIWrapGridContent : MonoBehaviour {
 		if (mScroll != null) 
         {
 			
-			// Negative because moving content left or up brings later items into view.
+			// Later items come into view as content moves left (x falls) or up (y grows), so the
+			// vertical motion takes the opposite sign.
 			float scrollAmount = -itemSize *  deltaIndex;
 			
 			Vector3 relativeMotion = new Vector3();
 
             if (mScroll.movement == UIScrollView.Movement.Vertical)
             {
-                    relativeMotion.y = scrollAmount;
+                    relativeMotion.y = -scrollAmount;
             }
                 else if (mScroll.movement == UIScrollView.Movement.Horizontal)
                 {

@@ -244,7 +244,14 @@ public sealed partial class GameServer : IDisposable
 		catch (Exception e)
 		{
 			Console.WriteLine("GameServer: " + e.Message);
-			response.StatusCode = 500;
+			try
+			{
+				response.StatusCode = 500;
+			}
+			catch (Exception)
+			{
+				// The server was stopped meanwhile: the response is gone.
+			}
 		}
 		try
 		{

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using EvdaFen;
 using EvdaFen.IO;
 using EvdaFen.WebService;
@@ -225,15 +226,35 @@ namespace OurMallGame.Tests
 		}
 
 		[Fact]
-		public void TheExtractionManagerExtractsAnArchiveQueuedWithoutACallback()
+		public void TheExtractionManagerExtractsAnArchiveQueuedWithoutACallbackAndShowsTheOneItExtracts()
 		{
 			using (var server = ServerContent.Start(RunFolder))
 			{
 				var service = new Launcher(false).ParallelBundleUpdateService;
+				var manager = service.BundleFileExtractionManager;
+				var bundle = new BundleFileInfo("level-2.bun", 0, "md5", new[] { "level-2" }, new[] { "level" });
 				File.Copy(Path.Combine(server.SiteFolder, "level-2.bun"), service.GetTempPath("level-2.bun"));
-				service.BundleFileExtractionManager.EnqueueBundleFile(new BundleFileInfo("level-2.bun", 0, "md5", new[] { "level-2" }, new[] { "level" }));
-				Until(() => service.BundleFileExtractionManager.BundleFileExtractionTasks.Count == 0);
+				manager.EnqueueBundleFile(bundle);
+				Until(() => manager.BundleFileExtractionTasks.Count == 0);
 				Assert.Equal("item 1", Saved("Items/item-1.txt"));
+
+				// While an archive extracts, its progress is read from another thread.
+				File.Copy(Path.Combine(server.SiteFolder, "level-2.bun"), service.GetTempPath("level-2.bun"));
+				var extracting = new ManualResetEventSlim();
+				var go = new ManualResetEventSlim();
+				try
+				{
+					manager.EnqueueBundleFile(bundle, task => { extracting.Set(); go.Wait(); });
+					Assert.True(extracting.Wait(10000));
+					var progress = System.Threading.Tasks.Task.Run(() => manager.ProcessingBundleProgress);
+					Assert.True(progress.Wait(5000));
+					Assert.Single(progress.Result);
+				}
+				finally
+				{
+					go.Set();
+				}
+				Until(() => manager.BundleFileExtractionTasks.Count == 0);
 			}
 		}
 

@@ -34,6 +34,8 @@ namespace OurMallGame.Tests
 				userData.Save();
 				int coins = userData.UserCoin;
 				Assert.Equal(1, LoggedCount("bundle_launch_stage stage=CheckForUpdate state=Complete"));
+				// A catalogue left in the temporary folder replaces the working one on the next launch.
+				File.Copy(StoragePath.Instance.GetStreamingAssetsPath("app.db"), StoragePath.Instance.GetTemporaryPath("app.db"));
 
 				Relaunch();
 				Until(Program.MainMenuShown);

@@ -364,10 +364,14 @@ namespace OurMallGame.Tests
 			GUILayout.PressButton("Game Dev\nTester");
 			Frames(1);
 			GUILayout.PressButton("Reset Gem");
+			// The next mystery box comes the entered number of seconds from now (four hours here).
+			typeof(MainMenuViewModel).GetField("_NextBoxTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Menu, "14400");
+			GUILayout.PressButton("Update Next Mystery Box Time");
 			GUILayout.PressButton("F2: Show ContestWinner Popup");
 			GUILayout.PressButton("Toggle Cheat Mode");
 			Frames(1);
 			Assert.Equal(0, User.UserGem);
+			Assert.InRange((User.NextMysteryBoxDate - EvdaFen.GameTime.StartGameServerTime.AddSeconds(EvdaFen.GameTime.TimeSinceReturn)).TotalHours, 3.9, 4);
 			Assert.NotNull(Shown<ContestWinnerPanelViewModel>());
 			Assert.False(User.IsCheating);
 		}

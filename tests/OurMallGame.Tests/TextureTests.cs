@@ -77,8 +77,10 @@ namespace OurMallGame.Tests
 			var texture = decoder.CreateTexture(false, true, 0, 1);
 			Assert.Equal(4, texture.width);
 			Assert.Equal(TextureFormat.ETC_RGB4, texture.format);
-			// A texture with a mip chain needs every level; one level is not enough.
-			Assert.False(new Texture2D(8, 8, TextureFormat.ETC_RGB4, true).LoadImageRaw(decoder));
+			// A texture with a mip chain is given every level from the one asked for.
+			texture = decoder.CreateTexture(true, true, 0, 1);
+			Assert.Equal(TextureFormat.ETC_RGB4, texture.format);
+			Assert.Equal(3, texture.mipmapCount);
 			decoder.FreeResources();
 
 			// PVRTC 4bpp 8x8, two surfaces of two levels, stored level by level: 32 bytes each.

@@ -99,6 +99,11 @@ namespace OurMallGame.Tests
 			Assert.Equal(-400, wrap.GetAbsoluteIndexPosition(18).x);
 			Assert.Equal("014@1400,0 015@1500,0 016@1600,0 017@1700,0 018@1800,0 019@1900,0", Layout(grid));
 			Assert.Equal(-1000, panel.localPosition.x);
+
+			// A vertical view moves its content up to show the later rows.
+			Grid(12, 3, UIScrollView.Movement.Vertical, new Vector4(100, -150, 300, 200), 24);
+			wrap.ScrollToDeltaIndex(1);
+			Assert.Equal(100, scroll.transform.localPosition.y);
 		}
 	}
 }

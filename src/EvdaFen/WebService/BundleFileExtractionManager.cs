@@ -141,16 +141,15 @@ public class BundleFileExtractionManager
 	}
 	
 	/// <summary>
-	/// ExtractionWorkerCount is compared and incremented without a lock, while FinalizeTask
-	/// decrements it outside any lock.
+	/// ExtractionWorkerCount is compared and incremented under the list lock, and FinalizeTask
+	/// decrements it under the same lock; the extraction itself runs outside it.
 	/// </summary>
 	private void ExtractNextBundleFile()
 	{
-		if (this.ExtractionWorkerCount < this.MaxExtractionWorker)
+		BundleFileExtractionTask task = null;
+		lock (this.BundleFileExtractionTasks)
 		{
-			
-			BundleFileExtractionTask task = null;
-			lock (this.BundleFileExtractionTasks)
+			if (this.ExtractionWorkerCount < this.MaxExtractionWorker)
 			{
 				// Accepted bundle types are tried in list order: the first type that has a queued
 				// task wins, even if another type's task sorts earlier.
@@ -168,14 +167,15 @@ public class BundleFileExtractionManager
 						{
 							task.State = BundleFileExtractionState.Extracting;
 						}
-						// The extraction runs synchronously while the list lock is held, so other
-						// threads cannot enqueue or finalize during the whole extraction.
-						this.ExtractBundleFile2 (task);
 						break;
 					}
 				}
 			}
-			
+		}
+		// Other threads can enqueue and read progress while this extraction runs.
+		if (task != null)
+		{
+			this.ExtractBundleFile2 (task);
 		}
 	}
 	/// <summary>
@@ -218,10 +218,9 @@ public class BundleFileExtractionManager
 								LogWarning (
 							"Cannot delete file '{0}', file possibly locked, will retry in {2} milliseconds:\n{1}",
 							newLocationFileName, ex, this.ExtractTimeout);
-							System.Threading.Thread.Sleep (1000);
-							// The wait is checked only after the one-second sleep, so a file that
-							// stays locked fails on its first delete error and the original
-							// exception is rethrown.
+							System.Threading.Thread.Sleep (this.ExtractTimeout);
+							// A file that stays locked for over a second fails the bundle with the
+							// original exception.
 							if((timeoutCounter.ElapsedMilliseconds)>1000){
 								timeoutCounter.Stop();
 								Debug.
@@ -579,10 +578,9 @@ public class BundleFileExtractionManager
 		lock (this.BundleFileExtractionTasks)
 		{
 			this.BundleFileExtractionTasks.Remove(task);
+			// Free waiting for thread
+			this.ExtractionWorkerCount--;
 		}
-		
-		// Free waiting for thread
-		this.ExtractionWorkerCount--;
 		
 		// Do next extraction job...
 		this.TriggerExtractNextBundleFile();
